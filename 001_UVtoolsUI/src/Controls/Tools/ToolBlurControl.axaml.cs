@@ -1,0 +1,21 @@
+using Avalonia;
+using Avalonia.Controls;
+using UVtools.Core.Operations;
+
+namespace UVtools.UI.Controls.Tools;
+
+public partial class ToolBlurControl : ToolControl
+{
+    /// <summary>
+    /// Styled property holding the blur operation this panel edits; it has no public setter, so
+    /// values arrive through SetValue or bindings only.
+    /// </summary>
+    public static readonly StyledProperty<OperationBlur?> OperationProperty = AvaloniaProperty.Register<ToolBlurControl, OperationBlur?>(nameof(Operation));
+
+    public OperationBlur? Operation => GetValue(OperationProperty);
+
+    public ToolBlurControl()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,35 @@
+using Avalonia.Controls;
+using CommunityToolkit.Mvvm.ComponentModel;
+using System.Text.Json.Serialization;
+using ZLinq;
+using UVtools.Core.Extensions;
+
+namespace UVtools.Core.Objects;
+
+public partial class MappedProcess : ObservableObject
+{
+    /// <summary>
+    /// This field is hand-written instead of generated, and it has no initialiser, so
+    /// CompatibleExtensions is null until it is assigned.
+    /// </summary>
+    private string compatibleExtensions;
+    /// <summary>
+    /// The generated properties start as false or null; a new process entry is disabled and does
+    /// not wait for exit unless set.
+    /// </summary>
+    [ObservableProperty] private bool isEnabled;
+    [ObservableProperty] private bool waitForExit;
+    [ObservableProperty] private string name;
+    [ObservableProperty] private string applicationPath;
+    [ObservableProperty] private string arguments;
+
+
+    /// <summary>
+    /// Uses SetProperty, so a change raises the same notification as the generated properties.
+    /// </summary>
+    public string CompatibleExtensions
+    {
+        get => compatibleExtensions;
+        set => SetProperty(ref compatibleExtensions, value);
+    }
+}
