@@ -46,11 +46,61 @@ internal readonly struct OverlayTransform : IEquatable<OverlayTransform>
     public override bool Equals(object? obj) => obj is OverlayTransform other && Equals(other);
 
     /// <summary>
+    /// Image pixels to control coordinates: the orientation within the image size first, then the
+    /// scale and the origin.
+    /// </summary>
+    public Matrix Matrix
+    {
+        get
+        {
+            double width = _imageSize.Width, height = _imageSize.Height;
+            var orientation = _orientation switch
+            {
+                AdvancedImageBox.ViewOrientation.Rotate90 => new Matrix(0, 1, -1, 0, height, 0),
+                AdvancedImageBox.ViewOrientation.Rotate180 => new Matrix(-1, 0, 0, -1, width, height),
+                AdvancedImageBox.ViewOrientation.Rotate270 => new Matrix(0, -1, 1, 0, 0, width),
+                AdvancedImageBox.ViewOrientation.FlipHorizontal => new Matrix(-1, 0, 0, 1, width, 0),
+                AdvancedImageBox.ViewOrientation.FlipVertical => new Matrix(1, 0, 0, -1, 0, height),
+                _ => Matrix.Identity
+            };
+            return orientation * new Matrix(_scaleX, 0, 0, _scaleY, _origin.X, _origin.Y);
+        }
+    }
+
+    public Point Map(Point point) => Matrix.Transform(point);
+
+    /// <summary>
+    /// The bounding box of the four mapped corners, so its size is never negative.
+    /// </summary>
+    public Rect Map(Rect rect) => rect.TransformToAABB(Matrix);
+
+    /// <summary>
     /// Orientation is left out of the hash. Equal transforms still hash equally, so this keeps the
     /// Equals/GetHashCode contract.
     /// </summary>
     public override int GetHashCode() =>
         HashCode.Combine(_imageSize, _origin, _scaleX, _scaleY);
+}
+
+public enum ImageBoxMarkerStyle
+{
+    Plus,
+    Cross,
+    Circle,
+    Square
+}
+
+public enum ImageBoxTextAnchor
+{
+    TopLeft,
+    Top,
+    TopRight,
+    Left,
+    Center,
+    Right,
+    BottomLeft,
+    Bottom,
+    BottomRight
 }
 
 /// <summary>
