@@ -1,31 +1,20 @@
 using Avalonia;
 using Avalonia.Headless;
-using Avalonia.Markup.Xaml.Styling;
 using Avalonia.Media.Imaging;
 using Avalonia.Platform;
-using Avalonia.Themes.Fluent;
 
 [assembly: AvaloniaTestApplication(typeof(UVtools.Tests.TestApp))]
 
 namespace UVtools.Tests;
 
 /// <summary>
-/// The headless application the tests run in: Fluent theme and the viewer's ScrollGroupBox theme.
+/// The tests run in the program's own application, headless.
 /// </summary>
-public class TestApp : Application
+public static class TestApp
 {
-    public static AppBuilder BuildAvaloniaApp() => AppBuilder.Configure<TestApp>()
+    public static AppBuilder BuildAvaloniaApp() => AppBuilder.Configure<UVtools.UI.App>()
         .UseSkia()
         .UseHeadless(new AvaloniaHeadlessPlatformOptions { UseHeadlessDrawing = false });
-
-    public override void Initialize()
-    {
-        Styles.Add(new FluentTheme());
-        Resources.MergedDictionaries.Add(new ResourceInclude(new Uri("avares://UVtools.Tests"))
-        {
-            Source = new Uri("avares://UVtools.AvaloniaControls/src/Themes/ScrollGroupBox.axaml")
-        });
-    }
 
     /// <summary>
     /// The (R, G, B, A) bytes of one pixel of a Bgra8888 or Rgba8888 bitmap.

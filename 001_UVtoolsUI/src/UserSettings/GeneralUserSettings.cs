@@ -4,7 +4,7 @@ using UVtools.Core;
 using UVtools.Core.Network;
 using UVtools.Core.Objects;
 
-namespace UVtools.UI.UserSettings
+namespace UVtools.UI
 {
     /// <summary>
     /// Plain auto-properties with no change notification, so the bound views are not told when a
@@ -12,6 +12,20 @@ namespace UVtools.UI.UserSettings
     /// </summary>
     public class GeneralUserSettings
     {
+        #region Open Settings
+
+        /// <summary>
+        /// Gets or sets the index of the file filter that the open dialogs show first
+        /// </summary>
+        public byte DefaultOpenFileExtensionIndex { get; set; }
+
+        /// <summary>
+        /// Gets or sets the folder that the open dialogs start in, or null for the system's choice
+        /// </summary>
+        public string? DefaultDirectoryOpenFile { get; set; }
+
+        #endregion
+
         #region NotificationBeep Settings
 
         /// <summary>

@@ -4,7 +4,7 @@ using System.Text.Json.Serialization;
 using UVtools.Core.Extensions;
 using UVtools.Core.Objects;
 
-namespace UVtools.UI.UserSettings;
+namespace UVtools.UI;
 
 /// <summary>
 /// Only the colour properties raise change notifications. Thickness and toggle properties are plain

@@ -1,0 +1,67 @@
+// Stand-in for SukiUI (not served by any registry here): the theme, the window base class and the two
+// attached properties that the program's views use, shown through Fluent's own inner content slots.
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Metadata;
+
+[assembly: XmlnsDefinition("https://github.com/kikipoulet/SukiUI", "SukiUI.Theme")]
+
+namespace SukiUI
+{
+    /// <summary>
+    /// The program's theme: Fluent.
+    /// </summary>
+    public class SukiTheme : Avalonia.Themes.Fluent.FluentTheme
+    {
+    }
+}
+
+namespace SukiUI.Controls
+{
+    /// <summary>
+    /// The program's window base class: a plain window.
+    /// </summary>
+    public class SukiWindow : Window
+    {
+        protected override Type StyleKeyOverride => typeof(Window);
+    }
+}
+
+namespace SukiUI.Theme
+{
+    public static class NumericUpDownExtensions
+    {
+        /// <summary>
+        /// The unit shown at the right of the box (a string or any content).
+        /// </summary>
+        public static readonly AttachedProperty<object?> UnitProperty =
+            AvaloniaProperty.RegisterAttached<NumericUpDown, object?>("Unit", typeof(NumericUpDownExtensions));
+
+        static NumericUpDownExtensions()
+        {
+            UnitProperty.Changed.AddClassHandler<NumericUpDown>((box, e) => box.InnerRightContent = e.NewValue);
+        }
+
+        public static object? GetUnit(NumericUpDown box) => box.GetValue(UnitProperty);
+
+        public static void SetUnit(NumericUpDown box, object? value) => box.SetValue(UnitProperty, value);
+    }
+
+    public static class TextBoxExtensions
+    {
+        /// <summary>
+        /// The content shown at the left of the text.
+        /// </summary>
+        public static readonly AttachedProperty<object?> PrefixProperty =
+            AvaloniaProperty.RegisterAttached<TextBox, object?>("Prefix", typeof(TextBoxExtensions));
+
+        static TextBoxExtensions()
+        {
+            PrefixProperty.Changed.AddClassHandler<TextBox>((box, e) => box.InnerLeftContent = e.NewValue);
+        }
+
+        public static object? GetPrefix(TextBox box) => box.GetValue(PrefixProperty);
+
+        public static void SetPrefix(TextBox box, object? value) => box.SetValue(PrefixProperty, value);
+    }
+}
