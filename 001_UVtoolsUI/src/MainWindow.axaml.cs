@@ -1,8 +1,12 @@
 using System.Drawing;
 using Avalonia.Controls;
+using Avalonia.Input;
+using Avalonia.Media;
 using Avalonia.Platform.Storage;
 using EmguExtensions.Avalonia;
 using UVtools.Core.FileFormats;
+using UVtools.AvaloniaControls;
+using UVtools.UI.Controls.Tools;
 using UVtools.UI.Extensions;
 using UVtools.UI.Windows;
 
@@ -37,7 +41,27 @@ public partial class MainWindow : GenericWindow
     /// <summary>
     /// The region of interest on the layers, in pixels; empty when none is set.
     /// </summary>
-    public Rectangle ROI { get; set => RaiseAndSetIfChanged(ref field, value); }
+    public Rectangle ROI
+    {
+        get;
+        set
+        {
+            if (!RaiseAndSetIfChanged(ref field, value)) return;
+            _roiOverlay.Bounds = new Avalonia.Rect(value.X, value.Y, value.Width, value.Height);
+            _roiOverlay.IsVisible = !value.IsEmpty;
+        }
+    }
+
+    #endregion
+
+    #region Members
+
+    private readonly ImageBoxRectangleOverlay _roiOverlay = new() { Stroke = Brushes.Red, StrokeThickness = 2, IsVisible = false };
+
+    /// <summary>
+    /// Where the region drag started, in image pixels; null when not dragging.
+    /// </summary>
+    private Avalonia.Point? _roiDragStart;
 
     #endregion
 
@@ -48,6 +72,7 @@ public partial class MainWindow : GenericWindow
         InitializeComponent();
         DataContext = this;
         LayerImageBox.SizeChanged += (_, _) => LayerImageBox.ZoomToFit();
+        LayerImageBox.Overlays.Add(_roiOverlay);
     }
 
     #endregion
@@ -107,6 +132,38 @@ public partial class MainWindow : GenericWindow
         if (files.Count == 0 || files[0].TryGetLocalPath() is not { } path) return;
         OpenFile(path);
     }
+
+    /// <summary>
+    /// Opens a tool's panel in a tool window; after OK the preview shows the changed layer.
+    /// </summary>
+    /// <param name="controlType">The panel's type, a <see cref="ToolControl"/>.</param>
+    public async Task ShowTool(object controlType)
+    {
+        if (Activator.CreateInstance((Type)controlType) is not ToolControl { CanRun: true } control) return;
+        if (await new ToolWindow(control.BaseOperation, control).ShowDialog<bool>(this)) ShowLayer();
+    }
+
+    public void ClearROI() => ROI = Rectangle.Empty;
+
+    private void LayerImageBox_OnPointerPressed(object? sender, PointerPressedEventArgs e)
+    {
+        if (!IsFileLoaded || !e.GetCurrentPoint(LayerImageBox).Properties.IsLeftButtonPressed) return;
+        _roiDragStart = LayerImageBox.PointToImage(e.GetPosition(LayerImageBox));
+        ROI = Rectangle.Empty;
+    }
+
+    private void LayerImageBox_OnPointerMoved(object? sender, PointerEventArgs e)
+    {
+        if (_roiDragStart is not { } start || SlicerFile is null) return;
+        var end = LayerImageBox.PointToImage(e.GetPosition(LayerImageBox));
+        // The dragged rectangle, in whole pixels, within the image.
+        int Clamp(double value, uint max) => (int)Math.Clamp(Math.Round(value), 0, max);
+        ROI = Rectangle.FromLTRB(
+            Clamp(Math.Min(start.X, end.X), SlicerFile.ResolutionX), Clamp(Math.Min(start.Y, end.Y), SlicerFile.ResolutionY),
+            Clamp(Math.Max(start.X, end.X), SlicerFile.ResolutionX), Clamp(Math.Max(start.Y, end.Y), SlicerFile.ResolutionY));
+    }
+
+    private void LayerImageBox_OnPointerReleased(object? sender, PointerReleasedEventArgs e) => _roiDragStart = null;
 
     public void SaveFile()
     {

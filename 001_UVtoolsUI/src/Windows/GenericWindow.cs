@@ -2,7 +2,9 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Avalonia.Platform.Storage;
 using SukiUI.Controls;
+using Avalonia.Controls;
 using UVtools.Core.FileFormats;
+using UVtools.Core.Operations;
 
 namespace UVtools.UI.Windows;
 
@@ -36,6 +38,28 @@ public class GenericWindow : SukiWindow, INotifyPropertyChanged
     #region Properties
 
     public FileFormat? SlicerFile => App.SlicerFile;
+
+    /// <summary>
+    /// Whether the window's content area shows.
+    /// </summary>
+    public bool IsContentVisible { get; set => RaiseAndSetIfChanged(ref field, value); } = true;
+
+    #endregion
+
+    #region Constructors
+
+    public GenericWindow() { }
+
+    /// <summary>
+    /// A window titled by <paramref name="title"/>, else by the operation's title.
+    /// </summary>
+    public GenericWindow(Operation? operation, string? title, bool sizeToContent, bool canResize, WindowStartupLocation startupLocation)
+    {
+        Title = title ?? operation?.Title ?? "UVtools";
+        SizeToContent = sizeToContent ? SizeToContent.WidthAndHeight : SizeToContent.Manual;
+        CanResize = canResize;
+        WindowStartupLocation = startupLocation;
+    }
 
     #endregion
 

@@ -10,6 +10,7 @@ using SukiUI.Controls;
 using UVtools.Core;
 using UVtools.Core.Operations;
 using UVtools.UI.Controls;
+using UVtools.UI.Extensions;
 using Button = Avalonia.Controls.Button;
 
 namespace UVtools.UI.Windows;
@@ -19,9 +20,27 @@ namespace UVtools.UI.Windows;
 /// </summary>
 public partial class ToolWindow : GenericWindow
 {
+    /// <summary>
+    /// The moments the window calls its panel's <see cref="ToolBaseControl.Callback"/>.
+    /// </summary>
+    public enum Callbacks
+    {
+        /// <summary>The window is built: the panel takes its settings from the program.</summary>
+        Init,
+        /// <summary>The window has set its own properties.</summary>
+        AfterPropertiesInitializedChanged,
+        /// <summary>The window is ready to show.</summary>
+        Spawned,
+        /// <summary>The window is shown.</summary>
+        Loaded,
+        BeforeLoadProfile,
+        AfterLoadProfile,
+        ClearROI
+    }
+
     #region Properties
 
-    public virtual string Description { get => field; set => SetDescription(value); }
+    public virtual string Description { get => field; set => RaiseAndSetIfChanged(ref field, value); }
     public double DescriptionMaxWidth { get; set => RaiseAndSetIfChanged(ref field, value); }
 
     public bool LayerRangeVisible { get; set => RaiseAndSetIfChanged(ref field, value); }
@@ -33,7 +52,7 @@ public partial class ToolWindow : GenericWindow
     /// <summary>
     /// This is the last valid layer index, not a layer count.
     /// </summary>
-    public uint MaximumLayerIndex => LayerRangeValue;
+    public uint MaximumLayerIndex => SlicerFile?.LastLayerIndex ?? 0;
 
     public uint LayerIndexStart
     {
@@ -80,15 +99,29 @@ public partial class ToolWindow : GenericWindow
 
     public bool IsROIOrMasksVisible { get; set => RaiseAndSetIfChanged(ref field, value); }
 
-    public Point[][]? Masks => Issue?.Masks;
+    public Point[][]? Masks => ContentControl?.BaseOperation.Masks;
 
-    public bool IsMasksVisible { get; set => RaiseAndSetIfChanged(ref field, value); }
+    public bool IsMasksVisible
+    {
+        get;
+        set
+        {
+            if (RaiseAndSetIfChanged(ref field, value)) RaisePropertyChanged(nameof(IsContentVisible));
+        }
+    }
 
     public Rectangle ROI { get; set => RaiseAndSetIfChanged(ref field, value); }
 
     public bool ClearROIAndMaskAfterOperation { get; set => RaiseAndSetIfChanged(ref field, value); }
 
-    public bool IsProfilesVisible { get; set=> RaiseAndSetIfChanged(ref field, value); }
+    public bool IsProfilesVisible
+    {
+        get;
+        set
+        {
+            if (RaiseAndSetIfChanged(ref field, value)) RaisePropertyChanged(nameof(IsContentVisible));
+        }
+    }
 
     public RangeObservableCollection<Operation> Profiles
     {
@@ -105,10 +138,20 @@ public partial class ToolWindow : GenericWindow
     public Operation? SelectedProfileItem
     {
         get => field;
-        set => RaiseAndSetIfChanged(ref field, value);
+        set
+        {
+            if (RaiseAndSetIfChanged(ref field, value) && value is not null) LoadProfile(value);
+        }
     }
 
-    public bool ButtonOkEnabled { get; set => RaiseAndSetIfChanged(ref field, value); }
+    public bool ButtonOkEnabled
+    {
+        get;
+        set
+        {
+            if (RaiseAndSetIfChanged(ref field, value)) RaisePropertyChanged(nameof(IsContentVisible));
+        }
+    }
 
     public string ProfileText { get; set => RaiseAndSetIfChanged(ref field, value); }
 
@@ -142,14 +185,109 @@ public partial class ToolWindow : GenericWindow
     /// Capabilities come from the operation and are fixed for the window's lifetime; the
     /// bottom-right button appears only for operations with profiles.
     /// </summary>
-    public ToolWindow(OperationProfiles operation, ToolBaseControl? uiControl = null)
+    public ToolWindow(Operation operation, ToolBaseControl? uiControl = null)
         : base(operation, null, true, false, WindowStartupLocation.CenterOwner)
     {
         CanHaveProfiles = operation.HaveProfiles;
         CanROI = operation.CanROI;
         LayerRangeVisible = !operation.HideGenericLayerRange;
+        InitializeComponent();
         Button_BottomRight.IsVisible = operation.HaveProfiles;
         ContentControl = uiControl;
+        if (uiControl is not null) uiControl.ParentWindow = this;
+
+        Description = operation.Description;
+        DescriptionMaxWidth = 700;
+        ProfileBoxMaxWidth = 300;
+        LayerIndexEndEnabled = true;
+        LayerIndexStart = operation.LayerIndexStart;
+        LayerIndexEnd = operation.LayerIndexEnd;
+        ROI = App.MainWindow?.ROI ?? Rectangle.Empty;
+        if (CanROI) operation.ROI = ROI;
+        IsROIOrMasksVisible = CanROI && !ROI.IsEmpty;
+        IsMasksVisible = Masks is not null;
+        ButtonOkEnabled = true;
+        Profiles = new RangeObservableCollection<Operation>(OperationProfiles.GetProfiles(operation.GetType()));
+        DataContext = this;
+
+        if (uiControl is null) return;
+        uiControl.Callback(Callbacks.Init);
+        uiControl.Callback(Callbacks.AfterPropertiesInitializedChanged);
+        uiControl.Callback(Callbacks.Spawned);
+        Opened += (_, _) => uiControl.Callback(Callbacks.Loaded);
+    }
+    #endregion
+
+    #region Methods
+
+    /// <summary>
+    /// OK: runs the operation on the layer range and closes with true, or says why it can't.
+    /// </summary>
+    public void ProcessOperation()
+    {
+        if (ContentControl is null) return;
+        var operation = ContentControl.BaseOperation;
+        operation.LayerIndexStart = LayerIndexStart;
+        operation.LayerIndexEnd = LayerIndexEnd;
+        try
+        {
+            operation.Execute();
+        }
+        catch (Exception e) when (e is InvalidOperationException or ArgumentException or IOException)
+        {
+            _ = this.MessageBoxWaring(e.Message, operation.Title);
+            return;
+        }
+
+        if (ClearROIAndMaskAfterOperation) App.MainWindow.ROI = Rectangle.Empty;
+        Close(true);
+    }
+
+    public void ClearROI()
+    {
+        ROI = Rectangle.Empty;
+        App.MainWindow.ROI = Rectangle.Empty;
+        IsROIOrMasksVisible = false;
+        ContentControl?.Callback(Callbacks.ClearROI);
+    }
+
+    public void ToggleProfiles() => IsProfilesVisible = !IsProfilesVisible;
+
+    private void ButtonCancel_OnClick(object? sender, RoutedEventArgs e) => Close(false);
+
+    /// <summary>
+    /// Saves the panel's settings as a profile named <see cref="ProfileText"/>.
+    /// </summary>
+    public void SaveProfile()
+    {
+        if (ContentControl is null || string.IsNullOrWhiteSpace(ProfileText)) return;
+        OperationProfiles.Save(ContentControl.BaseOperation.Clone(), ProfileText.Trim());
+        Profiles.ReplaceCollection(OperationProfiles.GetProfiles(ContentControl.BaseOperation.GetType()));
+    }
+
+    public void DeleteProfile()
+    {
+        if (ContentControl is null || SelectedProfileItem?.ProfileName is not { } name) return;
+        OperationProfiles.Remove(ContentControl.BaseOperation.GetType(), name);
+        Profiles.ReplaceCollection(OperationProfiles.GetProfiles(ContentControl.BaseOperation.GetType()));
+    }
+
+    /// <summary>
+    /// Gives the panel a new operation with the profile's settings, on the same file, layers and region.
+    /// </summary>
+    private void LoadProfile(Operation profile)
+    {
+        if (ContentControl is null) return;
+        var current = ContentControl.BaseOperation;
+        ContentControl.Callback(Callbacks.BeforeLoadProfile);
+        var loaded = profile.Clone();
+        loaded.SlicerFile = current.SlicerFile;
+        loaded.LayerIndexStart = current.LayerIndexStart;
+        loaded.LayerIndexEnd = current.LayerIndexEnd;
+        loaded.ROI = current.ROI;
+        loaded.Masks = current.Masks;
+        ContentControl.BaseOperation = loaded;
+        ContentControl.Callback(Callbacks.AfterLoadProfile);
     }
     #endregion
 }

@@ -5,7 +5,7 @@ using Avalonia.Markup.Xaml;
 
 namespace UVtools.UI.Controls.Tools;
 
-public class ToolMoveControl : ToolControl
+public partial class ToolMoveControl : ToolControl
 {
     public UVtools.Core.Operations.OperationMove Operation => BaseOperation as UVtools.Core.Operations.OperationMove;
 
@@ -41,17 +41,6 @@ public class ToolMoveControl : ToolControl
                 Operation.ROI = SlicerFile.BoundingRectangle;
                 Operation.Reset();
                 break;
-        }
-    }
-
-    [GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "12.1.4.0")]
-    [global::System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverage]
-    public void InitializeComponent([global::System.Diagnostics.CodeAnalysis.UnconditionalSuppressMessage("Trimming", "IL2026:RequiresUnreferencedCode", 
-        Justification = "Avalonia XAML loader does not require referenced code.")]bool loadXaml = true)
-    {
-        if(loadXaml)
-        {
-            global::Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this);
         }
     }
 }
