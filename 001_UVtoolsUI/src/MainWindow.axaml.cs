@@ -5,6 +5,7 @@ using Avalonia.Media;
 using Avalonia.Platform.Storage;
 using EmguExtensions.Avalonia;
 using UVtools.Core.FileFormats;
+using UVtools.Core.Operations;
 using UVtools.AvaloniaControls;
 using UVtools.UI.Controls.Tools;
 using UVtools.UI.Extensions;
@@ -134,12 +135,28 @@ public partial class MainWindow : GenericWindow
     }
 
     /// <summary>
-    /// Opens a tool's panel in a tool window; after OK the preview shows the changed layer.
+    /// A tool's panel with its operation; null when the tool can't run on the open file.
     /// </summary>
     /// <param name="controlType">The panel's type, a <see cref="ToolControl"/>.</param>
+    public ToolControl? CreateTool(Type controlType)
+    {
+        if (Activator.CreateInstance(controlType) is not ToolControl { CanRun: true } control) return null;
+        // These panels don't make their operation: it is handed to them and to the window.
+        if (control is ToolBlurControl blur)
+        {
+            control.BaseOperation = new OperationBlur(SlicerFile!);
+            blur.SetValue(ToolBlurControl.OperationProperty, control.BaseOperation);
+        }
+
+        return control;
+    }
+
+    /// <summary>
+    /// Opens a tool's panel in a tool window; after OK the preview shows the changed layer.
+    /// </summary>
     public async Task ShowTool(object controlType)
     {
-        if (Activator.CreateInstance((Type)controlType) is not ToolControl { CanRun: true } control) return;
+        if (CreateTool((Type)controlType) is not { } control) return;
         if (await new ToolWindow(control.BaseOperation, control).ShowDialog<bool>(this)) ShowLayer();
     }
 

@@ -9,18 +9,7 @@ namespace UVtools.Tests.UI;
 
 public class ToolWindowTests
 {
-    /// <summary>
-    /// The program's main window with a file of <paramref name="layerCount"/> layers open.
-    /// </summary>
-    private static MainWindow OpenMainWindow(int layerCount = 3)
-    {
-        var path = TestFiles.TempPath("model.mslz");
-        TestFiles.Create(layerCount).Save(path);
-        App.MainWindow = new MainWindow();
-        App.MainWindow.Show();
-        App.MainWindow.OpenFile(path);
-        return App.MainWindow;
-    }
+    private static MainWindow OpenMainWindow(int layerCount = 3) => TestFiles.OpenInMainWindow(TestFiles.Create(layerCount));
 
     [AvaloniaFact]
     public void Move_through_the_tool_window_moves_the_region_on_the_layer_range()

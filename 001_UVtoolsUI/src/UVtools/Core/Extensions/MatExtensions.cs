@@ -26,4 +26,47 @@ public static class MatExtensions
 
         return right < 0 ? Rectangle.Empty : Rectangle.FromLTRB(left, top, right + 1, bottom + 1);
     }
+
+    /// <summary>
+    /// Copies the pixels of <paramref name="region"/> from <paramref name="source"/> to the same place of <paramref name="target"/>.
+    /// </summary>
+    public static void CopyRegionTo(this Mat source, Mat target, Rectangle region)
+    {
+        var from = source.GetDataByteSpan();
+        var to = target.GetDataByteSpan();
+        for (int y = region.Top; y < region.Bottom; y++)
+            from.Slice(y * source.Step + region.X * source.NumberOfChannels, region.Width * source.NumberOfChannels)
+                .CopyTo(to.Slice(y * target.Step + region.X * target.NumberOfChannels));
+    }
+
+    /// <summary>
+    /// The pixels of a one channel image's region, row by row; cleared from the image when <paramref name="cut"/>.
+    /// </summary>
+    public static byte[] GetRegion(this Mat mat, Rectangle region, bool cut)
+    {
+        var pixels = new byte[region.Width * region.Height];
+        var data = mat.GetDataByteSpan();
+        for (int y = 0; y < region.Height; y++)
+        {
+            var row = data.Slice((region.Y + y) * mat.Step + region.X, region.Width);
+            row.CopyTo(pixels.AsSpan(y * region.Width));
+            if (cut) row.Clear();
+        }
+
+        return pixels;
+    }
+
+    /// <summary>
+    /// Pastes a region's pixels over a one channel image at <paramref name="destination"/>; the brighter pixel wins.
+    /// </summary>
+    public static void PasteMax(this Mat mat, byte[] pixels, Rectangle destination)
+    {
+        var data = mat.GetDataByteSpan();
+        for (int y = 0; y < destination.Height; y++)
+        {
+            var row = data.Slice((destination.Y + y) * mat.Step + destination.X, destination.Width);
+            var pasted = pixels.AsSpan(y * destination.Width, destination.Width);
+            for (int x = 0; x < row.Length; x++) row[x] = Math.Max(row[x], pasted[x]);
+        }
+    }
 }

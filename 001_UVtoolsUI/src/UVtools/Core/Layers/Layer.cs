@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Text.Json;
 using System.Text.Json.Serialization;
 using Emgu.CV;
 using Emgu.CV.CvEnum;
@@ -104,6 +105,20 @@ public class Layer : BindableBase
     public Layer(Mat image)
     {
         LayerMat = image;
+    }
+
+    #endregion
+
+    #region Methods
+
+    /// <summary>
+    /// A copy of the layer's settings and image.
+    /// </summary>
+    public Layer Clone()
+    {
+        var clone = JsonSerializer.Deserialize<Layer>(JsonSerializer.Serialize(this))!;
+        clone.CompressedBytes = CompressedBytes;
+        return clone;
     }
 
     #endregion

@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.Drawing;
+using UVtools.Core.Extensions;
 using UVtools.Core.FileFormats;
 
 namespace UVtools.Core.Operations;
@@ -17,7 +18,8 @@ public enum Anchor : byte
     [Description("Middle right")] MiddleRight,
     [Description("Bottom left")] BottomLeft,
     [Description("Bottom center")] BottomCenter,
-    [Description("Bottom right")] BottomRight
+    [Description("Bottom right")] BottomRight,
+    [Description("Centered on the region")] RegionCenter
 }
 
 /// <summary>
@@ -136,29 +138,11 @@ public sealed class OperationMove : Operation
 
     protected override void ExecuteInternally()
     {
-        var source = ROI;
-        var destination = DstRoi;
-        var region = new byte[source.Width * source.Height];
         for (var index = LayerIndexStart; index <= LayerIndexEnd; index++)
         {
             var layer = SlicerFile[index];
             using var mat = layer.LayerMat;
-            var data = mat.GetDataByteSpan();
-            for (int y = 0; y < source.Height; y++)
-            {
-                var row = data.Slice((source.Y + y) * mat.Step + source.X, source.Width);
-                row.CopyTo(region.AsSpan(y * source.Width));
-                if (IsCutMove) row.Clear();
-            }
-
-            // Pasted over what is there, the brighter pixel wins.
-            for (int y = 0; y < destination.Height; y++)
-            {
-                var row = data.Slice((destination.Y + y) * mat.Step + destination.X, destination.Width);
-                var pasted = region.AsSpan(y * source.Width, source.Width);
-                for (int x = 0; x < row.Length; x++) row[x] = Math.Max(row[x], pasted[x]);
-            }
-
+            mat.PasteMax(mat.GetRegion(ROI, IsCutMove), DstRoi);
             layer.LayerMat = mat;
         }
     }
