@@ -4,6 +4,10 @@ namespace UVtools.UI;
 
 public static class AvaloniaStatic
 {
+    public static readonly List<FilePickerFileType> GifFileFilter = [CreateFilePickerFileType("GIF animation", "gif")];
+
+    public static readonly List<FilePickerFileType> HtmlFileFilter = [CreateFilePickerFileType("Web page", "html")];
+
     /// <summary>
     /// A picker filter for files of these extensions (given without the dot).
     /// </summary>

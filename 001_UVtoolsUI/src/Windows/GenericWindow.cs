@@ -96,6 +96,19 @@ public class GenericWindow : SukiWindow, INotifyPropertyChanged
         });
     }
 
+    /// <summary>
+    /// Asks for a folder, starting in <paramref name="file"/>'s folder.
+    /// </summary>
+    public async Task<IReadOnlyList<IStorageFolder>> OpenFolderPickerAsync(FileFormat? file, string? title, bool allowMultiple)
+    {
+        return await StorageProvider.OpenFolderPickerAsync(new FolderPickerOpenOptions
+        {
+            Title = title,
+            AllowMultiple = allowMultiple,
+            SuggestedStartLocation = await GetFolderAsync(Path.GetDirectoryName(file?.FileFullPath))
+        });
+    }
+
     private async Task<IStorageFolder?> GetFolderAsync(string? path) =>
         string.IsNullOrWhiteSpace(path) || !Directory.Exists(path) ? null : await StorageProvider.TryGetFolderFromPathAsync(path);
 

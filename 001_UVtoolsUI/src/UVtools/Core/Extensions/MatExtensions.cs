@@ -1,7 +1,25 @@
+using System.ComponentModel;
 using System.Drawing;
 using Emgu.CV;
+using Emgu.CV.CvEnum;
 
 namespace UVtools.Core.Extensions;
+
+public enum RotateDirection : byte
+{
+    [Description("None")] None,
+    [Description("90º clockwise")] Rotate90Clockwise,
+    [Description("180º")] Rotate180,
+    [Description("90º counter-clockwise")] Rotate90CounterClockwise
+}
+
+public enum FlipDirection : byte
+{
+    [Description("None")] None,
+    [Description("Horizontally")] Horizontally,
+    [Description("Vertically")] Vertically,
+    [Description("Both")] Both
+}
 
 public static class MatExtensions
 {
@@ -68,5 +86,36 @@ public static class MatExtensions
             var pasted = pixels.AsSpan(y * destination.Width, destination.Width);
             for (int x = 0; x < row.Length; x++) row[x] = Math.Max(row[x], pasted[x]);
         }
+    }
+
+    /// <summary>
+    /// A new one channel image: this one's <paramref name="region"/> (the whole image when empty),
+    /// rotated then flipped.
+    /// </summary>
+    public static Mat CropRotateFlip(this Mat mat, Rectangle region, RotateDirection rotate, FlipDirection flip)
+    {
+        if (region.IsEmpty) region = new Rectangle(Point.Empty, mat.Size);
+        var turned = rotate is RotateDirection.Rotate90Clockwise or RotateDirection.Rotate90CounterClockwise;
+        int width = turned ? region.Height : region.Width, height = turned ? region.Width : region.Height;
+        var result = new Mat(height, width, DepthType.Cv8U, 1);
+        var source = mat.GetDataByteSpan();
+        var target = result.GetDataByteSpan();
+        for (int y = 0; y < height; y++)
+        for (int x = 0; x < width; x++)
+        {
+            // Undo the flip, then the rotation, to find the source pixel.
+            int fx = flip is FlipDirection.Horizontally or FlipDirection.Both ? width - 1 - x : x;
+            int fy = flip is FlipDirection.Vertically or FlipDirection.Both ? height - 1 - y : y;
+            var (sx, sy) = rotate switch
+            {
+                RotateDirection.Rotate90Clockwise => (fy, region.Height - 1 - fx),
+                RotateDirection.Rotate180 => (region.Width - 1 - fx, region.Height - 1 - fy),
+                RotateDirection.Rotate90CounterClockwise => (region.Width - 1 - fy, fx),
+                _ => (fx, fy)
+            };
+            target[y * width + x] = source[(region.Y + sy) * mat.Step + region.X + sx];
+        }
+
+        return result;
     }
 }
