@@ -142,10 +142,16 @@ public partial class MainWindow : GenericWindow
     {
         if (Activator.CreateInstance(controlType) is not ToolControl { CanRun: true } control) return null;
         // These panels don't make their operation: it is handed to them and to the window.
-        if (control is ToolBlurControl blur)
+        switch (control)
         {
-            control.BaseOperation = new OperationBlur(SlicerFile!);
-            blur.SetValue(ToolBlurControl.OperationProperty, control.BaseOperation);
+            case ToolBlurControl blur:
+                blur.SetValue(ToolBlurControl.OperationProperty, new OperationBlur(SlicerFile!));
+                control.BaseOperation = blur.Operation!;
+                break;
+            case ToolCalculatorControl calculator:
+                calculator.SetValue(ToolCalculatorControl.OperationProperty, new OperationCalculator(SlicerFile!));
+                control.BaseOperation = calculator.Operation!;
+                break;
         }
 
         return control;

@@ -52,7 +52,7 @@ public partial class CalibrateGrayscaleControl : ToolControl
     {
         if (App.SlicerFile is null) return;
 
-        if (callback is ToolWindow.Callbacks.BeforeLoadProfile or ToolWindow.Callbacks.AfterLoadProfile)
+        if (callback is ToolWindow.Callbacks.Loaded or ToolWindow.Callbacks.AfterLoadProfile)
         {
             Operation!.PropertyChanged += (sender, e) =>
             {

@@ -118,4 +118,41 @@ public static class MatExtensions
 
         return result;
     }
+
+    /// <summary>
+    /// Sets the pixels for which <paramref name="coverage"/>(x, y) gives the covered fraction to that
+    /// fraction of <paramref name="brightness"/>; anti-aliased, the fraction is taken over 4 x 4 samples a pixel.
+    /// </summary>
+    public static void Fill(this Mat mat, Rectangle bounds, byte brightness, bool antiAlias, Func<double, double, bool> inside)
+    {
+        var data = mat.GetDataByteSpan();
+        bounds.Intersect(new Rectangle(Point.Empty, mat.Size));
+        var samples = antiAlias ? 4 : 1;
+        for (int y = bounds.Top; y < bounds.Bottom; y++)
+        for (int x = bounds.Left; x < bounds.Right; x++)
+        {
+            var covered = 0;
+            for (int sy = 0; sy < samples; sy++)
+            for (int sx = 0; sx < samples; sx++)
+                if (inside(x + (sx + 0.5) / samples, y + (sy + 0.5) / samples)) covered++;
+            if (covered > 0) data[y * mat.Step + x] = (byte)Math.Round(brightness * covered / (double)(samples * samples));
+        }
+    }
+
+    /// <summary>
+    /// A filled disc of <paramref name="radius"/> pixels around <paramref name="center"/> (a pixel's centre is at +0.5).
+    /// </summary>
+    public static void FillCircle(this Mat mat, PointF center, float radius, byte brightness, bool antiAlias) =>
+        mat.Fill(Rectangle.FromLTRB((int)(center.X - radius), (int)(center.Y - radius), (int)(center.X + radius) + 2, (int)(center.Y + radius) + 2),
+            brightness, antiAlias, (x, y) => Math.Pow(x - center.X - 0.5, 2) + Math.Pow(y - center.Y - 0.5, 2) <= radius * radius);
+
+    /// <summary>
+    /// The distance from (<paramref name="x"/>, <paramref name="y"/>) to the segment from <paramref name="a"/> to <paramref name="b"/>.
+    /// </summary>
+    public static double DistanceToSegment(PointF a, PointF b, double x, double y)
+    {
+        double dx = b.X - a.X, dy = b.Y - a.Y;
+        var t = dx == 0 && dy == 0 ? 0 : Math.Clamp(((x - a.X) * dx + (y - a.Y) * dy) / (dx * dx + dy * dy), 0, 1);
+        return Math.Sqrt(Math.Pow(x - a.X - t * dx, 2) + Math.Pow(y - a.Y - t * dy, 2));
+    }
 }

@@ -105,6 +105,26 @@ public class FileFormat : BindableBase
         }
     }
 
+    /// <summary>
+    /// The seconds the display lights: every layer's exposure.
+    /// </summary>
+    public float DisplayTotalOnTime => Layers.Sum(layer => layer.ExposureTime);
+
+    public string DisplayTotalOnTimeString => TimeSpan.FromSeconds(DisplayTotalOnTime).ToString(@"hh\:mm\:ss");
+
+    /// <summary>
+    /// The estimated seconds the print takes: each layer's exposure, waits, and lift and retract at their speeds.
+    /// </summary>
+    public float PrintTime => Layers.Sum(layer => layer.ExposureTime + layer.WaitTimeBeforeCure + layer.WaitTimeAfterCure
+                                                  + layer.WaitTimeAfterLift + layer.LightOffDelay
+                                                  + Travel(layer.LiftHeight, layer.LiftSpeed) + Travel(layer.LiftHeight2, layer.LiftSpeed2)
+                                                  + Travel(layer.RetractHeight, layer.RetractSpeed) + Travel(layer.RetractHeight2, layer.RetractSpeed2));
+
+    /// <summary>
+    /// Seconds to travel <paramref name="height"/> mm at <paramref name="speed"/> mm/min.
+    /// </summary>
+    private static float Travel(float height, float speed) => speed > 0 ? height / speed * 60 : 0;
+
     #endregion
 
     #region Capabilities

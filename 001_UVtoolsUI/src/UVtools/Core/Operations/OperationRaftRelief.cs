@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using System.Drawing;
 using Emgu.CV;
+using UVtools.Core.Extensions;
 using UVtools.Core.FileFormats;
 
 namespace UVtools.Core.Operations;
@@ -218,13 +219,6 @@ public sealed class OperationRaftRelief : Operation
             if (raft[i] > 0 && inside(i % width, i / width)) target[i] = brightness;
     }
 
-    private static double SegmentDistance(PointF a, PointF b, int x, int y)
-    {
-        double dx = b.X - a.X, dy = b.Y - a.Y;
-        var t = dx == 0 && dy == 0 ? 0 : Math.Clamp(((x - a.X) * dx + (y - a.Y) * dy) / (dx * dx + dy * dy), 0, 1);
-        return Math.Sqrt(Math.Pow(x - a.X - t * dx, 2) + Math.Pow(y - a.Y - t * dy, 2));
-    }
-
     protected override void ExecuteInternally()
     {
         var maskIndex = FindMaskLayer();
@@ -273,7 +267,7 @@ public sealed class OperationRaftRelief : Operation
             {
                 Paint(data, raft, width, 0, (x, y) => keepData[y * width + x] == 0);
                 foreach (var (a, b) in links)
-                    Paint(data, raft, width, LinesPixelBrightness, (x, y) => SegmentDistance(a, b, x, y) <= LineThickness / 2.0);
+                    Paint(data, raft, width, LinesPixelBrightness, (x, y) => MatExtensions.DistanceToSegment(a, b, x, y) <= LineThickness / 2.0);
                 foreach (var point in IsTabs ? centroids : [])
                 {
                     // A triangle on the support, its tip pointing away from the middle of the supports.
