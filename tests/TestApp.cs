@@ -4,6 +4,8 @@ using Avalonia.Media.Imaging;
 using Avalonia.Platform;
 
 [assembly: AvaloniaTestApplication(typeof(UVtools.Tests.TestApp))]
+// The program keeps its open file and settings in statics.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace UVtools.Tests;
 

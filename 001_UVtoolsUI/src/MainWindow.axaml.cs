@@ -5,7 +5,9 @@ using Avalonia.Media;
 using Avalonia.Platform.Storage;
 using EmguExtensions.Avalonia;
 using UVtools.Core.FileFormats;
+using CommunityToolkit.Mvvm.Input;
 using UVtools.Core.Operations;
+using UVtools.Core.Suggestions;
 using UVtools.AvaloniaControls;
 using UVtools.UI.Controls.Tools;
 using UVtools.UI.Extensions;
@@ -52,6 +54,15 @@ public partial class MainWindow : GenericWindow
             _roiOverlay.IsVisible = !value.IsEmpty;
         }
     }
+
+    /// <summary>
+    /// The suggestions for the open file.
+    /// </summary>
+    public Suggestion[] Suggestions { get; set => RaiseAndSetIfChanged(ref field, value); } = [];
+
+    public RangeObservableCollection<Suggestion> SuggestionsAvailable { get; } = [];
+
+    public RangeObservableCollection<Suggestion> SuggestionsApplied { get; } = [];
 
     #endregion
 
@@ -105,6 +116,7 @@ public partial class MainWindow : GenericWindow
         // A new file starts at its first layer.
         if (ActualLayer == 0) ShowLayer();
         else ActualLayer = 0;
+        RefreshSuggestions();
         LayerImageBox.ZoomToFit();
         return true;
     }
@@ -163,7 +175,51 @@ public partial class MainWindow : GenericWindow
     public async Task ShowTool(object controlType)
     {
         if (CreateTool((Type)controlType) is not { } control) return;
-        if (await new ToolWindow(control.BaseOperation, control).ShowDialog<bool>(this)) ShowLayer();
+        if (!await new ToolWindow(control.BaseOperation, control).ShowDialog<bool>(this)) return;
+        ShowLayer();
+        RefreshSuggestions();
+    }
+
+    /// <summary>
+    /// Sorts the suggestions for the open file into available and applied.
+    /// </summary>
+    public void RefreshSuggestions()
+    {
+        foreach (var suggestion in Suggestion.SuggestionReference) suggestion.SlicerFile = SlicerFile;
+        Suggestions = SlicerFile is null ? [] : Suggestion.SuggestionReference;
+        SuggestionsAvailable.ReplaceCollection(Suggestions.Where(suggestion => !suggestion.IsInformativeOnly && !suggestion.IsApplied));
+        SuggestionsApplied.ReplaceCollection(Suggestions.Where(suggestion => suggestion.IsApplied));
+    }
+
+    [RelayCommand]
+    private async Task ApplySuggestionClicked(object suggestion)
+    {
+        await Task.Run(() => ((Suggestion)suggestion).Execute());
+        ShowLayer();
+        RefreshSuggestions();
+    }
+
+    [RelayCommand]
+    private async Task ApplySuggestionsClicked()
+    {
+        var suggestions = SuggestionsAvailable.ToArray();
+        await Task.Run(() => Array.ForEach(suggestions, suggestion => suggestion.Execute()));
+        ShowLayer();
+        RefreshSuggestions();
+    }
+
+    [RelayCommand]
+    private async Task ConfigureSuggestionClicked(object suggestion)
+    {
+        await new SuggestionSettingsWindow { SelectedSuggestion = (Suggestion)suggestion }.ShowDialog(this);
+        RefreshSuggestions();
+    }
+
+    [RelayCommand]
+    private async Task ConfigureSuggestionsClicked()
+    {
+        await new SuggestionSettingsWindow().ShowDialog(this);
+        RefreshSuggestions();
     }
 
     public void ClearROI() => ROI = Rectangle.Empty;

@@ -1,6 +1,7 @@
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using Avalonia.Media;
+using UVtools.Core.Suggestions;
 
 namespace UVtools.UI;
 
@@ -47,6 +48,15 @@ public class UserSettings
     public GeneralUserSettings General { get; set; } = new();
 
     public LayerPreviewUserSettings LayerPreview { get; set; } = new();
+
+    /// <summary>
+    /// The configured suggestions.
+    /// </summary>
+    public Suggestion[] Suggestions
+    {
+        get => Suggestion.SuggestionReference;
+        set => Suggestion.SuggestionReference = value;
+    }
 
     /// <summary>
     /// A colour as "#AARRGGBB".

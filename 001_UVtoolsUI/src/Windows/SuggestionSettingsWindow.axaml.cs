@@ -3,6 +3,7 @@ using Avalonia.Controls;
 using Avalonia.Markup.Xaml;
 using Avalonia.Media.Imaging;
 using UVtools.Core.Suggestions;
+using UVtools.UI.Controls.Suggestions;
 
 namespace UVtools.UI.Windows;
 
@@ -30,9 +31,33 @@ public partial class SuggestionSettingsWindow : GenericWindow
 
     public bool PendingChanges { get; set => RaiseAndSetIfChanged(ref field, value); }
 
+    /// <summary>
+    /// The settings view of <see cref="ActiveSuggestion"/>.
+    /// </summary>
+    public SuggestionControl? ActiveSuggestionControl => ActiveSuggestion switch
+    {
+        SuggestionWaitTimeAfterCure suggestion => new SuggestionWaitTimeAfterCureControl(suggestion),
+        _ => null
+    };
+
     public SuggestionSettingsWindow()
     {
         InitializeComponent();
+        DataContext = this;
+        PropertyChanged += (_, e) =>
+        {
+            if (e.PropertyName == nameof(ActiveSuggestion)) RaisePropertyChanged(nameof(ActiveSuggestionControl));
+        };
+        foreach (var suggestion in Suggestions) suggestion.PropertyChanged += (_, _) => PendingChanges = true;
+    }
+
+    /// <summary>
+    /// Keeps the edits with the user's settings.
+    /// </summary>
+    public void SaveChanges()
+    {
+        UserSettings.Save();
+        PendingChanges = false;
     }
 
     private void SelectingItemsControl_OnSelectionChanged(object? sender, SelectionChangedEventArgs e)
