@@ -3,6 +3,7 @@ using Avalonia.Controls;
 using Avalonia.Input;
 using Avalonia.Media;
 using Avalonia.Platform.Storage;
+using Avalonia.Threading;
 using EmguExtensions.Avalonia;
 using UVtools.Core.FileFormats;
 using CommunityToolkit.Mvvm.Input;
@@ -85,6 +86,11 @@ public partial class MainWindow : GenericWindow
         DataContext = this;
         LayerImageBox.SizeChanged += (_, _) => LayerImageBox.ZoomToFit();
         LayerImageBox.Overlays.Add(_roiOverlay);
+        UVtools.Core.Scripting.Orch_Instance.FileChanged += (_, _) => Dispatcher.UIThread.Post(() =>
+        {
+            ShowLayer();
+            RefreshSuggestions();
+        });
     }
 
     #endregion
@@ -109,6 +115,7 @@ public partial class MainWindow : GenericWindow
         }
 
         App.SlicerFile = file;
+        UVtools.Core.Scripting.Orch_Instance.SlicerFile = file;
         ROI = Rectangle.Empty;
         RaisePropertyChanged(nameof(SlicerFile));
         RaisePropertyChanged(nameof(IsFileLoaded));
@@ -223,6 +230,11 @@ public partial class MainWindow : GenericWindow
     }
 
     public void ClearROI() => ROI = Rectangle.Empty;
+
+    /// <summary>
+    /// Opens a terminal window: to the printer, or for script commands.
+    /// </summary>
+    public void ShowTerminal(object mode) => new TerminalWindow((TerminalWindow.UIMode)mode).Show(this);
 
     private void LayerImageBox_OnPointerPressed(object? sender, PointerPressedEventArgs e)
     {

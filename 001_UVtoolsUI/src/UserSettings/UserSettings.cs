@@ -49,6 +49,8 @@ public class UserSettings
 
     public LayerPreviewUserSettings LayerPreview { get; set; } = new();
 
+    public AutomationsUserSettings Automations { get; set; } = new();
+
     /// <summary>
     /// The configured suggestions.
     /// </summary>

@@ -4,12 +4,38 @@ using Avalonia.Markup.Xaml;
 using System;
 using UVtools.Core;
 using UVtools.Core.Network;
+using Avalonia.Threading;
 using UVtools.UI.Controls;
 
 namespace UVtools.UI.Windows;
 
 public partial class TerminalWindow : GenericWindow
 {
+    /// <summary>
+    /// What the window sends commands to.
+    /// </summary>
+    public enum UIMode
+    {
+        /// <summary>A printer, over <see cref="SocketController"/>.</summary>
+        Terminal,
+        /// <summary>The program's script commands.</summary>
+        ScriptCommand
+    }
+
+    /// <summary>
+    /// The window open as the script command box, if any.
+    /// </summary>
+    public static TerminalWindow? CBOrch_Instance { get; private set; }
+
+    private static UserSettings Settings => UserSettings.Instance;
+
+    private readonly UIMode uiMode;
+
+    /// <summary>
+    /// Starts each line the window echoes.
+    /// </summary>
+    private readonly string prefix = string.Empty;
+
     public bool Verbose { get; set => RaiseAndSetIfChanged(ref field, value); }
     public bool ClearCommandAfterSend { get; set => RaiseAndSetIfChanged(ref field, value); }
     public bool AutoScroll { get; set => RaiseAndSetIfChanged(ref field, value); } = true;
@@ -20,6 +46,47 @@ public partial class TerminalWindow : GenericWindow
     public TerminalWindow()
     {
         InitializeComponent();
+    }
+
+    public TerminalWindow(UIMode mode) : this()
+    {
+        uiMode = mode;
+        DataContext = this;
+        EventHandler<string> append = (_, line) => Dispatcher.UIThread.Post(() => TerminalText += line.EndsWith('\n') ? line : line + "\n");
+        PropertyChanged += (_, e) =>
+        {
+            if (e.PropertyName == nameof(TerminalText) && AutoScroll) TerminalLog.CaretIndex = TerminalText?.Length ?? 0;
+        };
+
+        if (mode == UIMode.Terminal)
+        {
+            Title = $"Terminal: {Settings.Automations.TerminalHost}:{Settings.Automations.TerminalPort}";
+            SocketController.Host = Settings.Automations.TerminalHost;
+            SocketController.Port = Settings.Automations.TerminalPort;
+            SocketController.LineReceived += append;
+            Closed += (_, _) =>
+            {
+                SocketController.LineReceived -= append;
+                SocketController.Disconnect();
+            };
+            return;
+        }
+
+        Title = "Script commands";
+        prefix = "script";
+        CBOrch_Instance = this;
+        Core.Scripting.Orch_Instance.Output += append;
+        Closed += (_, _) =>
+        {
+            Core.Scripting.Orch_Instance.Output -= append;
+            if (CBOrch_Instance == this) CBOrch_Instance = null;
+        };
+    }
+
+    public Task ClearCommand()
+    {
+        CommandText = string.Empty;
+        return Task.CompletedTask;
     }
 
     private void TextBoxSingleLine_OnKeyDown(object? sender, Avalonia.Input.KeyEventArgs e)
