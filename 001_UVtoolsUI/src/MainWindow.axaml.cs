@@ -5,7 +5,9 @@ using Avalonia.Media;
 using Avalonia.Platform.Storage;
 using Avalonia.Threading;
 using EmguExtensions.Avalonia;
+using Avalonia.Interactivity;
 using UVtools.Core.FileFormats;
+using UVtools.Core.Network;
 using CommunityToolkit.Mvvm.Input;
 using UVtools.Core.Operations;
 using UVtools.Core.Suggestions;
@@ -72,6 +74,11 @@ public partial class MainWindow : GenericWindow
     private readonly ImageBoxRectangleOverlay _roiOverlay = new() { Stroke = Brushes.Red, StrokeThickness = 2, IsVisible = false };
 
     /// <summary>
+    /// The outlines of the model's and of the shown layer's lit pixels, as the layer preview settings say.
+    /// </summary>
+    internal readonly ImageBoxRectangleOverlay VolumeBoundsOverlay = new() { IsVisible = false }, LayerBoundsOverlay = new() { IsVisible = false };
+
+    /// <summary>
     /// Where the region drag started, in image pixels; null when not dragging.
     /// </summary>
     private Avalonia.Point? _roiDragStart;
@@ -85,7 +92,7 @@ public partial class MainWindow : GenericWindow
         InitializeComponent();
         DataContext = this;
         LayerImageBox.SizeChanged += (_, _) => LayerImageBox.ZoomToFit();
-        LayerImageBox.Overlays.Add(_roiOverlay);
+        LayerImageBox.Overlays.AddRange([VolumeBoundsOverlay, LayerBoundsOverlay, _roiOverlay]);
         UVtools.Core.Scripting.Orch_Instance.FileChanged += (_, _) => Dispatcher.UIThread.Post(() =>
         {
             ShowLayer();
@@ -138,7 +145,86 @@ public partial class MainWindow : GenericWindow
         var old = LayerImageBox.Image;
         LayerImageBox.Image = mat.ToBitmap();
         old.DisposeDeferred();
+        var preview = UserSettings.Instance.LayerPreview;
+        SetOutline(VolumeBoundsOverlay, preview.VolumeBoundsOutline, () => SlicerFile.BoundingRectangle,
+            preview.VolumeBoundsOutlineBrush, preview.VolumeBoundsOutlineThickness);
+        SetOutline(LayerBoundsOverlay, preview.LayerBoundsOutline, () => SlicerFile[ActualLayer].BoundingRectangle,
+            preview.LayerBoundsOutlineBrush, preview.LayerBoundsOutlineThickness);
         RaisePropertyChanged(nameof(LayerInfo));
+    }
+
+    /// <summary>
+    /// Shows <paramref name="overlay"/> around <paramref name="bounds"/> in the colour and thickness set, when switched on.
+    /// </summary>
+    private static void SetOutline(ImageBoxRectangleOverlay overlay, bool show, Func<Rectangle> bounds, Avalonia.Media.Color color, byte thickness)
+    {
+        overlay.IsVisible = show;
+        if (!show) return;
+        var rectangle = bounds();
+        overlay.Bounds = new Avalonia.Rect(rectangle.X, rectangle.Y, rectangle.Width, rectangle.Height);
+        overlay.Stroke = new SolidColorBrush(color);
+        overlay.StrokeThickness = thickness;
+    }
+
+    /// <summary>
+    /// The enabled Send to locations that take the open file.
+    /// </summary>
+    public IEnumerable<MappedDevice> SendToLocations => SlicerFile?.FileFullPath is not { } path ? []
+        : UserSettings.Instance.General.SendToCustomLocations.Where(device => device.IsEnabled && device.IsCompatible(path));
+
+    /// <summary>
+    /// Lists the Send to locations for the open file as the File menu opens.
+    /// </summary>
+    private void FileMenuItem_OnSubmenuOpened(object? sender, RoutedEventArgs e)
+    {
+        if (!ReferenceEquals(e.Source, sender)) return;
+        SendToMenuItem.Items.Clear();
+        foreach (var device in SendToLocations)
+            SendToMenuItem.Items.Add(new MenuItem { Header = $"{device.Name} ({device.Path})", Command = SendToCommand, CommandParameter = device });
+        if (SendToMenuItem.Items.Count == 0) SendToMenuItem.Items.Add(new MenuItem { Header = "No location takes this file", IsEnabled = false });
+    }
+
+    private IAsyncRelayCommand<MappedDevice> SendToCommand => field ??= new AsyncRelayCommand<MappedDevice>(device => SendTo(device!));
+
+    /// <summary>
+    /// Copies the saved file to the location, then runs each enabled process that takes it; beeps when done.
+    /// </summary>
+    public async Task SendTo(MappedDevice device)
+    {
+        if (SlicerFile?.FileFullPath is not { } path) return;
+        var general = UserSettings.Instance.General;
+        try
+        {
+            var copy = await Task.Run(() => device.CopyFile(path));
+            foreach (var process in general.SendToProcess.Where(process => process.IsEnabled && process.IsCompatible(copy)))
+                await process.Run(copy);
+        }
+        catch (Exception e) when (e is IOException or UnauthorizedAccessException or System.ComponentModel.Win32Exception or InvalidOperationException)
+        {
+            _ = this.MessageBoxWaring(e.Message, $"Unable to send to {device.Name}");
+            return;
+        }
+
+        NotificationBeep();
+        if (general.SendToPromptForRemovableDeviceEject && new DriveInfo(Path.GetFullPath(device.Path)).DriveType == DriveType.Removable)
+            _ = this.MessageBoxWaring($"{SlicerFile.FileFullPath} is on {device.Name}: the drive can be ejected now.", "Send to a removable drive");
+    }
+
+    /// <summary>
+    /// Two beeps as the general settings shape them; where the platform sets no tone, the plain beep.
+    /// </summary>
+    public static void NotificationBeep()
+    {
+        var general = UserSettings.Instance.General;
+        Task.Run(async () =>
+        {
+            for (int i = 0; i < 2; i++)
+            {
+                if (i > 0) await Task.Delay(general.NotificationBeepRepeatDelay);
+                if (OperatingSystem.IsWindows()) Console.Beep(1000 + i * general.NotificationBeepRepeatFrequencyOffset * 10, general.NotificationBeepDuration);
+                else Console.Beep();
+            }
+        });
     }
 
     public async Task OpenFileClicked()
@@ -183,6 +269,7 @@ public partial class MainWindow : GenericWindow
     {
         if (CreateTool((Type)controlType) is not { } control) return;
         if (!await new ToolWindow(control.BaseOperation, control).ShowDialog<bool>(this)) return;
+        NotificationBeep();
         ShowLayer();
         RefreshSuggestions();
     }

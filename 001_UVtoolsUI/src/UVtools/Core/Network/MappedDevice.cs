@@ -29,4 +29,20 @@ public partial class MappedDevice : ObservableObject
         set => SetProperty(ref compatibleExtensions, value);
     }
 
+    /// <summary>
+    /// Whether the device takes files of this one's extension.
+    /// </summary>
+    public bool IsCompatible(string filePath) => CompatibleExtensions.AcceptsExtensionOf(filePath);
+
+    /// <summary>
+    /// Copies the file into the device's folder, replacing one of the same name.
+    /// </summary>
+    /// <returns>The copy's path.</returns>
+    public string CopyFile(string filePath)
+    {
+        var destination = System.IO.Path.Combine(Path, System.IO.Path.GetFileName(filePath));
+        File.Copy(filePath, destination, true);
+        return destination;
+    }
+
 }

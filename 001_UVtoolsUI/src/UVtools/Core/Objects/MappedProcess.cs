@@ -32,4 +32,21 @@ public partial class MappedProcess : ObservableObject
         get => compatibleExtensions;
         set => SetProperty(ref compatibleExtensions, value);
     }
+
+    /// <summary>
+    /// Whether the process takes files of this one's extension.
+    /// </summary>
+    public bool IsCompatible(string filePath) => CompatibleExtensions.AcceptsExtensionOf(filePath);
+
+    /// <summary>
+    /// Starts the application with the file: its path stands where the arguments say {0}, else after them.
+    /// Waits for the application to end when <see cref="WaitForExit"/>.
+    /// </summary>
+    public async Task Run(string filePath)
+    {
+        var arguments = Arguments ?? string.Empty;
+        arguments = arguments.Contains("{0}") ? arguments.Replace("{0}", filePath) : $"{arguments} \"{filePath}\"".TrimStart();
+        using var process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(ApplicationPath, arguments) { UseShellExecute = false });
+        if (WaitForExit && process is not null) await process.WaitForExitAsync();
+    }
 }
