@@ -7,6 +7,7 @@ using Avalonia.Threading;
 using EmguExtensions.Avalonia;
 using Avalonia.Interactivity;
 using UVtools.Core.FileFormats;
+using UVtools.Core.Layers;
 using UVtools.Core.Network;
 using CommunityToolkit.Mvvm.Input;
 using UVtools.Core.Operations;
@@ -67,6 +68,25 @@ public partial class MainWindow : GenericWindow
 
     public RangeObservableCollection<Suggestion> SuggestionsApplied { get; } = [];
 
+    /// <summary>
+    /// The issues found in the open file.
+    /// </summary>
+    public RangeObservableCollection<MainIssue> Issues { get; } = [];
+
+    /// <summary>
+    /// The issue shown: its layer, with the issue drawn in its colour.
+    /// </summary>
+    public MainIssue? SelectedIssue
+    {
+        get;
+        set
+        {
+            if (!RaiseAndSetIfChanged(ref field, value)) return;
+            if (value is not null && value.LayerIndex != ActualLayer) ActualLayer = value.LayerIndex;
+            else ShowLayer();
+        }
+    }
+
     #endregion
 
     #region Members
@@ -76,7 +96,8 @@ public partial class MainWindow : GenericWindow
     /// <summary>
     /// The outlines of the model's and of the shown layer's lit pixels, as the layer preview settings say.
     /// </summary>
-    internal readonly ImageBoxRectangleOverlay VolumeBoundsOverlay = new() { IsVisible = false }, LayerBoundsOverlay = new() { IsVisible = false };
+    internal readonly ImageBoxRectangleOverlay VolumeBoundsOverlay = new() { IsVisible = false }, LayerBoundsOverlay = new() { IsVisible = false },
+        IssueOverlay = new() { StrokeThickness = 2, IsVisible = false };
 
     /// <summary>
     /// Where the region drag started, in image pixels; null when not dragging.
@@ -92,12 +113,8 @@ public partial class MainWindow : GenericWindow
         InitializeComponent();
         DataContext = this;
         LayerImageBox.SizeChanged += (_, _) => LayerImageBox.ZoomToFit();
-        LayerImageBox.Overlays.AddRange([VolumeBoundsOverlay, LayerBoundsOverlay, _roiOverlay]);
-        UVtools.Core.Scripting.Orch_Instance.FileChanged += (_, _) => Dispatcher.UIThread.Post(() =>
-        {
-            ShowLayer();
-            RefreshSuggestions();
-        });
+        LayerImageBox.Overlays.AddRange([VolumeBoundsOverlay, LayerBoundsOverlay, IssueOverlay, _roiOverlay]);
+        UVtools.Core.Scripting.Orch_Instance.FileChanged += (_, _) => Dispatcher.UIThread.Post(OnFileChanged);
     }
 
     #endregion
@@ -124,6 +141,7 @@ public partial class MainWindow : GenericWindow
         App.SlicerFile = file;
         UVtools.Core.Scripting.Orch_Instance.SlicerFile = file;
         ROI = Rectangle.Empty;
+        Issues.Clear();
         RaisePropertyChanged(nameof(SlicerFile));
         RaisePropertyChanged(nameof(IsFileLoaded));
         RaisePropertyChanged(nameof(WindowTitle));
@@ -150,7 +168,46 @@ public partial class MainWindow : GenericWindow
             preview.VolumeBoundsOutlineBrush, preview.VolumeBoundsOutlineThickness);
         SetOutline(LayerBoundsOverlay, preview.LayerBoundsOutline, () => SlicerFile[ActualLayer].BoundingRectangle,
             preview.LayerBoundsOutlineBrush, preview.LayerBoundsOutlineThickness);
+        ShowIssue();
         RaisePropertyChanged(nameof(LayerInfo));
+    }
+
+    /// <summary>
+    /// Finds the open file's issues.
+    /// </summary>
+    public async Task DetectIssues()
+    {
+        if (SlicerFile is not { } file) return;
+        Issues.ReplaceCollection(await Task.Run(() => MainIssue.Detect(file)));
+    }
+
+    /// <summary>
+    /// Draws the selected issue on its layer in its colour: its pixels tinted over the layer, and a frame around them.
+    /// </summary>
+    private void ShowIssue()
+    {
+        var issue = SelectedIssue;
+        var shown = issue is not null && issue.LayerIndex == ActualLayer;
+        IssueOverlay.IsVisible = shown;
+        if (!shown)
+        {
+            LayerImageBox.CompositeLayer = null;
+            return;
+        }
+
+        var preview = UserSettings.Instance.LayerPreview;
+        var color = issue!.Type switch
+        {
+            MainIssue.IssueType.Island => preview.IslandBrush,
+            MainIssue.IssueType.Overhang => preview.OverhangBrush,
+            MainIssue.IssueType.ResinTrap => preview.ResinTrapBrush,
+            _ => preview.TouchingBoundsBrush
+        };
+        var layer = new GrayscaleImage((int)SlicerFile!.ResolutionX, (int)SlicerFile.ResolutionY);
+        foreach (var pixel in issue.Pixels) layer.Pixels[pixel.Y * layer.Width + pixel.X] = 255;
+        LayerImageBox.CompositeLayer = layer;
+        LayerImageBox.CompositeTint = color;
+        SetOutline(IssueOverlay, true, () => Rectangle.Inflate(issue.BoundingRectangle, 2, 2), color, 2);
     }
 
     /// <summary>
@@ -270,6 +327,15 @@ public partial class MainWindow : GenericWindow
         if (CreateTool((Type)controlType) is not { } control) return;
         if (!await new ToolWindow(control.BaseOperation, control).ShowDialog<bool>(this)) return;
         NotificationBeep();
+        OnFileChanged();
+    }
+
+    /// <summary>
+    /// After the layers changed: shows the layer again, sorts the suggestions again, and drops the issues found before.
+    /// </summary>
+    private void OnFileChanged()
+    {
+        Issues.Clear();
         ShowLayer();
         RefreshSuggestions();
     }
@@ -289,8 +355,7 @@ public partial class MainWindow : GenericWindow
     private async Task ApplySuggestionClicked(object suggestion)
     {
         await Task.Run(() => ((Suggestion)suggestion).Execute());
-        ShowLayer();
-        RefreshSuggestions();
+        OnFileChanged();
     }
 
     [RelayCommand]
@@ -298,8 +363,7 @@ public partial class MainWindow : GenericWindow
     {
         var suggestions = SuggestionsAvailable.ToArray();
         await Task.Run(() => Array.ForEach(suggestions, suggestion => suggestion.Execute()));
-        ShowLayer();
-        RefreshSuggestions();
+        OnFileChanged();
     }
 
     [RelayCommand]
