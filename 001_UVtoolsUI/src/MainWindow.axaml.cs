@@ -8,6 +8,7 @@ using EmguExtensions.Avalonia;
 using Avalonia.Interactivity;
 using UVtools.Core.FileFormats;
 using UVtools.Core.Layers;
+using UVtools.Core.PixelEditor;
 using UVtools.Core.Network;
 using CommunityToolkit.Mvvm.Input;
 using UVtools.Core.Operations;
@@ -89,6 +90,42 @@ public partial class MainWindow : GenericWindow
 
     #endregion
 
+    #region Pixel editor
+
+    /// <summary>
+    /// While on, a click on the preview adds the selected pixel operation there (a right click removes).
+    /// </summary>
+    public bool IsPixelEditorActive { get; set => RaiseAndSetIfChanged(ref field, value); }
+
+    /// <summary>
+    /// The pixel operation a click adds: 0 brush, 1 text, 2 fill, 3 support, 4 drain hole.
+    /// </summary>
+    public int SelectedPixelOperationTabIndex { get; set => RaiseAndSetIfChanged(ref field, value); }
+
+    public PixelDrawing DrawingPixelDrawing { get; } = new();
+
+    public PixelText DrawingPixelText { get; } = new();
+
+    public PixelFill DrawingPixelFill { get; } = new();
+
+    public PixelSupport DrawingPixelSupport { get; } = new();
+
+    public PixelDrainHole DrawingPixelDrainHole { get; } = new();
+
+    // The saved settings of each pixel operation to pick from.
+    public RangeObservableCollection<PixelOperation> DrawingPixelDrawingProfiles { get; } = [];
+    public RangeObservableCollection<PixelOperation> DrawingPixelTextProfiles { get; } = [];
+    public RangeObservableCollection<PixelOperation> DrawingPixelFillProfiles { get; } = [];
+    public RangeObservableCollection<PixelOperation> DrawingPixelSupportProfiles { get; } = [];
+    public RangeObservableCollection<PixelOperation> DrawingPixelDrainHoleProfiles { get; } = [];
+
+    /// <summary>
+    /// The pixel operations added and not yet applied.
+    /// </summary>
+    public RangeObservableCollection<PixelOperation> Drawings { get; } = [];
+
+    #endregion
+
     #region Members
 
     private readonly ImageBoxRectangleOverlay _roiOverlay = new() { Stroke = Brushes.Red, StrokeThickness = 2, IsVisible = false };
@@ -114,6 +151,7 @@ public partial class MainWindow : GenericWindow
         DataContext = this;
         LayerImageBox.SizeChanged += (_, _) => LayerImageBox.ZoomToFit();
         LayerImageBox.Overlays.AddRange([VolumeBoundsOverlay, LayerBoundsOverlay, IssueOverlay, _roiOverlay]);
+        Drawings.CollectionChanged += (_, _) => ShowDrawings();
         UVtools.Core.Scripting.Orch_Instance.FileChanged += (_, _) => Dispatcher.UIThread.Post(OnFileChanged);
     }
 
@@ -387,9 +425,73 @@ public partial class MainWindow : GenericWindow
     /// </summary>
     public void ShowTerminal(object mode) => new TerminalWindow((TerminalWindow.UIMode)mode).Show(this);
 
+    /// <summary>
+    /// Adds the selected pixel operation at <paramref name="pixel"/> of the shown layer.
+    /// </summary>
+    public void AddDrawing(System.Drawing.Point pixel, bool isAdd)
+    {
+        PixelOperation template = SelectedPixelOperationTabIndex switch
+        {
+            1 => DrawingPixelText,
+            2 => DrawingPixelFill,
+            3 => DrawingPixelSupport,
+            4 => DrawingPixelDrainHole,
+            _ => DrawingPixelDrawing
+        };
+        Drawings.Add(template.Clone(ActualLayer, pixel, isAdd));
+    }
+
+    /// <summary>
+    /// Marks each pending pixel operation on the preview: green adds, red removes.
+    /// </summary>
+    private void ShowDrawings()
+    {
+        foreach (var marker in LayerImageBox.Overlays.OfType<ImageBoxMarkerOverlay>().ToList()) LayerImageBox.Overlays.Remove(marker);
+        LayerImageBox.Overlays.AddRange(Drawings.Select(drawing => new ImageBoxMarkerOverlay(
+            new Avalonia.Point(drawing.Location.X + 0.5, drawing.Location.Y + 0.5), ImageBoxMarkerStyle.Cross, 12)
+        {
+            Stroke = drawing.IsAdd ? Brushes.LimeGreen : Brushes.Red, StrokeThickness = 2
+        }));
+    }
+
+    [RelayCommand]
+    private async Task ApplyDrawModifications()
+    {
+        if (SlicerFile is not { } file || Drawings.Count == 0) return;
+        var drawings = Drawings.ToArray();
+        await Task.Run(() => Array.ForEach(drawings, drawing => drawing.Execute(file)));
+        Drawings.Clear();
+        OnFileChanged();
+    }
+
+    /// <summary>
+    /// Removes the last pending pixel operation.
+    /// </summary>
+    [RelayCommand]
+    private void ClickDrawingRemove()
+    {
+        if (Drawings.Count > 0) Drawings.RemoveAt(Drawings.Count - 1);
+    }
+
+    [RelayCommand]
+    private Task ClickDrawingClear()
+    {
+        Drawings.Clear();
+        return Task.CompletedTask;
+    }
+
     private void LayerImageBox_OnPointerPressed(object? sender, PointerPressedEventArgs e)
     {
-        if (!IsFileLoaded || !e.GetCurrentPoint(LayerImageBox).Properties.IsLeftButtonPressed) return;
+        var point = e.GetCurrentPoint(LayerImageBox).Properties;
+        if (IsPixelEditorActive && SlicerFile is not null && (point.IsLeftButtonPressed || point.IsRightButtonPressed))
+        {
+            var pixel = LayerImageBox.PointToImage(e.GetPosition(LayerImageBox));
+            if (pixel.X >= 0 && pixel.Y >= 0 && pixel.X < SlicerFile.ResolutionX && pixel.Y < SlicerFile.ResolutionY)
+                AddDrawing(new System.Drawing.Point((int)pixel.X, (int)pixel.Y), point.IsLeftButtonPressed);
+            return;
+        }
+
+        if (!IsFileLoaded || !point.IsLeftButtonPressed) return;
         _roiDragStart = LayerImageBox.PointToImage(e.GetPosition(LayerImageBox));
         ROI = Rectangle.Empty;
     }
