@@ -52,7 +52,7 @@ sealed class ExtendedAlertInlineParser : AlertInlineParser
         var fold = AlertFold.None;
         if (kindEnd <= end && (text[kindEnd] == '+' || text[kindEnd] == '-'))
         {
-            fold = text[kindEnd] == '-' ? AlertFold.Closed : AlertFold.Open;
+            fold = text[kindEnd] == '-' ? AlertFold.Collapsed : AlertFold.Expanded;
             kindEnd++;
         }
 

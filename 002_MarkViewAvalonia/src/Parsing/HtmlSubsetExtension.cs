@@ -12,7 +12,7 @@ internal sealed class HtmlSubsetExtension : IMarkdownExtension
         {
             // Details grouping runs before subset grouping because handlers are added in this
             // order, and only when that extension is registered.
-            pipeline.DocumentProcessed += document => HtmlDetailsGrouper.Process(document, convert: true);
+            pipeline.DocumentProcessed += document => HtmlDetailsGrouper.Process(document, keepHtml: true);
         }
         pipeline.DocumentProcessed += HtmlSubsetGrouper.Process;
     }

@@ -7,7 +7,7 @@ namespace MarkView.Avalonia.Rendering;
 /// <summary>
 /// Text block for inline content with working styling properties applied
 /// </summary>
-internal class StyledInlinesTextBlock : TextBlock
+public class StyledInlinesTextBlock : TextBlock
 {
     /// <summary>
     /// This makes the control take its styles and template from TextBlock instead of needing a

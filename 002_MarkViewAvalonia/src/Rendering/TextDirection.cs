@@ -140,7 +140,7 @@ internal static class TextDirection
     /// </summary>
     public static FlowDirection? Of(Block block, bool detect) =>
         Explicit(block) ??
-        (block is CodeBlock ? FlowDirection.LeftToRight : null) ??
+        (block is CodeBlock ? FlowDirection.LeftToRight : (FlowDirection?)null) ??
         (detect ? Detect(block) : null);
 
     /// <summary>

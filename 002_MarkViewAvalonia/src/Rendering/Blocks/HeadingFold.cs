@@ -75,7 +75,7 @@ internal sealed class HeadingFold
     private void SetState(bool isExpanded)
     {
         _toggle.IsExpanded = isExpanded;
-        _heading.Classes.Set(":expanded", isExpanded);
+        ((global::Avalonia.Controls.IPseudoClasses)_heading.Classes).Set(":expanded", isExpanded);
     }
 
     /// <summary>

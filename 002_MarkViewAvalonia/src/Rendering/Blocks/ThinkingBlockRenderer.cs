@@ -75,7 +75,7 @@ sealed class ThinkingBlockRenderer : AvaloniaObjectRenderer<ThinkingBlock>, IGro
         renderer.ApplyTheme(root, "MarkdownThinkingTheme");
         // The :thinking pseudo-class lets styles tell the in-progress state apart from the
         // finished one.
-        root.Classes.Set(":thinking", thinking);
+        ((IPseudoClasses)root.Classes).Set(":thinking", thinking);
         AutomationRoles.Set(root, AutomationControlType.Group);
         AutomationProperties.SetName(root, title);
 

@@ -1,0 +1,121 @@
+using Avalonia.Controls.Documents;
+using Avalonia.Input;
+using Avalonia.Media.Imaging;
+using Markdig.Syntax;
+using Markdig.Syntax.Inlines;
+
+namespace MarkView.Avalonia.Rendering.Inlines;
+
+/// <summary>
+/// Emphasis: bold, italic, strikethrough, underline, sub- and superscript, marked and cited text.
+/// </summary>
+public sealed class EmphasisInlineRenderer : AvaloniaObjectRenderer<EmphasisInline>
+{
+    /// <summary>
+    /// The span of an emphasis by its delimiter and how many of it.
+    /// </summary>
+    public static Span CreateSpan(AvaloniaRenderer renderer, char delimiter, int count)
+    {
+        Span span = (delimiter, count) switch
+        {
+            ('*' or '_', >= 2) => new Bold(),
+            ('*' or '_', _) => new Italic(),
+            ('+', _) => new Underline(),
+            ('~', >= 2) => new Span { TextDecorations = TextDecorations.Strikethrough },
+            ('~', _) => new Span { BaselineAlignment = BaselineAlignment.Subscript, Classes = { "markdown-subscript" } },
+            ('^', _) => new Span { BaselineAlignment = BaselineAlignment.Superscript, Classes = { "markdown-superscript" } },
+            ('=', _) => new Span { Background = new SolidColorBrush(Colors.Yellow, 0.5), Classes = { "markdown-marked" } },
+            ('"', _) => new Italic { Classes = { "markdown-citation" } },
+            _ => new Span()
+        };
+        if (span.Classes.Contains("markdown-subscript") || span.Classes.Contains("markdown-superscript")) span.FontSize = 10;
+        return span;
+    }
+
+    protected override void Write(AvaloniaRenderer renderer, EmphasisInline obj)
+    {
+        var span = CreateSpan(renderer, obj.DelimiterChar, obj.DelimiterCount);
+        renderer.Push(span.Inlines);
+        renderer.WriteChildren(obj);
+        renderer.Pop();
+        renderer.WriteInline(span);
+    }
+}
+
+/// <summary>
+/// An image of a document: loaded from a file, a data URI or an HTTP URL, or shown as its alt text when it fails.
+/// </summary>
+public sealed class MarkdownImage : Image
+{
+    private static readonly HttpClient Http = new();
+
+    protected override Type StyleKeyOverride => typeof(Image);
+
+    public MarkdownImage(string url, string alt)
+    {
+        Tag = url;
+        Stretch = Stretch.Uniform;
+        StretchDirection = StretchDirection.DownOnly;
+        Classes.Add("markdown-image");
+        MarkdownSelection.SetCopyText(this, alt);
+        AutomationProperties.SetName(this, alt);
+        _ = Load(url);
+    }
+
+    private async Task Load(string url)
+    {
+        try
+        {
+            if (ImageCache.Shared.Get(url) is not { } bitmap)
+            {
+                await using var stream = url.StartsWith("data:", StringComparison.Ordinal)
+                    ? new MemoryStream(Convert.FromBase64String(url[(url.IndexOf(',') + 1)..]))
+                    : Uri.TryCreate(url, UriKind.Absolute, out var uri) && uri.Scheme is "http" or "https"
+                        ? await Http.GetStreamAsync(uri)
+                        : File.OpenRead(Uri.TryCreate(url, UriKind.Absolute, out var file) && file.IsFile ? file.LocalPath : url);
+                bitmap = await Task.Run(() => new Bitmap(stream));
+                ImageCache.Shared.Add(url, bitmap);
+            }
+
+            Source = bitmap;
+        }
+        catch (Exception exception) when (exception is IOException or HttpRequestException or FormatException or UnauthorizedAccessException
+                                              or NotSupportedException or ArgumentException or TaskCanceledException)
+        {
+            Classes.Remove("markdown-image");
+            Classes.Add("markdown-image-failed");
+            IsVisible = false;
+        }
+    }
+}
+
+/// <summary>
+/// Links and images.
+/// </summary>
+public sealed class LinkInlineRenderer : AvaloniaObjectRenderer<LinkInline>
+{
+    protected override void Write(AvaloniaRenderer renderer, LinkInline obj)
+    {
+        var url = renderer.ResolveUrl(obj.GetDynamicUrl?.Invoke() ?? obj.Url ?? string.Empty);
+        if (obj.IsImage)
+        {
+            var alt = new System.Text.StringBuilder();
+            foreach (var child in obj.Descendants<LiteralInline>()) alt.Append(child.Content);
+            renderer.WriteInline(new MarkdownImage(url, alt.ToString()));
+            return;
+        }
+
+        var link = new MarkdownHyperlink
+        {
+            NavigateUri = Uri.TryCreate(url, url.StartsWith('#') ? UriKind.Relative : UriKind.RelativeOrAbsolute, out var uri) ? uri : null,
+            Title = obj.Title
+        };
+        link.Classes.Add("markdown-link");
+        link.Foreground = Brushes.DodgerBlue;
+        link.TextDecorations = TextDecorations.Underline;
+        renderer.Push(link.Inlines);
+        renderer.WriteChildren(obj);
+        renderer.Pop();
+        renderer.WriteInline(link);
+    }
+}
