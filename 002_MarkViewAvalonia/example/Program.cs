@@ -1,6 +1,7 @@
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
+using Avalonia.Controls.Templates;
 using Avalonia.Markup.Xaml.Styling;
 using Avalonia.Themes.Fluent;
 using Markdig;
@@ -32,9 +33,36 @@ internal sealed class ExampleApp : Application
                 Markdown = path is null ? "Name a Markdown file on the command line." : File.ReadAllText(path),
                 Padding = new Thickness(20)
             };
-            desktop.MainWindow = new Window { Title = path ?? "MarkView", Width = 900, Height = 800, Content = viewer };
+            // The host's part: a find box and the contents, which jump to their heading.
+            var find = new TextBox { Watermark = "Find", Width = 200 };
+            var count = new TextBlock { VerticalAlignment = Avalonia.Layout.VerticalAlignment.Center };
+            find.TextChanged += (_, _) => count.Text = $"{viewer.Find(find.Text ?? string.Empty)} found";
+            var copy = new Button { Content = "Copy all as Markdown" };
+            copy.Click += async (_, _) =>
+            {
+                viewer.SelectAll();
+                await viewer.CopySelectionAsMarkdownAsync();
+            };
+            var contents = new ListBox
+            {
+                Width = 220, ItemsSource = Flatten(viewer.GetTableOfContents()),
+                ItemTemplate = new FuncDataTemplate<TocEntry>((entry, _) => new TextBlock { Text = new string(' ', (entry.Level - 1) * 3) + entry.Text })
+            };
+            contents.SelectionChanged += (_, _) =>
+            {
+                if (contents.SelectedItem is TocEntry entry) viewer.ScrollToAnchor(entry.Slug);
+            };
+            var bar = new StackPanel { Orientation = Avalonia.Layout.Orientation.Horizontal, Spacing = 10, Margin = new Thickness(10), Children = { find, count, copy } };
+            var layout = new DockPanel();
+            DockPanel.SetDock(bar, Dock.Top);
+            DockPanel.SetDock(contents, Dock.Left);
+            layout.Children.AddRange([bar, contents, viewer]);
+            desktop.MainWindow = new Window { Title = path ?? "MarkView", Width = 1100, Height = 800, Content = layout };
         }
 
         base.OnFrameworkInitializationCompleted();
     }
+
+    private static IEnumerable<TocEntry> Flatten(IEnumerable<TocEntry> entries) =>
+        entries.SelectMany(entry => Flatten(entry.Children).Prepend(entry));
 }

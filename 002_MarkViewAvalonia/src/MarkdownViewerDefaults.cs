@@ -30,4 +30,7 @@ public static class MarkdownViewerDefaults
 
 	/// <summary>Extensions shared by every viewer.</summary>
 	public static IList<IMarkViewExtension> Extensions { get; } = [];
+
+	/// <summary>Loaders for image URLs that files and HTTP can't serve, for every viewer.</summary>
+	public static IList<IImageLoader> ImageLoaders { get; } = [];
 }

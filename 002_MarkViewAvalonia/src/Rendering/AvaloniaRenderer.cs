@@ -26,7 +26,6 @@ public class AvaloniaRenderer : RendererBase
     private readonly ThemeLookup _themes = ThemeLookup.ForApplication();
     private readonly List<Control> _headings = new();
     private readonly List<(string Id, Control Target)> _anchors = new();
-    private readonly Dictionary<(Type, int), bool> _foldStates = new();
     private readonly Dictionary<int, DateTime> _thinkingStarts = new();
 
     #endregion
@@ -78,6 +77,16 @@ public class AvaloniaRenderer : RendererBase
     /// The factories that render fenced code of a language, by language, ignoring case.
     /// </summary>
     public IDictionary<string, FenceRendererFactory> FenceRenderers { get; } = new Dictionary<string, FenceRendererFactory>(StringComparer.OrdinalIgnoreCase);
+
+    /// <summary>
+    /// The fold states the user gave blocks, by block kind and start; a viewer keeps them across renderers.
+    /// </summary>
+    internal Dictionary<(Type, int), bool> FoldStates { get; init; } = new();
+
+    /// <summary>
+    /// The loaders images try first.
+    /// </summary>
+    public IEnumerable<IImageLoader> ImageLoaders { get; set; } = [];
 
     /// <summary>
     /// Called when a task list item is toggled, with its task inline and the new state.
@@ -241,7 +250,7 @@ public class AvaloniaRenderer : RendererBase
     /// <summary>
     /// The fold state of a block from an earlier render, else <paramref name="defaultValue"/>.
     /// </summary>
-    public bool GetFoldState(Block block, bool defaultValue) => _foldStates.GetValueOrDefault(FoldKey(block), defaultValue);
+    public bool GetFoldState(Block block, bool defaultValue) => FoldStates.GetValueOrDefault(FoldKey(block), defaultValue);
 
     /// <summary>
     /// Keeps the fold state the user gives the block for the next renders.
@@ -249,7 +258,7 @@ public class AvaloniaRenderer : RendererBase
     public Action<bool> FoldStateRecorder(Block block)
     {
         var key = FoldKey(block);
-        return expanded => _foldStates[key] = expanded;
+        return expanded => FoldStates[key] = expanded;
     }
 
     /// <summary>

@@ -1,4 +1,6 @@
 using Avalonia.Controls.Documents;
+using Avalonia.Input;
+using MarkView.Avalonia.Rendering.Inlines;
 
 namespace MarkView.Avalonia.Rendering;
 
@@ -35,5 +37,39 @@ public class MarkdownSelectableTextBlock : StyledInlinesTextBlock
 
         if (inlines is not null) Append(inlines);
         return text.ToString();
+    }
+
+    /// <summary>
+    /// A click on a link activates it in the viewer that shows the text.
+    /// </summary>
+    protected override void OnPointerReleased(PointerReleasedEventArgs e)
+    {
+        base.OnPointerReleased(e);
+        var hit = TextLayout.HitTestPoint(e.GetPosition(this) - new Point(Padding.Left, Padding.Top));
+        var position = hit.TextPosition;
+        if (!hit.IsInside || LinkAt(Inlines, ref position) is not { NavigateUri: { } uri }) return;
+        this.FindAncestorOfType<MarkdownViewer>()?.ActivateLink(uri);
+        e.Handled = true;
+    }
+
+    /// <summary>
+    /// The link holding the character at <paramref name="position"/>, counting from the collection's start.
+    /// </summary>
+    private static MarkdownHyperlink? LinkAt(InlineCollection? inlines, ref int position)
+    {
+        foreach (var inline in inlines ?? [])
+        {
+            if (inline is Span span)
+            {
+                var found = LinkAt(span.Inlines, ref position);
+                if (found is not null || position < 0) return found ?? span as MarkdownHyperlink;
+                continue;
+            }
+
+            position -= inline is Run run ? run.Text?.Length ?? 0 : 1;
+            if (position < 0) return null;
+        }
+
+        return null;
     }
 }

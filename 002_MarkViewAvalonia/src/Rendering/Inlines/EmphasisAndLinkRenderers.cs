@@ -2,6 +2,7 @@ using Avalonia.Controls.Documents;
 using Avalonia.Input;
 using Avalonia.Media.Imaging;
 using Markdig.Syntax;
+using MarkView.Avalonia.Extensions;
 using Markdig.Syntax.Inlines;
 
 namespace MarkView.Avalonia.Rendering.Inlines;
@@ -43,29 +44,34 @@ public sealed class EmphasisInlineRenderer : AvaloniaObjectRenderer<EmphasisInli
 }
 
 /// <summary>
-/// An image of a document: loaded from a file, a data URI or an HTTP URL, or shown as its alt text when it fails.
+/// An image of a document: loaded by the first image loader that takes its URL, else from a data URI,
+/// an HTTP URL or a file; the broken-image glyph when it fails.
 /// </summary>
-public sealed class MarkdownImage : Image
+public sealed class MarkdownImage : Border
 {
     private static readonly HttpClient Http = new();
+    private readonly Image _image = new() { Stretch = Stretch.Uniform, StretchDirection = StretchDirection.DownOnly };
 
-    protected override Type StyleKeyOverride => typeof(Image);
-
-    public MarkdownImage(string url, string alt)
+    public MarkdownImage(string url, string alt, IEnumerable<IImageLoader> loaders)
     {
         Tag = url;
-        Stretch = Stretch.Uniform;
-        StretchDirection = StretchDirection.DownOnly;
+        Child = _image;
         Classes.Add("markdown-image");
         MarkdownSelection.SetCopyText(this, alt);
         AutomationProperties.SetName(this, alt);
-        _ = Load(url);
+        _ = Load(url, loaders.FirstOrDefault(loader => loader.CanLoad(url)));
     }
 
-    private async Task Load(string url)
+    private async Task Load(string url, IImageLoader? loader)
     {
         try
         {
+            if (loader is not null)
+            {
+                _image.Source = await loader.LoadAsync(url);
+                return;
+            }
+
             if (ImageCache.Shared.Get(url) is not { } bitmap)
             {
                 await using var stream = url.StartsWith("data:", StringComparison.Ordinal)
@@ -77,14 +83,14 @@ public sealed class MarkdownImage : Image
                 ImageCache.Shared.Add(url, bitmap);
             }
 
-            Source = bitmap;
+            _image.Source = bitmap;
         }
         catch (Exception exception) when (exception is IOException or HttpRequestException or FormatException or UnauthorizedAccessException
-                                              or NotSupportedException or ArgumentException or TaskCanceledException)
+                                              or NotSupportedException or ArgumentException or TaskCanceledException or InvalidOperationException)
         {
             Classes.Remove("markdown-image");
             Classes.Add("markdown-image-failed");
-            IsVisible = false;
+            Child = new BrokenImageGlyph();
         }
     }
 }
@@ -101,7 +107,7 @@ public sealed class LinkInlineRenderer : AvaloniaObjectRenderer<LinkInline>
         {
             var alt = new System.Text.StringBuilder();
             foreach (var child in obj.Descendants<LiteralInline>()) alt.Append(child.Content);
-            renderer.WriteInline(new MarkdownImage(url, alt.ToString()));
+            renderer.WriteInline(new MarkdownImage(url, alt.ToString(), renderer.ImageLoaders));
             return;
         }
 

@@ -1,0 +1,221 @@
+using Avalonia.Input;
+using Avalonia.Input.Platform;
+using Avalonia.Interactivity;
+using Markdig.Extensions.TaskLists;
+using MarkView.Avalonia.Extensions;
+using MarkView.Avalonia.Rendering;
+using MarkView.Avalonia.Rendering.Blocks;
+
+namespace MarkView.Avalonia;
+
+public partial class MarkdownViewer
+{
+    #region Events
+
+    public static readonly RoutedEvent<TaskToggledEventArgs> TaskToggledEvent =
+        RoutedEvent.Register<MarkdownViewer, TaskToggledEventArgs>(nameof(TaskToggled), RoutingStrategies.Bubble);
+
+    public static readonly RoutedEvent<CopyingToClipboardEventArgs> CopyingToClipboardEvent =
+        RoutedEvent.Register<MarkdownViewer, CopyingToClipboardEventArgs>(nameof(CopyingToClipboard), RoutingStrategies.Bubble);
+
+    /// <summary>
+    /// A task list item was ticked or unticked; the source is patched already.
+    /// </summary>
+    public event EventHandler<TaskToggledEventArgs>? TaskToggled
+    {
+        add => AddHandler(TaskToggledEvent, value);
+        remove => RemoveHandler(TaskToggledEvent, value);
+    }
+
+    /// <summary>
+    /// Text is about to be copied: a handler may change it or cancel.
+    /// </summary>
+    public event EventHandler<CopyingToClipboardEventArgs>? CopyingToClipboard
+    {
+        add => AddHandler(CopyingToClipboardEvent, value);
+        remove => RemoveHandler(CopyingToClipboardEvent, value);
+    }
+
+    #endregion
+
+    #region Images
+
+    /// <summary>
+    /// Loaders for image URLs that files and HTTP can't serve, tried before the defaults' loaders.
+    /// </summary>
+    public IList<IImageLoader> ImageLoaders { get; } = new List<IImageLoader>();
+
+    internal IEnumerable<IImageLoader> AllImageLoaders => ImageLoaders.Concat(MarkdownViewerDefaults.ImageLoaders);
+
+    #endregion
+
+    #region Contents and navigation
+
+    /// <summary>
+    /// The document's headings as a tree, down to <paramref name="maxDepth"/>.
+    /// </summary>
+    public IReadOnlyList<TocEntry> GetTableOfContents(int maxDepth = 6) =>
+        TocEntry.BuildTree(_document?.Renderer.Headings.OfType<TextBlock>().Select(heading => (
+            Level: Enumerable.Range(1, 6).First(level => heading.Classes.Contains($"markdown-h{level}")),
+            Text: Rendering.MarkdownSelectableTextBlock.ExtractPlainText(heading.Inlines).Trim('\uFFFC', ' '),
+            Slug: heading.Name ?? string.Empty)).ToList() ?? [], maxDepth);
+
+    /// <summary>
+    /// Scrolls to a heading or footnote by its anchor ("#slug" or "slug"), unfolding what hides it.
+    /// </summary>
+    /// <returns>False when the document has no such anchor.</returns>
+    public bool ScrollToAnchor(string anchor)
+    {
+        var id = anchor.TrimStart('#');
+        if (_document?.Renderer.Anchors.FirstOrDefault(pair => pair.Id == id).Target is not { } target) return false;
+        HeadingFold.Reveal(target);
+        target.BringIntoView();
+        return true;
+    }
+
+    /// <summary>
+    /// Follows a link: to its anchor in the document, else tells <see cref="LinkActivated"/>.
+    /// </summary>
+    internal void ActivateLink(Uri uri)
+    {
+        if (uri.OriginalString.StartsWith('#') && ScrollToAnchor(uri.OriginalString)) return;
+        LinkActivated?.Invoke(this, uri);
+    }
+
+    #endregion
+
+    #region Task lists
+
+    private void OnTaskToggled(TaskList task, bool isChecked)
+    {
+        var source = Markdown ?? string.Empty;
+        var start = task.Span.Start;
+        var length = task.Span.Length;
+        if (start < 0 || start + length > source.Length) return;
+        var replacement = isChecked ? "[x]" : "[ ]";
+        if (_session is not null) _session.PatchText(start, length, replacement);
+        SetCurrentValue(MarkdownProperty, source.Remove(start, length).Insert(start, replacement));
+        RaiseEvent(new TaskToggledEventArgs(isChecked, start, replacement.Length, task.Line) { RoutedEvent = TaskToggledEvent });
+    }
+
+    #endregion
+
+    #region Selection and copy
+
+    /// <summary>
+    /// The selected characters of the document's plain text, or null.
+    /// </summary>
+    public (int Start, int End)? Selection => _document?.SelectionLayer.SelectedRange;
+
+    /// <summary>
+    /// Selects the characters from <paramref name="start"/> to <paramref name="end"/> of the document's plain text.
+    /// </summary>
+    public void Select(int start, int end)
+    {
+        if (_document is null) return;
+        _document.SelectionLayer.SelectedRange = (Math.Min(start, end), Math.Max(start, end));
+    }
+
+    public void SelectAll()
+    {
+        if (_document?.SelectionLayer.Entries is { Count: > 0 } entries) Select(0, entries[^1].AbsEnd);
+    }
+
+    /// <summary>
+    /// The selection as Markdown; all of it gives the source as it is.
+    /// </summary>
+    public string GetSelectedMarkdown() =>
+        _document is null ? string.Empty : SelectionMarkdownWriter.Write(_document.SelectionLayer, _document.RootPanel, null, Markdown);
+
+    /// <summary>
+    /// Copies the selection as Markdown, after <see cref="CopyingToClipboard"/>.
+    /// </summary>
+    public async Task CopySelectionAsMarkdownAsync()
+    {
+        var args = new CopyingToClipboardEventArgs(MarkdownCopyOrigin.SelectionAsMarkdown, GetSelectedMarkdown()) { RoutedEvent = CopyingToClipboardEvent };
+        RaiseEvent(args);
+        if (args.Cancel || args.Text.Length == 0 || TopLevel.GetTopLevel(this)?.Clipboard is not { } clipboard) return;
+        await clipboard.SetValueAsync(DataFormat.Text, args.Text);
+    }
+
+    protected override async void OnKeyDown(KeyEventArgs e)
+    {
+        base.OnKeyDown(e);
+        if (!e.KeyModifiers.HasFlag(KeyModifiers.Control)) return;
+        if (e.Key == Key.A) SelectAll();
+        else if (e.Key == Key.C) await CopySelectionAsMarkdownAsync();
+        else return;
+        e.Handled = true;
+    }
+
+    #endregion
+
+    #region Find
+
+    /// <summary>
+    /// The matches of the last <see cref="Find"/>, drawn highlighted.
+    /// </summary>
+    internal IReadOnlyList<FindMatch> Matches => _highlights.Matches;
+
+    /// <summary>
+    /// Finds <paramref name="text"/> in the document: highlights every match and scrolls to the
+    /// first, unfolding what hides it.
+    /// </summary>
+    /// <returns>How many matches.</returns>
+    public int Find(string text, MarkdownFindOptions options = MarkdownFindOptions.None)
+    {
+        var matches = new List<FindMatch>();
+        if (_document is not null && text.Length > 0)
+        {
+            var comparison = options.HasFlag(MarkdownFindOptions.MatchCase) ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
+            foreach (var entry in _document.SelectionLayer.Entries.Where(entry => entry.TextBlock is not null))
+            {
+                for (var at = entry.PlainText.IndexOf(text, comparison); at >= 0; at = entry.PlainText.IndexOf(text, at + text.Length, comparison))
+                {
+                    if (options.HasFlag(MarkdownFindOptions.WholeWord) && (IsWordAt(entry.PlainText, at - 1) || IsWordAt(entry.PlainText, at + text.Length))) continue;
+                    matches.Add(new FindMatch(entry, at, text.Length));
+                }
+            }
+        }
+
+        _highlights.Show(matches);
+        if (matches.Count > 0)
+        {
+            HeadingFold.Reveal(matches[0].Entry.Element);
+            matches[0].Entry.Element.BringIntoView();
+        }
+
+        return matches.Count;
+    }
+
+    private static bool IsWordAt(string text, int index) => index >= 0 && index < text.Length && char.IsLetterOrDigit(text[index]);
+
+    /// <summary>
+    /// Draws the find matches over the document.
+    /// </summary>
+    private sealed class HighlightLayer : Control
+    {
+        public IReadOnlyList<FindMatch> Matches { get; private set; } = [];
+
+        public HighlightLayer() => IsHitTestVisible = false;
+
+        public void Show(IReadOnlyList<FindMatch> matches)
+        {
+            Matches = matches;
+            InvalidateVisual();
+        }
+
+        public override void Render(DrawingContext context)
+        {
+            var brush = new SolidColorBrush(Colors.Orange, 0.4);
+            foreach (var match in Matches)
+            {
+                if (match.Entry.TextBlock is not { } text || match.GetBounds() is not { } bounds
+                    || text.TranslatePoint(bounds.Position, this) is not { } origin) continue;
+                context.FillRectangle(brush, new Rect(origin, bounds.Size));
+            }
+        }
+    }
+
+    #endregion
+}

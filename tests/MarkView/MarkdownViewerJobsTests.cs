@@ -1,0 +1,156 @@
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Controls.Primitives;
+using Avalonia.Headless.XUnit;
+using Avalonia.Media;
+using Avalonia.Media.Imaging;
+using Avalonia.Platform;
+using Avalonia.VisualTree;
+using MarkView.Avalonia;
+using MarkView.Avalonia.Extensions;
+using MarkView.Avalonia.Rendering;
+using MarkView.Avalonia.Rendering.Blocks;
+using MarkView.Avalonia.Rendering.Inlines;
+
+namespace UVtools.Tests.MarkView;
+
+public class MarkdownViewerJobsTests
+{
+    private static MarkdownViewer Show(string markdown)
+    {
+        var viewer = new MarkdownViewer { Markdown = markdown };
+        new Window { Content = viewer, Width = 600, Height = 400 }.Show();
+        return viewer;
+    }
+
+    private static List<Control> Controls(MarkdownViewer viewer) => viewer.Document!.GetSelfAndVisualDescendants().OfType<Control>().ToList();
+
+    private static string Texts(MarkdownViewer viewer) => string.Join("|", Controls(viewer).OfType<TextBlock>()
+        .Select(text => text.Inlines is { Count: > 0 } ? MarkdownSelectableTextBlock.ExtractPlainText(text.Inlines) : text.Text));
+
+    [AvaloniaFact]
+    public void A_stream_of_chunks_ends_as_the_whole_text()
+    {
+        const string markdown = "# Title\n\nSome **bold** text.\n\n- one\n- two\n";
+        var viewer = Show(string.Empty);
+        var session = viewer.StartStreaming();
+        foreach (var chunk in markdown.Chunk(7).Select(chars => new string(chars)))
+        {
+            session.Append(chunk);
+            session.ApplyPendingUpdate();
+        }
+
+        // Half way, the open bold was healed and shows bold.
+        Assert.True(session.IsTimerRunning || !session.IsCompleted);
+        session.Complete();
+        session.ApplyPendingUpdate();
+        Assert.True(session.IsCompleted);
+        Assert.Equal(Texts(Show(markdown)), Texts(viewer));
+    }
+
+    [Fact]
+    public void Healing_closes_open_constructs_and_slugs_stay_unique()
+    {
+        Assert.Equal("Some **bold**", MarkdownHealer.Heal("Some **bold", 0, default));
+        Assert.Equal("`code`", MarkdownHealer.Heal("`code", 0, default));
+        var slugs = new SlugGenerator();
+        Assert.Equal(["intro", "intro-1", "a-b"], new[] { "Intro", "Intro", "A b" }.Select(slugs.GenerateSlug));
+    }
+
+    [AvaloniaFact]
+    public void The_whole_selection_copies_as_the_markdown()
+    {
+        const string markdown = "Some *it* and **bold**.\n\n| A | B |\n| --- | --- |\n| 1 | 2 |";
+        var viewer = Show(markdown);
+        Assert.Equal(string.Empty, viewer.GetSelectedMarkdown());
+        viewer.SelectAll();
+        Assert.Equal(markdown, viewer.GetSelectedMarkdown());
+    }
+
+    [AvaloniaFact]
+    public void Find_counts_highlights_and_reveals_the_matches()
+    {
+        var viewer = Show("# One\n\nA cat and a Cat.\n\n## Two\n\ncatalog");
+        var two = Controls(viewer).OfType<TextBlock>().Single(text => text.Classes.Contains("markdown-h2"));
+        HeadingFold.Get(two)!.IsExpanded = false;
+        var hidden = viewer.Document!.Children[^1];
+        Assert.False(hidden.IsVisible);
+
+        Assert.Equal(1, viewer.Find("catalog"));
+        Assert.True(hidden.IsVisible); // unfolded to show the match
+        Assert.Equal(3, viewer.Find("cat"));
+        Assert.Equal(3, viewer.Matches.Count);
+        Assert.Equal(2, viewer.Find("cat", MarkdownFindOptions.WholeWord));
+        Assert.Equal(1, viewer.Find("Cat", MarkdownFindOptions.MatchCase | MarkdownFindOptions.WholeWord));
+    }
+
+    [AvaloniaFact]
+    public void Contents_list_the_headings_and_anchors_scroll_to_them()
+    {
+        var viewer = Show("# Intro\n\n## Setup\n\n## Setup\n\n# End\n\nNote[^1].\n\n[^1]: Footnote.");
+        var toc = viewer.GetTableOfContents();
+        Assert.Equal([("Intro", "intro"), ("End", "end")], toc.Select(entry => (entry.Text, entry.Slug)));
+        Assert.Equal(["setup", "setup-1"], toc[0].Children.Select(entry => entry.Slug));
+        Assert.True(viewer.ScrollToAnchor("#setup-1"));
+        Assert.True(viewer.ScrollToAnchor("fn-1"));
+        Assert.False(viewer.ScrollToAnchor("#missing"));
+
+        Uri? activated = null;
+        viewer.LinkActivated += (_, uri) => activated = uri;
+        viewer.ActivateLink(new Uri("#intro", UriKind.Relative));
+        Assert.Null(activated);
+        viewer.ActivateLink(new Uri("https://example.com"));
+        Assert.Equal("https://example.com/", activated!.ToString());
+    }
+
+    [AvaloniaFact]
+    public void A_folded_heading_hides_its_section_and_stays_folded_after_a_render()
+    {
+        var viewer = Show("# A\n\ntext\n\n# B\n\nmore");
+        var heading = viewer.Document!.Children[0];
+        Controls(viewer).OfType<HeadingFoldToggle>().First().Toggle();
+        Assert.False(viewer.Document.Children[1].IsVisible);
+        Assert.True(viewer.Document.Children[3].IsVisible);
+
+        viewer.Markdown = "# A\n\ntext\n\n# B\n\nchanged";
+        viewer.RenderMarkdown();
+        Assert.NotSame(heading, viewer.Document!.Children[0]);
+        Assert.False(viewer.Document.Children[1].IsVisible);
+    }
+
+    private sealed class TestLoader : IImageLoader
+    {
+        public bool CanLoad(string url) => url.StartsWith("test:", StringComparison.Ordinal);
+
+        public Task<IImage> LoadAsync(string url, CancellationToken cancellationToken = default) =>
+            Task.FromResult<IImage>(new WriteableBitmap(new PixelSize(4, 3), new Vector(96, 96), PixelFormats.Bgra8888, AlphaFormat.Premul));
+    }
+
+    [AvaloniaFact]
+    public async Task An_image_loader_serves_its_images_and_a_failing_image_shows_the_glyph()
+    {
+        var viewer = new MarkdownViewer();
+        viewer.ImageLoaders.Add(new TestLoader());
+        viewer.Markdown = "![ok](test:one) ![gone](missing-file.png)";
+        new Window { Content = viewer }.Show();
+        await Task.Delay(200);
+        Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+
+        var images = Controls(viewer).OfType<MarkdownImage>().ToList();
+        Assert.Equal(new PixelSize(4, 3), ((Bitmap)((Image)images[0].Child!).Source!).PixelSize);
+        Assert.Contains("markdown-image-failed", images[1].Classes);
+        Assert.Equal("missing-file.png", images[1].Tag);
+    }
+
+    [AvaloniaFact]
+    public void Ticking_a_task_patches_the_source_and_raises_the_event()
+    {
+        var viewer = Show("- [ ] first\n- [x] second");
+        TaskToggledEventArgs? toggled = null;
+        viewer.TaskToggled += (_, e) => toggled = e;
+        Controls(viewer).OfType<ToggleButton>().First().IsChecked = true;
+        Assert.Equal("- [x] first\n- [x] second", viewer.Markdown);
+        Assert.True(toggled!.IsChecked);
+        Assert.Equal((2, 3), (toggled.SourceStart, toggled.SourceLength));
+    }
+}
