@@ -152,7 +152,9 @@ public partial class MainWindow : GenericWindow
         LayerImageBox.SizeChanged += (_, _) => LayerImageBox.ZoomToFit();
         LayerImageBox.Overlays.AddRange([VolumeBoundsOverlay, LayerBoundsOverlay, IssueOverlay, _roiOverlay]);
         Drawings.CollectionChanged += (_, _) => ShowDrawings();
-        UVtools.Core.Scripting.Orch_Instance.FileChanged += (_, _) => Dispatcher.UIThread.Post(OnFileChanged);
+        EventHandler scriptChangedFile = (_, _) => Dispatcher.UIThread.Post(OnFileChanged);
+        UVtools.Core.Scripting.Orch_Instance.FileChanged += scriptChangedFile;
+        Closed += (_, _) => UVtools.Core.Scripting.Orch_Instance.FileChanged -= scriptChangedFile;
     }
 
     #endregion
@@ -197,6 +199,13 @@ public partial class MainWindow : GenericWindow
     public void ShowLayer()
     {
         if (SlicerFile is null || SlicerFile.LayerCount == 0) return;
+        if (ActualLayer > SlicerFile.LastLayerIndex)
+        {
+            // The file lost layers: the last one shows.
+            ActualLayer = SlicerFile.LastLayerIndex;
+            return;
+        }
+
         using var mat = SlicerFile[ActualLayer].LayerMat;
         var old = LayerImageBox.Image;
         LayerImageBox.Image = mat.ToBitmap();
@@ -373,6 +382,7 @@ public partial class MainWindow : GenericWindow
     /// </summary>
     private void OnFileChanged()
     {
+        RaisePropertyChanged(nameof(SlicerFile));
         Issues.Clear();
         ShowLayer();
         RefreshSuggestions();

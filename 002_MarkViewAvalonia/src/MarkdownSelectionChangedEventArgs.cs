@@ -6,5 +6,5 @@ namespace MarkView.Avalonia;
 public sealed class MarkdownSelectionChangedEventArgs : RoutedEventArgs
 {
     /// <summary>Gets a value indicating whether selection activity is ongoing rather than complete.</summary>
-    public bool IsSelecting { get; }
+    public bool IsSelecting { get; init; }
 }

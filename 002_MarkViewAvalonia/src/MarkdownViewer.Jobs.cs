@@ -40,6 +40,53 @@ public partial class MarkdownViewer
 
     #region Images
 
+    public static readonly RoutedEvent<SavingImageEventArgs> SavingImageEvent =
+        RoutedEvent.Register<MarkdownViewer, SavingImageEventArgs>(nameof(SavingImage), RoutingStrategies.Bubble);
+
+    /// <summary>
+    /// The lightbox's save button was pressed: the host writes the image where the user wants it.
+    /// </summary>
+    public event EventHandler<SavingImageEventArgs>? SavingImage
+    {
+        add => AddHandler(SavingImageEvent, value);
+        remove => RemoveHandler(SavingImageEvent, value);
+    }
+
+    /// <summary>
+    /// The lightbox open over the document, or null.
+    /// </summary>
+    internal ImageLightbox? Lightbox { get; private set; }
+
+    /// <summary>
+    /// Shows an image of the document in the lightbox, over the document, to zoom and pan; Escape closes it.
+    /// </summary>
+    public void OpenLightbox(Image picture)
+    {
+        if (picture.Source is not { } source) return;
+        CloseLightbox();
+        var lightbox = Lightbox = new ImageLightbox(picture, this);
+        lightbox.CloseRequested += CloseLightbox;
+        lightbox.SaveRequested += () => RaiseEvent(new SavingImageEventArgs(
+            (picture.Parent as Control)?.Tag is string url ? Path.GetFileName(url) : "image", ImageExport.GetFormats(source),
+            (format, stream) => ImageExport.WriteAsync(source, ImageZoom.GetBackground(picture), format, stream)) { RoutedEvent = SavingImageEvent });
+        lightbox.KeyDown += (_, e) =>
+        {
+            if (e.Key != Key.Escape) return;
+            CloseLightbox();
+            e.Handled = true;
+        };
+        _root.Children.Add(lightbox);
+        lightbox.Focus();
+    }
+
+    public void CloseLightbox()
+    {
+        if (Lightbox is null) return;
+        _root.Children.Remove(Lightbox);
+        Lightbox = null;
+        Focus();
+    }
+
     /// <summary>
     /// Loaders for image URLs that files and HTTP can't serve, tried before the defaults' loaders.
     /// </summary>
@@ -107,6 +154,17 @@ public partial class MarkdownViewer
     /// </summary>
     public (int Start, int End)? Selection => _document?.SelectionLayer.SelectedRange;
 
+    public static readonly RoutedEvent<MarkdownSelectionChangedEventArgs> SelectionChangedEvent =
+        RoutedEvent.Register<MarkdownViewer, MarkdownSelectionChangedEventArgs>(nameof(SelectionChanged), RoutingStrategies.Bubble);
+
+    public event EventHandler<MarkdownSelectionChangedEventArgs>? SelectionChanged
+    {
+        add => AddHandler(SelectionChangedEvent, value);
+        remove => RemoveHandler(SelectionChangedEvent, value);
+    }
+
+    private int? _dragStart;
+
     /// <summary>
     /// Selects the characters from <paramref name="start"/> to <paramref name="end"/> of the document's plain text.
     /// </summary>
@@ -114,6 +172,45 @@ public partial class MarkdownViewer
     {
         if (_document is null) return;
         _document.SelectionLayer.SelectedRange = (Math.Min(start, end), Math.Max(start, end));
+        _highlights.InvalidateVisual();
+        RaiseEvent(new MarkdownSelectionChangedEventArgs { RoutedEvent = SelectionChangedEvent, IsSelecting = _dragStart is not null });
+    }
+
+    /// <summary>
+    /// The document offset of the character under a point of the viewer, or null off the text.
+    /// </summary>
+    private int? OffsetAt(Point point)
+    {
+        foreach (var entry in _document?.SelectionLayer.Entries ?? [])
+        {
+            if (entry.TextBlock is not { IsEffectivelyVisible: true } text || this.TranslatePoint(point, text) is not { } local
+                || !new Rect(text.Bounds.Size).Contains(local)) continue;
+            var hit = text.TextLayout.HitTestPoint(local - new Point(text.Padding.Left, text.Padding.Top));
+            return entry.AbsStart + Math.Clamp(hit.TextPosition + (hit.IsTrailing ? 1 : 0), 0, entry.PlainText.Length);
+        }
+
+        return null;
+    }
+
+    protected override void OnPointerPressed(PointerPressedEventArgs e)
+    {
+        base.OnPointerPressed(e);
+        if (!e.GetCurrentPoint(this).Properties.IsLeftButtonPressed || e.Handled) return;
+        _dragStart = OffsetAt(e.GetPosition(this));
+        if (_dragStart is { } start) Select(start, start);
+        Focus();
+    }
+
+    protected override void OnPointerMoved(PointerEventArgs e)
+    {
+        base.OnPointerMoved(e);
+        if (_dragStart is { } start && OffsetAt(e.GetPosition(this)) is { } end) Select(start, end);
+    }
+
+    protected override void OnPointerReleased(PointerReleasedEventArgs e)
+    {
+        base.OnPointerReleased(e);
+        _dragStart = null;
     }
 
     public void SelectAll()
@@ -195,6 +292,11 @@ public partial class MarkdownViewer
     /// </summary>
     private sealed class HighlightLayer : Control
     {
+        /// <summary>
+        /// The selection it draws, or null.
+        /// </summary>
+        public DocumentSelectionLayer? Selection { get; set; }
+
         public IReadOnlyList<FindMatch> Matches { get; private set; } = [];
 
         public HighlightLayer() => IsHitTestVisible = false;
@@ -208,6 +310,18 @@ public partial class MarkdownViewer
         public override void Render(DrawingContext context)
         {
             var brush = new SolidColorBrush(Colors.Orange, 0.4);
+            var selection = Selection?.SelectedRange is { } range && range.End > range.Start
+                ? Selection.Entries.Where(entry => entry.AbsEnd > range.Start && entry.AbsStart < range.End)
+                    .Select(entry => new FindMatch(entry, Math.Max(0, range.Start - entry.AbsStart),
+                        Math.Min(entry.PlainText.Length, range.End - entry.AbsStart) - Math.Max(0, range.Start - entry.AbsStart)))
+                : [];
+            foreach (var match in selection)
+            {
+                if (match.Entry.TextBlock is not { } text || match.GetBounds() is not { } bounds
+                    || text.TranslatePoint(bounds.Position, this) is not { } origin) continue;
+                context.FillRectangle(new SolidColorBrush(Colors.DodgerBlue, 0.35), new Rect(origin, bounds.Size));
+            }
+
             foreach (var match in Matches)
             {
                 if (match.Entry.TextBlock is not { } text || match.GetBounds() is not { } bounds

@@ -1,6 +1,7 @@
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.Primitives;
+using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
 using Avalonia.Media;
 using Avalonia.Media.Imaging;
@@ -152,5 +153,58 @@ public class MarkdownViewerJobsTests
         Assert.Equal("- [x] first\n- [x] second", viewer.Markdown);
         Assert.True(toggled!.IsChecked);
         Assert.Equal((2, 3), (toggled.SourceStart, toggled.SourceLength));
+    }
+}
+
+public class MarkdownViewerPointerTests
+{
+    [AvaloniaFact]
+    public void Dragging_over_the_text_selects_it_and_copies_as_markdown()
+    {
+        var viewer = new MarkdownViewer { Markdown = "Some **bold** words here.\n\nNext paragraph." };
+        var window = new Window { Content = viewer, Width = 600, Height = 400 };
+        window.Show();
+        var selections = new List<bool>();
+        viewer.SelectionChanged += (_, e) => selections.Add(e.IsSelecting);
+        var text = (TextBlock)viewer.Document!.Children[0];
+        var start = text.TranslatePoint(new Point(1, text.Bounds.Height / 2), window)!.Value;
+        var end = text.TranslatePoint(new Point(text.Bounds.Width - 1, text.Bounds.Height / 2), window)!.Value;
+
+        window.MouseDown(start, Avalonia.Input.MouseButton.Left);
+        window.MouseMove(end);
+        window.MouseUp(end, Avalonia.Input.MouseButton.Left);
+
+        Assert.Equal((0, 21), viewer.Selection); // the plain text "Some bold words here."
+        Assert.Equal("Some **bold** words here.", viewer.GetSelectedMarkdown());
+        Assert.Contains(true, selections);
+    }
+
+    private sealed class Loader : IImageLoader
+    {
+        public bool CanLoad(string url) => true;
+
+        public Task<IImage> LoadAsync(string url, CancellationToken cancellationToken = default) =>
+            Task.FromResult<IImage>(new WriteableBitmap(new PixelSize(40, 30), new Vector(96, 96), PixelFormats.Bgra8888, AlphaFormat.Premul));
+    }
+
+    [AvaloniaFact]
+    public async Task A_tapped_image_opens_in_the_lightbox_and_escape_closes_it()
+    {
+        var viewer = new MarkdownViewer();
+        viewer.ImageLoaders.Add(new Loader());
+        viewer.Markdown = "![picture](any)";
+        var window = new Window { Content = viewer, Width = 600, Height = 400 };
+        window.Show();
+        await Task.Delay(50);
+        Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+
+        var image = viewer.Document!.GetVisualDescendants().OfType<MarkdownImage>().Single();
+        var center = image.TranslatePoint(new Point(image.Bounds.Width / 2, image.Bounds.Height / 2), window)!.Value;
+        window.MouseDown(center, Avalonia.Input.MouseButton.Left);
+        window.MouseUp(center, Avalonia.Input.MouseButton.Left);
+        Assert.NotNull(viewer.Lightbox);
+
+        window.KeyPressQwerty(Avalonia.Input.PhysicalKey.Escape, Avalonia.Input.RawInputModifiers.None);
+        Assert.Null(viewer.Lightbox);
     }
 }

@@ -56,6 +56,12 @@ public sealed class MarkdownImage : Border
     {
         Tag = url;
         Child = _image;
+        Cursor = new Cursor(StandardCursorType.Hand);
+        Tapped += (_, e) =>
+        {
+            this.FindAncestorOfType<MarkdownViewer>()?.OpenLightbox(_image);
+            e.Handled = true;
+        };
         Classes.Add("markdown-image");
         MarkdownSelection.SetCopyText(this, alt);
         AutomationProperties.SetName(this, alt);
