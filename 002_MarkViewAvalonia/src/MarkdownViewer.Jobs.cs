@@ -225,14 +225,54 @@ public partial class MarkdownViewer
         _document is null ? string.Empty : SelectionMarkdownWriter.Write(_document.SelectionLayer, _document.RootPanel, null, Markdown);
 
     /// <summary>
-    /// Copies the selection as Markdown, after <see cref="CopyingToClipboard"/>.
+    /// Copies the selection as Markdown, with its HTML, after <see cref="CopyingToClipboard"/>.
     /// </summary>
-    public async Task CopySelectionAsMarkdownAsync()
+    public Task CopySelectionAsMarkdownAsync()
     {
-        var args = new CopyingToClipboardEventArgs(MarkdownCopyOrigin.SelectionAsMarkdown, GetSelectedMarkdown()) { RoutedEvent = CopyingToClipboardEvent };
+        var markdown = GetSelectedMarkdown();
+        return CopyAsync(MarkdownCopyOrigin.SelectionAsMarkdown, markdown, Markdig.Markdown.ToHtml(markdown, EffectivePipeline));
+    }
+
+    /// <summary>
+    /// Copies a table of the document: as tab-separated values, or as Markdown.
+    /// </summary>
+    public Task CopyTableAsync(Grid table, bool asMarkdown)
+    {
+        if (_document is null) return Task.CompletedTask;
+        return asMarkdown
+            ? CopyAsync(MarkdownCopyOrigin.TableAsMarkdown, TableMarkdown(table), null)
+            : CopyAsync(MarkdownCopyOrigin.Table, TableCopy.ToTabSeparatedValues(table, _document.SelectionLayer), null);
+    }
+
+    /// <summary>
+    /// A whole table as Markdown.
+    /// </summary>
+    internal string TableMarkdown(Grid table)
+    {
+        var layer = _document!.SelectionLayer;
+        var entries = layer.Entries.Where(entry => entry.Element.GetSelfAndVisualAncestors().Contains(table)).ToList();
+        if (entries.Count == 0) return string.Empty;
+        var selection = layer.SelectedRange;
+        layer.SelectedRange = (entries[0].AbsStart, entries[^1].AbsEnd);
+        var markdown = SelectionMarkdownWriter.WriteTable(layer, table);
+        layer.SelectedRange = selection;
+        return markdown;
+    }
+
+    /// <summary>
+    /// Puts text, and its HTML when given, on the clipboard, unless a <see cref="CopyingToClipboard"/> handler cancels.
+    /// </summary>
+    private async Task CopyAsync(MarkdownCopyOrigin origin, string text, string? html)
+    {
+        var args = new CopyingToClipboardEventArgs(origin, text, html) { RoutedEvent = CopyingToClipboardEvent };
         RaiseEvent(args);
         if (args.Cancel || args.Text.Length == 0 || TopLevel.GetTopLevel(this)?.Clipboard is not { } clipboard) return;
-        await clipboard.SetValueAsync(DataFormat.Text, args.Text);
+        var item = new DataTransferItem();
+        item.SetText(args.Text);
+        if (args.Html is { } htmlText && HtmlClipboardFormat.IsSupported) HtmlClipboardFormat.Set(item, htmlText);
+        var data = new DataTransfer();
+        data.Add(item);
+        await clipboard.SetDataAsync(data);
     }
 
     protected override async void OnKeyDown(KeyEventArgs e)

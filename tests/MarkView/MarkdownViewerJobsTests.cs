@@ -69,6 +69,23 @@ public class MarkdownViewerJobsTests
     }
 
     [AvaloniaFact]
+    public async Task A_table_copies_as_tab_separated_values_and_as_markdown()
+    {
+        var viewer = Show("| A | B |\n| --- | --- |\n| 1 | **2** |");
+        var copied = new List<(MarkdownCopyOrigin, string)>();
+        viewer.CopyingToClipboard += (_, e) =>
+        {
+            copied.Add((e.Origin, e.Text));
+            e.Cancel = true;
+        };
+        var table = Controls(viewer).OfType<Grid>().Single(grid => grid.Classes.Contains("markdown-table"));
+        await viewer.CopyTableAsync(table, false);
+        await viewer.CopyTableAsync(table, true);
+        Assert.Equal((MarkdownCopyOrigin.Table, "A\tB\n1\t2"), (copied[0].Item1, copied[0].Item2.ReplaceLineEndings("\n")));
+        Assert.Equal((MarkdownCopyOrigin.TableAsMarkdown, "| A | B |\n| --- | --- |\n| 1 | **2** |"), copied[1]);
+    }
+
+    [AvaloniaFact]
     public void Find_counts_highlights_and_reveals_the_matches()
     {
         var viewer = Show("# One\n\nA cat and a Cat.\n\n## Two\n\ncatalog");

@@ -145,7 +145,13 @@ public class AvaloniaRenderer : RendererBase
     {
         var first = RootPanel.Children.Count;
         Write(block);
-        for (var i = first; i < RootPanel.Children.Count; i++) RootPanel.Children[i].SetValue(TopLevelBlockProperty, block);
+        var direction = TextDirection.OfLayout(block, true);
+        for (var i = first; i < RootPanel.Children.Count; i++)
+        {
+            RootPanel.Children[i].SetValue(TopLevelBlockProperty, block);
+            // Text of a right-to-left script lays out from the right.
+            if (direction is { } flow) RootPanel.Children[i].FlowDirection = flow;
+        }
     }
 
     public static Block? GetTopLevelBlock(Control control) => control.GetValue(TopLevelBlockProperty);

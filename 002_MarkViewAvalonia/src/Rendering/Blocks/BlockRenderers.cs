@@ -184,6 +184,11 @@ public sealed class TableRenderer : AvaloniaObjectRenderer<Table>
             rowIndex++;
         }
 
+        var copy = new MenuItem { Header = "Copy table" };
+        copy.Click += (_, _) => _ = grid.FindAncestorOfType<MarkdownViewer>()?.CopyTableAsync(grid, false);
+        var copyMarkdown = new MenuItem { Header = "Copy table as Markdown" };
+        copyMarkdown.Click += (_, _) => _ = grid.FindAncestorOfType<MarkdownViewer>()?.CopyTableAsync(grid, true);
+        grid.ContextMenu = new ContextMenu { ItemsSource = new[] { copy, copyMarkdown } };
         renderer.WriteBlock(grid);
     }
 }
