@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.Drawing;
+using UVtools.Core.Extensions;
 using UVtools.Core.FileFormats;
 
 namespace UVtools.Core.Layers;
@@ -53,42 +54,6 @@ public class MainIssue
     #region Detection
 
     /// <summary>
-    /// The groups of connected (8 neighbours, and the layers above and below when <paramref name="layers"/>
-    /// is more than one) cells where <paramref name="member"/> is true, each as its cells' (layer, index).
-    /// </summary>
-    private static List<List<(int Layer, int Index)>> Groups(int width, int height, int layers, Func<int, int, bool> member)
-    {
-        var seen = Enumerable.Range(0, layers).Select(_ => new bool[width * height]).ToArray();
-        bool Visit(int layer, int index) => member(layer, index) && !seen[layer][index] && (seen[layer][index] = true);
-        var groups = new List<List<(int, int)>>();
-        for (int layer = 0; layer < layers; layer++)
-        for (int start = 0; start < width * height; start++)
-        {
-            if (!Visit(layer, start)) continue;
-            var group = new List<(int Layer, int Index)> { (layer, start) };
-            for (int n = 0; n < group.Count; n++)
-            {
-                var (l, i) = group[n];
-                int x = i % width, y = i / width;
-                for (int dy = -1; dy <= 1; dy++)
-                for (int dx = -1; dx <= 1; dx++)
-                {
-                    int nx = x + dx, ny = y + dy;
-                    if ((dx != 0 || dy != 0) && nx >= 0 && ny >= 0 && nx < width && ny < height
-                        && Visit(l, ny * width + nx)) group.Add((l, ny * width + nx));
-                }
-
-                foreach (var nl in (int[])[l - 1, l + 1])
-                    if (nl >= 0 && nl < layers && Visit(nl, i)) group.Add((nl, i));
-            }
-
-            groups.Add(group);
-        }
-
-        return groups;
-    }
-
-    /// <summary>
     /// Finds the islands, overhangs, resin traps and pixels touching the bounds of a file.
     /// </summary>
     /// <param name="overhangMargin">How many pixels a layer may reach past the one below.</param>
@@ -121,7 +86,7 @@ public class MainIssue
 
             var below = lit[layer - 1];
             var islandPixels = new HashSet<int>();
-            foreach (var group in Groups(width, height, 1, (_, i) => pixels[i]))
+            foreach (var group in PixelGroups.Find(width, height, 1, (_, i) => pixels[i]))
             {
                 if (group.Any(cell => below[cell.Index])) continue;
                 issues.Add(Issue(IssueType.Island, group.Select(cell => (layer, cell.Index)).ToList()));
@@ -139,12 +104,12 @@ public class MainIssue
                 return true;
             }
 
-            foreach (var group in Groups(width, height, 1, (_, i) => Unsupported(i)))
+            foreach (var group in PixelGroups.Find(width, height, 1, (_, i) => Unsupported(i)))
                 issues.Add(Issue(IssueType.Overhang, group.Select(cell => (layer, cell.Index)).ToList()));
         }
 
         // Resin drains through the image's edge and out of the top: the empty cells reached from there are open.
-        foreach (var group in Groups(width, height, lit.Length, (layer, i) => !lit[layer][i]))
+        foreach (var group in PixelGroups.Find(width, height, lit.Length, (layer, i) => !lit[layer][i]))
         {
             if (group.Any(cell => cell.Layer == lit.Length - 1 || cell.Index % width is 0 || cell.Index % width == width - 1
                                   || cell.Index / width is 0 || cell.Index / width == height - 1)) continue;

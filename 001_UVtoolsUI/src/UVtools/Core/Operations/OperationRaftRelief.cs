@@ -157,33 +157,14 @@ public sealed class OperationRaftRelief : Operation
     }
 
     /// <summary>
-    /// The centre of each 4-connected group of lit pixels.
+    /// The centre of each group of touching lit pixels.
     /// </summary>
     private static List<PointF> Centroids(Mat mat)
     {
         var data = mat.GetDataByteSpan().ToArray();
-        var seen = new bool[data.Length];
-        var centroids = new List<PointF>();
-        for (int start = 0; start < data.Length; start++)
-        {
-            if (data[start] == 0 || seen[start]) continue;
-            var group = new List<int> { start };
-            seen[start] = true;
-            for (int n = 0; n < group.Count; n++)
-            {
-                var i = group[n];
-                foreach (var next in (int[])[i - mat.Width, i + mat.Width, i % mat.Width > 0 ? i - 1 : -1, (i + 1) % mat.Width > 0 ? i + 1 : -1])
-                {
-                    if (next < 0 || next >= data.Length || data[next] == 0 || seen[next]) continue;
-                    seen[next] = true;
-                    group.Add(next);
-                }
-            }
-
-            centroids.Add(new PointF((float)group.Average(i => i % mat.Width), (float)group.Average(i => i / mat.Width)));
-        }
-
-        return centroids;
+        return PixelGroups.Find(mat.Width, mat.Height, 1, (_, i) => data[i] > 0)
+            .Select(group => new PointF((float)group.Average(cell => cell.Index % mat.Width), (float)group.Average(cell => cell.Index / mat.Width)))
+            .ToList();
     }
 
     /// <summary>
