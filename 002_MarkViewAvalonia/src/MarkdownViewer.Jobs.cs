@@ -278,6 +278,26 @@ public partial class MarkdownViewer
     protected override async void OnKeyDown(KeyEventArgs e)
     {
         base.OnKeyDown(e);
+        if (e.Key == Key.Tab && _document?.LinkLayer.Stops is { Count: > 0 } stops)
+        {
+            // Tab and Shift+Tab step through the links; Enter follows the focused one.
+            var step = e.KeyModifiers.HasFlag(KeyModifiers.Shift) ? -1 : 1;
+            var index = ((_highlights.FocusedLink is { } current ? IndexOf(stops, current) : -step) + step + stops.Count) % stops.Count;
+            _highlights.FocusedLink = stops[index];
+            HeadingFold.Reveal(stops[index].TextBlock);
+            stops[index].TextBlock.BringIntoView();
+            _highlights.InvalidateVisual();
+            e.Handled = true;
+            return;
+        }
+
+        if (e.Key == Key.Enter && _highlights.FocusedLink is { } link)
+        {
+            _document?.LinkLayer.Activate(link);
+            e.Handled = true;
+            return;
+        }
+
         if (!e.KeyModifiers.HasFlag(KeyModifiers.Control)) return;
         if (e.Key == Key.A) SelectAll();
         else if (e.Key == Key.C) await CopySelectionAsMarkdownAsync();
@@ -325,6 +345,13 @@ public partial class MarkdownViewer
         return matches.Count;
     }
 
+    private static int IndexOf(IReadOnlyList<LinkFocusTarget> stops, LinkFocusTarget stop)
+    {
+        for (var i = 0; i < stops.Count; i++)
+            if (ReferenceEquals(stops[i].Link, stop.Link)) return i;
+        return -1;
+    }
+
     private static bool IsWordAt(string text, int index) => index >= 0 && index < text.Length && char.IsLetterOrDigit(text[index]);
 
     /// <summary>
@@ -336,6 +363,11 @@ public partial class MarkdownViewer
         /// The selection it draws, or null.
         /// </summary>
         public DocumentSelectionLayer? Selection { get; set; }
+
+        /// <summary>
+        /// The link Tab moved to, framed; null for none.
+        /// </summary>
+        public LinkFocusTarget? FocusedLink { get; set; }
 
         public IReadOnlyList<FindMatch> Matches { get; private set; } = [];
 
@@ -362,6 +394,15 @@ public partial class MarkdownViewer
                 context.FillRectangle(new SolidColorBrush(Colors.DodgerBlue, 0.35), new Rect(origin, bounds.Size));
             }
 
+            if (FocusedLink is { TextBlock: var linkText } focused && LinkRange(linkText.Inlines, focused.Link) is { } linkRange)
+            {
+                foreach (var rectangle in linkText.TextLayout.HitTestTextRange(linkRange.Start, linkRange.Length))
+                {
+                    if (linkText.TranslatePoint(rectangle.Position + new Vector(linkText.Padding.Left, linkText.Padding.Top), this) is { } origin)
+                        context.DrawRectangle(null, new Pen(Brushes.DodgerBlue, 2), new Rect(origin, rectangle.Size).Inflate(2));
+                }
+            }
+
             foreach (var match in Matches)
             {
                 if (match.Entry.TextBlock is not { } text || match.GetBounds() is not { } bounds
@@ -369,6 +410,29 @@ public partial class MarkdownViewer
                 context.FillRectangle(brush, new Rect(origin, bounds.Size));
             }
         }
+    }
+
+    /// <summary>
+    /// Where a link's text starts in its text block, and its length.
+    /// </summary>
+    private static (int Start, int Length)? LinkRange(InlineCollection? inlines, Span link)
+    {
+        var position = 0;
+        bool Walk(InlineCollection collection)
+        {
+            foreach (var inline in collection)
+            {
+                if (ReferenceEquals(inline, link)) return true;
+                if (inline is Span span && Walk(span.Inlines)) return true;
+                if (inline is not Span) position += inline is Run run ? run.Text?.Length ?? 0 : 1;
+            }
+
+            return false;
+        }
+
+        return inlines is not null && Walk(inlines)
+            ? (position, Rendering.MarkdownSelectableTextBlock.ExtractPlainText(link.Inlines).Length)
+            : null;
     }
 
     #endregion

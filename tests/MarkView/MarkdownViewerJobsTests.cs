@@ -122,6 +122,20 @@ public class MarkdownViewerJobsTests
     }
 
     [AvaloniaFact]
+    public void Tab_steps_through_the_links_and_enter_follows_one()
+    {
+        var viewer = Show("See [one](https://one.example/) and [two](https://two.example/).");
+        Uri? activated = null;
+        viewer.LinkActivated += (_, uri) => activated = uri;
+        viewer.Focus();
+        var window = (Window)TopLevel.GetTopLevel(viewer)!;
+        window.KeyPressQwerty(Avalonia.Input.PhysicalKey.Tab, Avalonia.Input.RawInputModifiers.None);
+        window.KeyPressQwerty(Avalonia.Input.PhysicalKey.Tab, Avalonia.Input.RawInputModifiers.None);
+        window.KeyPressQwerty(Avalonia.Input.PhysicalKey.Enter, Avalonia.Input.RawInputModifiers.None);
+        Assert.Equal("https://two.example/", activated?.ToString());
+    }
+
+    [AvaloniaFact]
     public void A_folded_heading_hides_its_section_and_stays_folded_after_a_render()
     {
         var viewer = Show("# A\n\ntext\n\n# B\n\nmore");

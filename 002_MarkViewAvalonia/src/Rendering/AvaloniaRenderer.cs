@@ -84,6 +84,11 @@ public class AvaloniaRenderer : RendererBase
     internal Dictionary<(Type, int), bool> FoldStates { get; init; } = new();
 
     /// <summary>
+    /// How images fit the width of the document.
+    /// </summary>
+    public ImageResizeMode ImageResizeMode { get; set; }
+
+    /// <summary>
     /// The loaders images try first.
     /// </summary>
     public IEnumerable<IImageLoader> ImageLoaders { get; set; } = [];

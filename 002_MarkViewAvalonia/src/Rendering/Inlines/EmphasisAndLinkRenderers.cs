@@ -52,8 +52,14 @@ public sealed class MarkdownImage : Border
     private static readonly HttpClient Http = new();
     private readonly Image _image = new() { Stretch = Stretch.Uniform, StretchDirection = StretchDirection.DownOnly };
 
-    public MarkdownImage(string url, string alt, IEnumerable<IImageLoader> loaders)
+    public MarkdownImage(string url, string alt, IEnumerable<IImageLoader> loaders, ImageResizeMode resizeMode = ImageResizeMode.ScaleDownToFit)
     {
+        (_image.Stretch, _image.StretchDirection) = resizeMode switch
+        {
+            ImageResizeMode.Natural => (Stretch.None, StretchDirection.Both),
+            ImageResizeMode.Fill => (Stretch.Uniform, StretchDirection.Both),
+            _ => (Stretch.Uniform, StretchDirection.DownOnly)
+        };
         Tag = url;
         Child = _image;
         Cursor = new Cursor(StandardCursorType.Hand);
@@ -113,7 +119,7 @@ public sealed class LinkInlineRenderer : AvaloniaObjectRenderer<LinkInline>
         {
             var alt = new System.Text.StringBuilder();
             foreach (var child in obj.Descendants<LiteralInline>()) alt.Append(child.Content);
-            renderer.WriteInline(new MarkdownImage(url, alt.ToString(), renderer.ImageLoaders));
+            renderer.WriteInline(new MarkdownImage(url, alt.ToString(), renderer.ImageLoaders, renderer.ImageResizeMode));
             return;
         }
 
