@@ -136,6 +136,17 @@ public class MarkdownViewerJobsTests
     }
 
     [AvaloniaFact]
+    public void High_contrast_takes_its_own_variant_and_looks()
+    {
+        var viewer = Show("> quoted");
+        var quote = (Border)viewer.Document!.Children[0];
+        viewer.HighContrastMode = HighContrastMode.Enabled;
+        Assert.Equal(MarkdownViewer.HighContrastVariant, quote.ActualThemeVariant);
+        viewer.HighContrastMode = HighContrastMode.Disabled;
+        Assert.NotEqual(MarkdownViewer.HighContrastVariant, quote.ActualThemeVariant);
+    }
+
+    [AvaloniaFact]
     public void A_folded_heading_hides_its_section_and_stays_folded_after_a_render()
     {
         var viewer = Show("# A\n\ntext\n\n# B\n\nmore");

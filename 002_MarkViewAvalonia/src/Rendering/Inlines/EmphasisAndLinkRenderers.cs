@@ -62,7 +62,7 @@ public sealed class MarkdownImage : Border
         };
         Tag = url;
         Child = _image;
-        Cursor = new Cursor(StandardCursorType.Hand);
+        Cursor = ZoomCursor.Instance;
         Tapped += (_, e) =>
         {
             this.FindAncestorOfType<MarkdownViewer>()?.OpenLightbox(_image);
@@ -71,7 +71,8 @@ public sealed class MarkdownImage : Border
         Classes.Add("markdown-image");
         MarkdownSelection.SetCopyText(this, alt);
         AutomationProperties.SetName(this, alt);
-        _ = Load(url, loaders.FirstOrDefault(loader => loader.CanLoad(url)));
+        // Loaded once it comes near the view.
+        ViewportTracking.RunWhenNearViewport(this, () => _ = Load(url, loaders.FirstOrDefault(loader => loader.CanLoad(url))));
     }
 
     private async Task Load(string url, IImageLoader? loader)
