@@ -138,12 +138,27 @@ public class MarkdownViewerJobsTests
     [AvaloniaFact]
     public void High_contrast_takes_its_own_variant_and_looks()
     {
-        var viewer = Show("> quoted");
-        var quote = (Border)viewer.Document!.Children[0];
-        viewer.HighContrastMode = HighContrastMode.Enabled;
-        Assert.Equal(MarkdownViewer.HighContrastVariant, quote.ActualThemeVariant);
-        viewer.HighContrastMode = HighContrastMode.Disabled;
-        Assert.NotEqual(MarkdownViewer.HighContrastVariant, quote.ActualThemeVariant);
+        // The looks the library ships, as a host merges them.
+        var looks = new Avalonia.Markup.Xaml.Styling.ResourceInclude(new Uri("avares://UVtools.Tests"))
+        {
+            Source = new Uri("avares://MarkView.Avalonia/src/Themes/MarkdownThemes.axaml")
+        };
+        Application.Current!.Resources.MergedDictionaries.Add(looks);
+        try
+        {
+            var viewer = Show("> quoted");
+            var quote = (Border)viewer.Document!.Children[0];
+            Assert.Equal(new Thickness(4, 0, 0, 0), quote.BorderThickness);
+            viewer.HighContrastMode = HighContrastMode.Enabled;
+            Assert.Equal(MarkdownViewer.HighContrastVariant, quote.ActualThemeVariant);
+            Assert.Equal(Colors.Yellow, ((ISolidColorBrush)quote.BorderBrush!).Color);
+            viewer.HighContrastMode = HighContrastMode.Disabled;
+            Assert.NotEqual(Colors.Yellow, ((ISolidColorBrush)quote.BorderBrush!).Color);
+        }
+        finally
+        {
+            Application.Current.Resources.MergedDictionaries.Remove(looks);
+        }
     }
 
     [AvaloniaFact]
