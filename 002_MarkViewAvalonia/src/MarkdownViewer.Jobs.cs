@@ -116,8 +116,28 @@ public partial class MarkdownViewer
         var id = anchor.TrimStart('#');
         if (_document?.Renderer.Anchors.FirstOrDefault(pair => pair.Id == id).Target is not { } target) return false;
         HeadingFold.Reveal(target);
-        target.BringIntoView();
+        ScrollTo(target);
         return true;
+    }
+
+    private SmoothScroll? _smoothScroll;
+
+    /// <summary>
+    /// Scrolls smoothly until <paramref name="target"/> is at the top of the view.
+    /// </summary>
+    private void ScrollTo(Control target)
+    {
+        _smoothScroll?.Stop();
+        if (TopLevel.GetTopLevel(this) is not { } topLevel)
+        {
+            target.BringIntoView();
+            return;
+        }
+
+        _smoothScroll = new SmoothScroll(_scrollViewer, () => target.TranslatePoint(default, _content) is { } position
+            ? Math.Clamp(position.Y, 0, Math.Max(0, _scrollViewer.Extent.Height - _scrollViewer.Viewport.Height))
+            : null);
+        _smoothScroll.Start(topLevel);
     }
 
     /// <summary>
@@ -166,6 +186,11 @@ public partial class MarkdownViewer
     private int? _dragStart;
 
     /// <summary>
+    /// Where the selection that the keyboard extends started.
+    /// </summary>
+    private int? _selectionAnchor;
+
+    /// <summary>
     /// Selects the characters from <paramref name="start"/> to <paramref name="end"/> of the document's plain text.
     /// </summary>
     public void Select(int start, int end)
@@ -196,7 +221,7 @@ public partial class MarkdownViewer
     {
         base.OnPointerPressed(e);
         if (!e.GetCurrentPoint(this).Properties.IsLeftButtonPressed || e.Handled) return;
-        _dragStart = OffsetAt(e.GetPosition(this));
+        _dragStart = _selectionAnchor = OffsetAt(e.GetPosition(this));
         if (_dragStart is { } start) Select(start, start);
         Focus();
     }
@@ -285,8 +310,29 @@ public partial class MarkdownViewer
             var index = ((_highlights.FocusedLink is { } current ? IndexOf(stops, current) : -step) + step + stops.Count) % stops.Count;
             _highlights.FocusedLink = stops[index];
             HeadingFold.Reveal(stops[index].TextBlock);
-            stops[index].TextBlock.BringIntoView();
+            ScrollTo(stops[index].TextBlock);
             _highlights.InvalidateVisual();
+            e.Handled = true;
+            return;
+        }
+
+        if (e.KeyModifiers.HasFlag(KeyModifiers.Shift) && Selection is { } range && _document is not null
+            && e.Key is Key.Left or Key.Right or Key.Up or Key.Down)
+        {
+            // Shift and the arrows move the selection's end: by a character, or to the start or end of the text block.
+            var anchor = _selectionAnchor ??= range.Start;
+            var end = range.Start == anchor ? range.End : range.Start;
+            var entries = _document.SelectionLayer.Entries;
+            var index = Math.Max(0, entries.Count(candidate => candidate.AbsStart <= end) - 1);
+            var entry = entries[index];
+            end = e.Key switch
+            {
+                Key.Left => end - 1,
+                Key.Right => end + 1,
+                Key.Up => end > entry.AbsStart ? entry.AbsStart : entries[Math.Max(0, index - 1)].AbsStart,
+                _ => end < entry.AbsEnd ? entry.AbsEnd : entries[Math.Min(entries.Count - 1, index + 1)].AbsEnd
+            };
+            Select(anchor, Math.Clamp(end, 0, entries[^1].AbsEnd));
             e.Handled = true;
             return;
         }
@@ -339,7 +385,7 @@ public partial class MarkdownViewer
         if (matches.Count > 0)
         {
             HeadingFold.Reveal(matches[0].Entry.Element);
-            matches[0].Entry.Element.BringIntoView();
+            ScrollTo(matches[0].Entry.Element);
         }
 
         return matches.Count;

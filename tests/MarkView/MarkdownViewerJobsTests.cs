@@ -110,6 +110,17 @@ public class MarkdownViewerJobsTests
         Assert.Equal([("Intro", "intro"), ("End", "end")], toc.Select(entry => (entry.Text, entry.Slug)));
         Assert.Equal(["setup", "setup-1"], toc[0].Children.Select(entry => entry.Slug));
         Assert.True(viewer.ScrollToAnchor("#setup-1"));
+        var tall = Show("# Top\n\n" + string.Concat(Enumerable.Repeat("Paragraph.\n\n", 80)) + "# End");
+        tall.ScrollToAnchor("end");
+        for (int i = 0; i < 40; i++)
+        {
+            Thread.Sleep(20);
+            AvaloniaHeadlessPlatform.ForceRenderTimerTick();
+            Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+        }
+
+        tall.UpdateLayout();
+        Assert.True(tall.Document!.TranslatePoint(default, tall)!.Value.Y < -100); // scrolled down
         Assert.True(viewer.ScrollToAnchor("fn-1"));
         Assert.False(viewer.ScrollToAnchor("#missing"));
 
@@ -234,6 +245,12 @@ public class MarkdownViewerPointerTests
         Assert.Equal((0, 21), viewer.Selection); // the plain text "Some bold words here."
         Assert.Equal("Some **bold** words here.", viewer.GetSelectedMarkdown());
         Assert.Contains(true, selections);
+
+        // Shift and the arrows extend it: into the next paragraph, then back by a character.
+        window.KeyPressQwerty(Avalonia.Input.PhysicalKey.ArrowDown, Avalonia.Input.RawInputModifiers.Shift);
+        Assert.Equal((0, 37), viewer.Selection); // "Next paragraph." ends at 22 + 15
+        window.KeyPressQwerty(Avalonia.Input.PhysicalKey.ArrowLeft, Avalonia.Input.RawInputModifiers.Shift);
+        Assert.Equal((0, 36), viewer.Selection);
     }
 
     private sealed class Loader : IImageLoader
