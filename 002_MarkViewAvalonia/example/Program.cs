@@ -34,7 +34,7 @@ internal sealed class ExampleApp : Application
                 Padding = new Thickness(20)
             };
             // The host's part: a find box and the contents, which jump to their heading.
-            var find = new TextBox { Watermark = "Find", Width = 200 };
+            var find = new TextBox { PlaceholderText = "Find", Width = 200 };
             var count = new TextBlock { VerticalAlignment = Avalonia.Layout.VerticalAlignment.Center };
             find.TextChanged += (_, _) => count.Text = $"{viewer.Find(find.Text ?? string.Empty)} found";
             var copy = new Button { Content = "Copy all as Markdown" };
