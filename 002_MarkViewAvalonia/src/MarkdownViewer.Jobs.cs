@@ -250,6 +250,18 @@ public partial class MarkdownViewer
         _document is null ? string.Empty : SelectionMarkdownWriter.Write(_document.SelectionLayer, _document.RootPanel, null, Markdown);
 
     /// <summary>
+    /// The selection as plain text, a line a text block.
+    /// </summary>
+    public string GetSelectedText() => _document?.SelectionLayer.SelectedRange is not { } range ? string.Empty
+        : string.Join("\n", _document.SelectionLayer.Entries.Where(entry => entry.AbsEnd > range.Start && entry.AbsStart < range.End)
+            .Select(entry => entry.PlainText[Math.Max(0, range.Start - entry.AbsStart)..Math.Min(entry.PlainText.Length, range.End - entry.AbsStart)]));
+
+    /// <summary>
+    /// Copies the selection as plain text, after <see cref="CopyingToClipboard"/>.
+    /// </summary>
+    public Task CopySelectionAsTextAsync() => CopyAsync(MarkdownCopyOrigin.Selection, GetSelectedText(), null);
+
+    /// <summary>
     /// Copies the selection as Markdown, with its HTML, after <see cref="CopyingToClipboard"/>.
     /// </summary>
     public Task CopySelectionAsMarkdownAsync()
@@ -346,6 +358,7 @@ public partial class MarkdownViewer
 
         if (!e.KeyModifiers.HasFlag(KeyModifiers.Control)) return;
         if (e.Key == Key.A) SelectAll();
+        else if (e.Key == Key.C && e.KeyModifiers.HasFlag(KeyModifiers.Shift)) await CopySelectionAsTextAsync();
         else if (e.Key == Key.C) await CopySelectionAsMarkdownAsync();
         else return;
         e.Handled = true;

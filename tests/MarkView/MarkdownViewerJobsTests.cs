@@ -251,6 +251,7 @@ public class MarkdownViewerPointerTests
         Assert.Equal((0, 37), viewer.Selection); // "Next paragraph." ends at 22 + 15
         window.KeyPressQwerty(Avalonia.Input.PhysicalKey.ArrowLeft, Avalonia.Input.RawInputModifiers.Shift);
         Assert.Equal((0, 36), viewer.Selection);
+        Assert.Equal("Some bold words here.\nNext paragraph", viewer.GetSelectedText());
     }
 
     private sealed class Loader : IImageLoader
