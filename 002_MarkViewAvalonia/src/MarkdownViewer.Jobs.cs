@@ -277,23 +277,8 @@ public partial class MarkdownViewer
     {
         if (_document is null) return Task.CompletedTask;
         return asMarkdown
-            ? CopyAsync(MarkdownCopyOrigin.TableAsMarkdown, TableMarkdown(table), null)
+            ? CopyAsync(MarkdownCopyOrigin.TableAsMarkdown, SelectionMarkdownWriter.WriteTable(_document.SelectionLayer, table), null)
             : CopyAsync(MarkdownCopyOrigin.Table, TableCopy.ToTabSeparatedValues(table, _document.SelectionLayer), null);
-    }
-
-    /// <summary>
-    /// A whole table as Markdown.
-    /// </summary>
-    internal string TableMarkdown(Grid table)
-    {
-        var layer = _document!.SelectionLayer;
-        var entries = layer.Entries.Where(entry => entry.Element.GetSelfAndVisualAncestors().Contains(table)).ToList();
-        if (entries.Count == 0) return string.Empty;
-        var selection = layer.SelectedRange;
-        layer.SelectedRange = (entries[0].AbsStart, entries[^1].AbsEnd);
-        var markdown = SelectionMarkdownWriter.WriteTable(layer, table);
-        layer.SelectedRange = selection;
-        return markdown;
     }
 
     /// <summary>
