@@ -166,11 +166,11 @@ public sealed class OperationDynamicLayerHeight : Operation
     }
 
     /// <summary>
-    /// The layer's pixels as compared: black and white when stripping anti-aliasing.
+    /// A copy of a layer's pixels as compared: black and white when stripping anti-aliasing.
     /// </summary>
-    private Mat Compared(Layer layer)
+    private Mat Compared(Mat image)
     {
-        var mat = layer.LayerMat;
+        var mat = image.Clone();
         if (!StripAntiAliasing) return mat;
         var data = mat.GetDataByteSpan();
         for (int i = 0; i < data.Length; i++) data[i] = data[i] > 127 ? (byte)255 : (byte)0;
@@ -208,15 +208,15 @@ public sealed class OperationDynamicLayerHeight : Operation
         while (index <= LayerIndexEnd)
         {
             var first = SlicerFile[(uint)index];
-            using var firstCompared = Compared(first);
             using var merged = first.LayerMat;
+            using var firstCompared = Compared(merged);
             var count = 1;
             while (count < maxStack && index + count <= LayerIndexEnd)
             {
                 var next = SlicerFile[(uint)(index + count)];
-                using var nextCompared = Compared(next);
-                if (!AreAlike(firstCompared, nextCompared)) break;
                 using var nextImage = next.LayerMat;
+                using var nextCompared = Compared(nextImage);
+                if (!AreAlike(firstCompared, nextCompared)) break;
                 var pixels = merged.GetDataByteSpan();
                 var nextPixels = nextImage.GetDataByteSpan();
                 for (int i = 0; i < pixels.Length; i++) pixels[i] = Math.Max(pixels[i], nextPixels[i]);
