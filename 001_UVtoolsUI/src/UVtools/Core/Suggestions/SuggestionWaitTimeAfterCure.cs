@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using UVtools.Core.Layers;
 
 namespace UVtools.Core.Suggestions;
 
@@ -103,14 +104,19 @@ public sealed class SuggestionWaitTimeAfterCure : Suggestion
 
     #region Methods
 
+    private bool IsBottom(Layer layer) => layer.PositionZ <= WaitTimeBottom + 0.0001f;
+
+    private int LastBottomIndex() => SlicerFile!.Layers.FindLastIndex(IsBottom);
+
     /// <summary>
     /// The wait a layer should have, in seconds.
     /// </summary>
-    public float GetWaitTime(uint layerIndex)
+    public float GetWaitTime(uint layerIndex) => GetWaitTime(layerIndex, LastBottomIndex());
+
+    private float GetWaitTime(uint layerIndex, int lastBottomIndex)
     {
-        var layers = SlicerFile!.Layers;
-        var layer = layers[(int)layerIndex];
-        var isBottom = layer.PositionZ <= WaitTimeBottom + 0.0001f;
+        var layer = SlicerFile!.Layers[(int)layerIndex];
+        var isBottom = IsBottom(layer);
         float wait;
         if (IsProportionalWaitTime)
         {
@@ -119,7 +125,7 @@ public sealed class SuggestionWaitTimeAfterCure : Suggestion
         else
         {
             // The place of the layer after the last bottom one.
-            var after = (int)layerIndex - layers.FindLastIndex(other => other.PositionZ <= WaitTimeBottom + 0.0001f);
+            var after = (int)layerIndex - lastBottomIndex;
             wait = isBottom ? FixedBottomWaitTime
                 : after <= WaitTimeTransitionLayers ? FixedBottomWaitTime - after * WaitTimeTransitionDecrement
                 : FixedWaitTime;
@@ -129,12 +135,20 @@ public sealed class SuggestionWaitTimeAfterCure : Suggestion
             Math.Max(isBottom ? WaitTimeBottomMinimum : WaitTimeNormalMinimum, isBottom ? WaitTimeBottomMaximum : WaitTimeNormalMaximum));
     }
 
-    public override bool IsApplied =>
-        SlicerFile is not null && SlicerFile.Layers.Select((layer, index) => Math.Abs(layer.WaitTimeAfterCure - GetWaitTime((uint)index)) < 0.001f).All(same => same);
+    public override bool IsApplied
+    {
+        get
+        {
+            if (SlicerFile is null) return false;
+            var lastBottomIndex = LastBottomIndex();
+            return SlicerFile.Layers.Select((layer, index) => Math.Abs(layer.WaitTimeAfterCure - GetWaitTime((uint)index, lastBottomIndex)) < 0.001f).All(same => same);
+        }
+    }
 
     protected override void ExecuteInternally()
     {
-        var waits = Enumerable.Range(0, SlicerFile!.Layers.Count).Select(index => GetWaitTime((uint)index)).ToArray();
+        var lastBottomIndex = LastBottomIndex();
+        var waits = Enumerable.Range(0, SlicerFile!.Layers.Count).Select(index => GetWaitTime((uint)index, lastBottomIndex)).ToArray();
         for (int i = 0; i < waits.Length; i++) SlicerFile.Layers[i].WaitTimeAfterCure = waits[i];
     }
 
