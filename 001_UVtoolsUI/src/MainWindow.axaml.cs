@@ -42,6 +42,11 @@ public partial class MainWindow : GenericWindow
         }
     }
 
+    /// <summary>
+    /// The open file's last layer index: the slider's top, re-read whenever the layers change.
+    /// </summary>
+    public uint LastLayerIndex => SlicerFile?.LastLayerIndex ?? 0;
+
     public string LayerInfo => SlicerFile is null
         ? "Open a file to preview its layers."
         : $"Layer {ActualLayer} of {SlicerFile.LastLayerIndex} at {SlicerFile[ActualLayer].PositionZ} mm, exposure {SlicerFile[ActualLayer].ExposureTime} s";
@@ -184,6 +189,7 @@ public partial class MainWindow : GenericWindow
         Issues.Clear();
         RaisePropertyChanged(nameof(SlicerFile));
         RaisePropertyChanged(nameof(IsFileLoaded));
+        RaisePropertyChanged(nameof(LastLayerIndex));
         RaisePropertyChanged(nameof(WindowTitle));
         // A new file starts at its first layer.
         if (ActualLayer == 0) ShowLayer();
@@ -383,6 +389,7 @@ public partial class MainWindow : GenericWindow
     private void OnFileChanged()
     {
         RaisePropertyChanged(nameof(SlicerFile));
+        RaisePropertyChanged(nameof(LastLayerIndex));
         Issues.Clear();
         ShowLayer();
         RefreshSuggestions();

@@ -2,6 +2,9 @@
 // attached properties that the program's views use, shown through Fluent's own inner content slots.
 using Avalonia;
 using Avalonia.Controls;
+using Avalonia.Controls.Primitives;
+using Avalonia.Layout;
+using Avalonia.VisualTree;
 using Avalonia.Metadata;
 
 [assembly: XmlnsDefinition("https://github.com/kikipoulet/SukiUI", "SukiUI.Theme")]
@@ -32,14 +35,32 @@ namespace SukiUI.Theme
     public static class NumericUpDownExtensions
     {
         /// <summary>
-        /// The unit shown at the right of the box (a string or any content).
+        /// The unit shown at the right of the box (a string, in small print, or any content); the spin buttons
+        /// stack to leave the value room.
         /// </summary>
         public static readonly AttachedProperty<object?> UnitProperty =
             AvaloniaProperty.RegisterAttached<NumericUpDown, object?>("Unit", typeof(NumericUpDownExtensions));
 
         static NumericUpDownExtensions()
         {
-            UnitProperty.Changed.AddClassHandler<NumericUpDown>((box, e) => box.InnerRightContent = e.NewValue);
+            UnitProperty.Changed.AddClassHandler<NumericUpDown>((box, e) =>
+            {
+                box.InnerRightContent = e.NewValue is string unit
+                    ? new TextBlock { Text = unit, FontSize = 10, Opacity = 0.7, VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(0, 0, 2, 0) }
+                    : e.NewValue;
+                box.Padding = new Thickness(6, 6, 2, 5);
+                // The spinner's template sets its buttons' size, so they are stacked once the template is there.
+                box.Loaded += (_, _) =>
+                {
+                    foreach (var panel in box.GetVisualDescendants().OfType<StackPanel>().Where(panel => panel.Name == "PART_SpinnerPanel"))
+                        panel.Orientation = Orientation.Vertical;
+                    foreach (var button in box.GetVisualDescendants().OfType<RepeatButton>())
+                    {
+                        button.MinWidth = 24;
+                        button.Height = 15;
+                    }
+                };
+            });
         }
 
         public static object? GetUnit(NumericUpDown box) => box.GetValue(UnitProperty);

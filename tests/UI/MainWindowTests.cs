@@ -1,5 +1,8 @@
+using System.IO.Compression;
 using Avalonia.Headless.XUnit;
 using UVtools.UI;
+using UVtools.UI.Controls.Tools;
+using UVtools.UI.Windows;
 
 namespace UVtools.Tests.UI;
 
@@ -31,6 +34,31 @@ public class MainWindowTests
         File.WriteAllText(broken, "not a zip");
         Assert.False(window.OpenFile(broken));
         Assert.Equal(path, App.SlicerFile!.FileFullPath);
+        // So is a file whose layer image is not a PNG.
+        var notPng = TestFiles.TempPath("gif.mslz");
+        File.Copy(path, notPng);
+        using (var zip = ZipFile.Open(notPng, ZipArchiveMode.Update))
+        {
+            zip.GetEntry("layers/1.png")!.Delete();
+            using var writer = new StreamWriter(zip.CreateEntry("layers/1.png").Open());
+            writer.Write("GIF89a");
+        }
+
+        Assert.False(window.OpenFile(notPng));
+        Assert.Equal(path, App.SlicerFile!.FileFullPath);
         window.Close();
+    }
+
+    [AvaloniaFact]
+    public async Task The_slider_reaches_the_layers_a_tool_adds()
+    {
+        var main = TestFiles.OpenInMainWindow(TestFiles.Create(3));
+        var shown = main.ShowTool(typeof(ToolDoubleExposureControl));
+        ((ToolWindow)main.OwnedWindows.Single()).ProcessOperation();
+        await shown;
+
+        Assert.Equal(5, main.LayerSlider.Maximum);
+        main.LayerSlider.Value = 5;
+        Assert.Equal(5u, main.ActualLayer);
     }
 }

@@ -43,6 +43,9 @@ public class UserSettingsTests
         File.WriteAllText(UserSettings.FilePath, "{ broken");
         UserSettings.Load();
         Assert.Equal((ushort)123, UserSettings.Instance.General.NotificationBeepDuration); // kept what it had
+        File.WriteAllText(UserSettings.FilePath, """{ "LayerPreview": { "VolumeBoundsOutlineBrush": "notacolor" } }""");
+        UserSettings.Load();
+        Assert.Equal(Colors.Lime, UserSettings.Instance.LayerPreview.VolumeBoundsOutlineBrush);
         Assert.Equal("*", new GeneralUserSettings().SendToCustomLocations.Single().CompatibleExtensions);
     }
 

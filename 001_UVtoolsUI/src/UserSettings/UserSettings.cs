@@ -13,7 +13,7 @@ public class UserSettings
     #region Static
 
     public static string SettingsFolder { get; set; } =
-        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "UVtools");
+        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.DoNotVerify), "UVtools");
 
     public static string FilePath => Path.Combine(SettingsFolder, "settings.json");
 
@@ -66,7 +66,7 @@ public class UserSettings
     private sealed class ColorJsonConverter : JsonConverter<Color>
     {
         public override Color Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options) =>
-            Color.Parse(reader.GetString()!);
+            Color.TryParse(reader.GetString(), out var color) ? color : throw new JsonException($"{reader.GetString()} is not a colour.");
 
         public override void Write(Utf8JsonWriter writer, Color value, JsonSerializerOptions options) =>
             writer.WriteStringValue(value.ToString());

@@ -22,6 +22,11 @@ public class FileFormat : BindableBase
     public const string LayersFolder = "layers";
 
     /// <summary>
+    /// The first bytes of every PNG image.
+    /// </summary>
+    private static ReadOnlySpan<byte> PngSignature => [0x89, (byte)'P', (byte)'N', (byte)'G', 0x0D, 0x0A, 0x1A, 0x0A];
+
+    /// <summary>
     /// Each openable kind: its description and extensions.
     /// </summary>
     public static readonly List<KeyValuePair<string, List<string>>> AllFileFiltersAvalonia =
@@ -168,7 +173,7 @@ public class FileFormat : BindableBase
     /// Opens a file.
     /// </summary>
     /// <exception cref="NotSupportedException">No format opens this kind of file.</exception>
-    /// <exception cref="InvalidDataException">The file is not a valid archive of this format.</exception>
+    /// <exception cref="InvalidDataException">The file is not a valid archive of this format, or a layer's image is not a PNG.</exception>
     public static FileFormat Open(string filePath)
     {
         if (FindByExtensionOrFilePath(filePath) is null)
@@ -199,6 +204,8 @@ public class FileFormat : BindableBase
             using var memory = new MemoryStream();
             stream.CopyTo(memory);
             file.Layers[i].CompressedBytes = memory.ToArray();
+            if (!file.Layers[i].CompressedBytes.AsSpan().StartsWith(PngSignature))
+                throw new InvalidDataException($"The image of layer {i} is not a PNG.");
         }
 
         file.FileFullPath = filePath;

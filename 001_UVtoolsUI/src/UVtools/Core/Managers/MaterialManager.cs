@@ -53,7 +53,7 @@ public class MaterialItem : BindableBase
 public class MaterialManager : List<MaterialItem>
 {
     public static string FilePath { get; set; } =
-        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "UVtools", "materials.json");
+        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.DoNotVerify), "UVtools", "materials.json");
 
     public static MaterialManager Instance => field ??= Load();
 

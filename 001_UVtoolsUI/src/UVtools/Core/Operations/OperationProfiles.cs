@@ -9,7 +9,7 @@ namespace UVtools.Core.Operations;
 public static class OperationProfiles
 {
     public static string FilePath { get; set; } =
-        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "UVtools", "operation-profiles.json");
+        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.DoNotVerify), "UVtools", "operation-profiles.json");
 
     private static JsonObject? _profiles;
 
