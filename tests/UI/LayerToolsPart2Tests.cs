@@ -53,6 +53,18 @@ public class LayerToolsPart2Tests
         Assert.Contains("two layers", operation.Validate());
     }
 
+    [AvaloniaFact]
+    public void Dynamic_layer_height_stacks_to_the_minimum_and_keeps_the_bottom_exposure()
+    {
+        var file = TestFiles.Create(5, (i, x, _) => x == i ? (byte)255 : (byte)0); // no two layers alike
+        var operation = new OperationDynamicLayerHeight(file) { MinimumLayerHeight = 0.1f, MaximumLayerHeight = 0.1f, DifferentiateBottomExposures = false };
+        operation.Exposure = 4; // the table follows its settings
+        Assert.Equal([(0.1f, 20f, 4.1f)], operation.ExposureTable.Select(item => (item.LayerHeight, item.BottomExposure, item.Exposure)));
+        operation.Execute();
+        Assert.Equal([0.1f, 0.2f, 0.25f], file.Layers.Select(layer => layer.PositionZ));
+        Assert.Equal((20f, 4.1f), (file[0].ExposureTime, file[1].ExposureTime));
+    }
+
     /// <summary>
     /// A raft from (1, 1) to (18, 8) on layers 0 to 2, then two 2 x 2 supports at (4, 4) and (14, 4).
     /// </summary>

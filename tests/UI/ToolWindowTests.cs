@@ -75,9 +75,14 @@ public class ToolWindowTests
         Assert.Equal((4u, "1"), (window.LayerIndexEnd, window.LayerRangeCountStr));
         window.LayerIndexEnd = 5;
         window.LayerRangeSync = true;
+        Assert.Equal((4u, false), (window.LayerIndexEnd, window.LayerIndexEndEnabled)); // collapsed at once
         window.LayerIndexStart = 3;
         Assert.Equal(3u, window.LayerIndexEnd);
         Assert.Equal(0.2f, window.LayerEndMM);
+        // The operation has the range as it changes, not only at OK.
+        Assert.Equal((3u, 3u), (control.Operation.LayerIndexStart, control.Operation.LayerIndexEnd));
+        window.LayerRangeSync = false;
+        Assert.True(window.LayerIndexEndEnabled);
 
         var changed = new List<string?>();
         ((System.ComponentModel.INotifyPropertyChanged)window).PropertyChanged += (_, e) => changed.Add(e.PropertyName);
@@ -106,8 +111,21 @@ public class ToolWindowTests
         Assert.Equal((Anchor.TopRight, 3, false), (control.Operation.Anchor, control.Operation.MarginTop, control.Operation.IsCutMove));
         Assert.Same(App.SlicerFile, control.Operation.SlicerFile);
         Assert.Single(OperationProfiles.GetProfiles(typeof(OperationMove)));
+        control.Operation.MarginTop = -10; // OK is gated by the loaded operation
+        Assert.False(window.ButtonOkEnabled);
 
         window.DeleteProfile();
         Assert.Empty(window.Profiles);
+    }
+
+    [AvaloniaFact]
+    public void The_blur_panel_shows_the_operation_of_a_loaded_profile()
+    {
+        var main = OpenMainWindow();
+        var control = (ToolBlurControl)main.CreateTool(typeof(ToolBlurControl))!;
+        var window = new ToolWindow(control.BaseOperation, control);
+        window.SelectedProfileItem = new OperationBlur { BlurOperation = BlurAlgorithm.Blur, Size = 7 };
+        Assert.Same(control.BaseOperation, control.Operation);
+        Assert.Equal((BlurAlgorithm.Blur, 7), (control.Operation!.BlurOperation, control.Operation.Size));
     }
 }

@@ -45,7 +45,17 @@ public partial class ToolWindow : GenericWindow
 
     public bool LayerRangeVisible { get; set => RaiseAndSetIfChanged(ref field, value); }
 
-    public bool LayerRangeSync { get; set => RaiseAndSetIfChanged(ref field, value); }
+    public bool LayerRangeSync
+    {
+        get;
+        set
+        {
+            if (!RaiseAndSetIfChanged(ref field, value)) return;
+            // Ticked, the range collapses to the start layer at once and the end can't be edited.
+            LayerIndexEndEnabled = !value;
+            LayerIndexEnd = LayerIndexEnd;
+        }
+    }
 
     public bool LayerIndexEndEnabled { get; set => RaiseAndSetIfChanged(ref field, value); }
 
@@ -60,6 +70,8 @@ public partial class ToolWindow : GenericWindow
         set
         {
             if (!RaiseAndSetIfChanged(ref field, value)) return;
+            // The operation has the range as it changes, so its panel shows what it will do.
+            ContentControl?.BaseOperation.LayerIndexStart = value;
             RaisePropertyChanged(nameof(LayerStartMM));
             RaisePropertyChanged(nameof(LayerRangeCountStr));
             // Reassigning End re-runs its clamping against the new Start; without this End could
@@ -80,6 +92,7 @@ public partial class ToolWindow : GenericWindow
             // becomes End 10, a count of 1.
             if(value < LayerIndexStart) value = LayerIndexStart;
             if (!RaiseAndSetIfChanged(ref field, value)) return;
+            ContentControl?.BaseOperation.LayerIndexEnd = value;
             RaisePropertyChanged(nameof(LayerEndMM));
             RaisePropertyChanged(nameof(LayerRangeCountStr));
         }

@@ -1,6 +1,7 @@
 using Avalonia;
 using Avalonia.Controls;
 using UVtools.Core.Operations;
+using UVtools.UI.Windows;
 
 namespace UVtools.UI.Controls.Tools;
 
@@ -17,5 +18,11 @@ public partial class ToolCalculatorControl : ToolControl
     public ToolCalculatorControl()
     {
         InitializeComponent();
+    }
+
+    public override void Callback(ToolWindow.Callbacks callback)
+    {
+        // A loaded profile gives the panel a new operation: it shows that one.
+        if (callback == ToolWindow.Callbacks.AfterLoadProfile) SetValue(OperationProperty, BaseOperation as OperationCalculator);
     }
 }

@@ -22,11 +22,6 @@ public partial class ToolMoveControl : ToolControl
         if (!ValidateSpawn()) return;
 
         InitializeComponent();
-
-        Operation.PropertyChanged += (sender, e) =>
-        {
-            if (e.PropertyName == nameof(Operation.IsWithinBoundary)) ParentWindow.ButtonOkEnabled = Operation.IsWithinBoundary;
-        };
     }
     
     public override void Callback(UVtools.UI.Windows.ToolWindow.Callbacks callback)
@@ -35,6 +30,11 @@ public partial class ToolMoveControl : ToolControl
         {
             case UVtools.UI.Windows.ToolWindow.Callbacks.Init:
             case UVtools.UI.Windows.ToolWindow.Callbacks.AfterLoadProfile:
+                // OK is gated by the operation the panel has now.
+                Operation.PropertyChanged += (sender, e) =>
+                {
+                    if (e.PropertyName == nameof(Operation.IsWithinBoundary)) ParentWindow.ButtonOkEnabled = Operation.IsWithinBoundary;
+                };
                 Operation.ROI = App.MainWindow.ROI.IsEmpty ? SlicerFile.BoundingRectangle : App.MainWindow.ROI;
                 break;
             case UVtools.UI.Windows.ToolWindow.Callbacks.ClearROI:

@@ -119,17 +119,27 @@ public sealed class OperationDynamicLayerHeight : Operation
     private int StackedLayers(float height) => (int)Math.Round(height / SlicerFile.LayerHeight);
 
     /// <summary>
-    /// The exposure of a layer of <paramref name="height"/> by the set type.
+    /// The exposure of a layer of <paramref name="height"/> by the set type; bottom layers keep the bottom
+    /// exposure unless <see cref="DifferentiateBottomExposures"/>.
     /// </summary>
     private float GetExposure(float height, bool bottom)
     {
         var stacked = StackedLayers(height);
         if (IsExposureSetTypeManual && ExposureTable.FirstOrDefault(item => Math.Abs(item.LayerHeight - height) < 0.0001f) is { } item)
             return bottom ? item.BottomExposure : item.Exposure;
+        if (bottom && !DifferentiateBottomExposures) return BottomExposure;
         var (exposure, step) = bottom ? (BottomExposure, BottomExposureStep) : (Exposure, ExposureStep);
         return (float)Math.Round(ExposureSetType == ExposureSetType.Multiplier
             ? exposure * (1 + (stacked - 1) * step)
             : exposure + (stacked - 1) * step, 2);
+    }
+
+    protected override void OnPropertyChanged(PropertyChangedEventArgs e)
+    {
+        base.OnPropertyChanged(e);
+        // The table follows the settings it is computed from.
+        if (e.PropertyName is nameof(MinimumLayerHeight) or nameof(MaximumLayerHeight) or nameof(ExposureSetType) or nameof(DifferentiateBottomExposures)
+            or nameof(BottomExposure) or nameof(Exposure) or nameof(BottomExposureStep) or nameof(ExposureStep)) RebuildAutoExposureTable();
     }
 
     /// <summary>
@@ -202,6 +212,7 @@ public sealed class OperationDynamicLayerHeight : Operation
     protected override void ExecuteInternally()
     {
         var maxStack = Math.Max(1, StackedLayers(MaximumLayerHeight));
+        var minStack = StackedLayers(MinimumLayerHeight);
         var result = new List<Layer>();
         var bottomStacks = 0;
         var index = (int)LayerIndexStart;
@@ -216,7 +227,8 @@ public sealed class OperationDynamicLayerHeight : Operation
                 var next = SlicerFile[(uint)(index + count)];
                 using var nextImage = next.LayerMat;
                 using var nextCompared = Compared(nextImage);
-                if (!AreAlike(firstCompared, nextCompared)) break;
+                // Layers always stack up to the minimum height.
+                if (count >= minStack && !AreAlike(firstCompared, nextCompared)) break;
                 var pixels = merged.GetDataByteSpan();
                 var nextPixels = nextImage.GetDataByteSpan();
                 for (int i = 0; i < pixels.Length; i++) pixels[i] = Math.Max(pixels[i], nextPixels[i]);
@@ -227,7 +239,7 @@ public sealed class OperationDynamicLayerHeight : Operation
             stack.PositionZ = SlicerFile[(uint)(index + count - 1)].PositionZ;
             var height = Layer.RoundHeight(count * SlicerFile.LayerHeight);
             if (height >= MinimumLayerHeight - 0.0001f)
-                stack.ExposureTime = GetExposure(height, DifferentiateBottomExposures && index < SlicerFile.BottomLayerCount);
+                stack.ExposureTime = GetExposure(height, index < SlicerFile.BottomLayerCount);
             if (ReconstructAntiAliasing && count > 1) CvInvoke.GaussianBlur(merged, merged, new Size(3, 3), 0);
             stack.LayerMat = merged;
             result.Add(stack);
