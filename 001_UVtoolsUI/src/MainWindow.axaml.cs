@@ -98,7 +98,7 @@ public partial class MainWindow : GenericWindow
     #region Pixel editor
 
     /// <summary>
-    /// While on, a click on the preview adds the selected pixel operation there (a right click removes).
+    /// While on, a click on the preview adds the selected pixel operation there (a right click removes on the brush, text and fill tabs).
     /// </summary>
     public bool IsPixelEditorActive { get; set => RaiseAndSetIfChanged(ref field, value); }
 

@@ -48,6 +48,7 @@ namespace SukiUI.Theme
                 box.InnerRightContent = e.NewValue is string unit
                     ? new TextBlock { Text = unit, FontSize = 10, Opacity = 0.7, VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(0, 0, 2, 0) }
                     : e.NewValue;
+                if (e.OldValue is not null) return;
                 box.Padding = new Thickness(6, 6, 2, 5);
                 // The spinner's template sets its buttons' size, so they are stacked once the template is there.
                 box.Loaded += (_, _) =>

@@ -32,6 +32,21 @@ public class LayerToolsTests
     }
 
     [Fact]
+    public void Gaussian_blur_reaches_as_far_as_its_size()
+    {
+        byte[] Row(int size)
+        {
+            var file = TestFiles.Create(1, (_, x, _) => x >= 10 ? (byte)200 : (byte)0);
+            new OperationBlur(file) { Size = size }.Execute();
+            using var mat = file[0].LayerMat;
+            return mat.GetDataByteSpan().Slice(5 * 20 + 7, 6).ToArray(); // x = 7 to 12 across the edge
+        }
+
+        Assert.Equal([0, 0, 48, 152, 200, 200], Row(3)); // one pixel each side
+        Assert.Equal([0, 14, 63, 137, 186, 200], Row(5)); // two
+    }
+
+    [Fact]
     public void Blur_refuses_an_even_size_where_its_kind_needs_odd()
     {
         var blur = new OperationBlur(TestFiles.Create()) { Size = 4, BlurOperation = BlurAlgorithm.GaussianBlur };
@@ -107,6 +122,14 @@ public class LayerToolsTests
         Assert.Equal(4 * 2, TestFiles.Pixels(2).Count(pixel => pixel > 0));
         Assert.Equal(6 * 4 - 4 * 2, TestFiles.Pixels(3).Count(pixel => pixel > 0));
         Assert.Equal(1.5f, file[3].ExposureTime);
+    }
+
+    [Fact]
+    public void Double_exposure_erodes_a_model_on_the_image_edge_only_inside()
+    {
+        var file = TestFiles.Create(2, (_, x, y) => x < 6 && y < 4 ? (byte)255 : (byte)0);
+        new OperationDoubleExposure(file) { LayerIndexStart = 1, FirstNormalErodeIterations = 1 }.Execute();
+        Assert.Equal(new Rectangle(0, 0, 5, 3), file[1].BoundingRectangle);
     }
 
     [AvaloniaFact]

@@ -39,6 +39,21 @@ public class PixelEditorTests
     }
 
     [AvaloniaFact]
+    public async Task An_anti_aliased_edge_blends_into_the_pixels_under_it()
+    {
+        var main = Open();
+        main.DrawingPixelDrawing.BrushShape = PixelDrawing.BrushShapeType.Circle;
+        main.DrawingPixelDrawing.BrushSize = 5;
+        main.AddDrawing(new Point(12, 4), true); // on the lit square: nothing there darkens
+        main.AddDrawing(new Point(3, 4), true); // on the dark: a soft edge
+        await main.ApplyDrawModificationsCommand.ExecuteAsync(null);
+
+        var layer = TestFiles.Pixels(0);
+        Assert.All(layer.Where((_, i) => i % 20 is >= 10 and < 16 && i / 20 is >= 2 and < 8), pixel => Assert.Equal(255, pixel));
+        Assert.Contains(layer.Take(20 * 10).Where((_, i) => i % 20 < 8), pixel => pixel is > 0 and < 255);
+    }
+
+    [AvaloniaFact]
     public async Task Fill_and_support_reach_the_region_and_the_plate()
     {
         var main = Open();

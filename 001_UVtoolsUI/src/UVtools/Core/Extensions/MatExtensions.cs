@@ -120,8 +120,8 @@ public static class MatExtensions
     }
 
     /// <summary>
-    /// Sets the pixels for which <paramref name="coverage"/>(x, y) gives the covered fraction to that
-    /// fraction of <paramref name="brightness"/>; anti-aliased, the fraction is taken over 4 x 4 samples a pixel.
+    /// Moves each pixel that <paramref name="inside"/>(x, y) covers from its value toward <paramref name="brightness"/>
+    /// by the covered fraction; anti-aliased, the fraction is taken over 4 x 4 samples a pixel.
     /// </summary>
     public static void Fill(this Mat mat, Rectangle bounds, byte brightness, bool antiAlias, Func<double, double, bool> inside)
     {
@@ -135,7 +135,7 @@ public static class MatExtensions
             for (int sy = 0; sy < samples; sy++)
             for (int sx = 0; sx < samples; sx++)
                 if (inside(x + (sx + 0.5) / samples, y + (sy + 0.5) / samples)) covered++;
-            if (covered > 0) data[y * mat.Step + x] = (byte)Math.Round(brightness * covered / (double)(samples * samples));
+            if (covered > 0) data[y * mat.Step + x] = (byte)Math.Round(data[y * mat.Step + x] + (brightness - data[y * mat.Step + x]) * covered / (double)(samples * samples));
         }
     }
 
