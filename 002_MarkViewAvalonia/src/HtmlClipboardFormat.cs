@@ -9,7 +9,7 @@ internal static class HtmlClipboardFormat
 {
     private static readonly DataFormat<byte[]> WindowsFormat = DataFormat.CreateBytesPlatformFormat("HTML Format");
     private static readonly DataFormat<string> MacOSFormat = DataFormat.CreateStringPlatformFormat("public.html");
-    private static readonly DataFormat<string> LinuxFormat = DataFormat.CreateStringPlatformFormat("text/html");
+    private static readonly DataFormat<byte[]> LinuxFormat = DataFormat.CreateBytesPlatformFormat("text/html");
 
     private const string HeaderFormat = "Version:0.9\r\nStartHTML:{0:D10}\r\nEndHTML:{1:D10}\r\nStartFragment:{2:D10}\r\nEndFragment:{3:D10}\r\n";
     private const string Prefix = "<html><body>\r\n<!--StartFragment-->";
@@ -32,7 +32,7 @@ internal static class HtmlClipboardFormat
         }
         else if (IsUnix)
         {
-            item.Set(LinuxFormat, html);
+            item.Set(LinuxFormat, Encoding.UTF8.GetBytes(html));
         }
     }
 
@@ -51,7 +51,7 @@ internal static class HtmlClipboardFormat
             return await transfer.TryGetValueAsync(MacOSFormat);
         }
 
-        return IsUnix ? await transfer.TryGetValueAsync(LinuxFormat) : null;
+        return IsUnix && await transfer.TryGetValueAsync(LinuxFormat) is { } bytes ? Encoding.UTF8.GetString(bytes) : null;
     }
 
     /// <summary>Wraps an HTML fragment using the Windows CF_HTML byte layout.</summary>

@@ -134,8 +134,8 @@ public partial class MarkdownViewer
             return;
         }
 
-        _smoothScroll = new SmoothScroll(_scrollViewer, () => target.TranslatePoint(default, _content) is { } position
-            ? Math.Clamp(position.Y, 0, Math.Max(0, _scrollViewer.Extent.Height - _scrollViewer.Viewport.Height))
+        _smoothScroll = new SmoothScroll(_scrollViewer, () => target.BoundsIn(_content) is { } bounds
+            ? Math.Clamp(bounds.Y, 0, Math.Max(0, _scrollViewer.Extent.Height - _scrollViewer.Viewport.Height))
             : null);
         _smoothScroll.Start(topLevel);
     }
@@ -208,9 +208,9 @@ public partial class MarkdownViewer
     {
         foreach (var entry in _document?.SelectionLayer.Entries ?? [])
         {
-            if (entry.TextBlock is not { IsEffectivelyVisible: true } text || this.TranslatePoint(point, text) is not { } local
-                || !new Rect(text.Bounds.Size).Contains(local)) continue;
-            var hit = text.TextLayout.HitTestPoint(local - new Point(text.Padding.Left, text.Padding.Top));
+            if (entry.TextBlock is not { IsEffectivelyVisible: true } text || text.BoundsIn(this) is not { } bounds
+                || !bounds.Contains(point)) continue;
+            var hit = text.TextLayout.HitTestPoint(point - bounds.Position - new Point(text.Padding.Left, text.Padding.Top));
             return entry.AbsStart + Math.Clamp(hit.TextPosition + (hit.IsTrailing ? 1 : 0), 0, entry.PlainText.Length);
         }
 

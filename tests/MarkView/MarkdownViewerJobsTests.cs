@@ -47,6 +47,27 @@ public class MarkdownViewerJobsTests
         session.ApplyPendingUpdate();
         Assert.True(session.IsCompleted);
         Assert.Equal(Texts(Show(markdown)), Texts(viewer));
+
+        // A stream that ends on an open construct ends as the text is.
+        session = viewer.StartStreaming("Some **bold");
+        Assert.Equal("Some bold", Texts(viewer));
+        session.Complete();
+        Assert.Equal("Some **bold", Texts(viewer));
+    }
+
+    [AvaloniaFact]
+    public async Task A_code_block_is_found_and_copied_as_its_fence()
+    {
+        var viewer = Show("Some ~~old~~ text.\n\n```cs\nhello\n```");
+        Assert.Equal(1, viewer.Find("hello"));
+        viewer.SelectAll();
+        Assert.EndsWith("hello", viewer.GetSelectedText().TrimEnd());
+        viewer.Select(5, viewer.Selection!.Value.End);
+        string? html = null;
+        viewer.CopyingToClipboard += (_, e) => (html, e.Cancel) = (e.Html, true);
+        await viewer.CopySelectionAsMarkdownAsync();
+        Assert.Equal("~~old~~ text.\n\n```cs\nhello\n```", viewer.GetSelectedMarkdown());
+        Assert.Contains("<del>", html);
     }
 
     [Fact]

@@ -92,8 +92,12 @@ public class MarkdownViewerTests
     {
         var alerts = Show("> [!WARNING]- Careful\n> Folded text.", viewer => viewer.UseAlertBlocks());
         var warning = Single(alerts, "markdown-alert-warning");
-        Assert.Contains("Careful", Text(warning));
+        Assert.Equal("Careful", Text(Single(alerts, "markdown-alert-title"))); // the title line only
+        Assert.Equal("Folded text.", Text(Single(alerts, "markdown-alert-content")));
         Assert.False(Single(alerts, "markdown-alert-content").IsVisible);
+
+        var figure = Show("^^^\nA picture.\n^^^ The caption text", viewer => viewer.UseFigures());
+        Assert.Contains("The caption text", Text(figure.Document!));
 
         var thinking = Show("<think>\nPondering.\n</think>\n\nAnswer.", viewer => viewer.UseThinkingBlocks());
         Assert.Contains("Pondering.", Text(Single(thinking, "markdown-thinking")));

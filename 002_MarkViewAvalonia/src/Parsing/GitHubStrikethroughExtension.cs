@@ -20,7 +20,13 @@ sealed class GitHubStrikethroughExtension : IMarkdownExtension
         emphasis.TryCreateEmphasisInlineList.Add(CreateStrikethrough);
     }
 
-    public void Setup(MarkdownPipeline pipeline, IMarkdownRenderer renderer) { }
+    public void Setup(MarkdownPipeline pipeline, IMarkdownRenderer renderer)
+    {
+        // The HTML renderer has no tag of its own for the tilde: it is <del>.
+        if (renderer.ObjectRenderers.FindExact<Markdig.Renderers.Html.Inlines.EmphasisInlineRenderer>() is not { } emphasis) return;
+        var getTag = emphasis.GetTag;
+        emphasis.GetTag = inline => inline is { DelimiterChar: '~', DelimiterCount: 2 } ? "del" : getTag(inline);
+    }
 
     /// <summary>
     /// A single tilde is given a delimiter count of 2 so it renders like standard "~~"

@@ -110,7 +110,7 @@ public class AvaloniaRenderer : RendererBase
             new AlertBlockRenderer(), new QuoteBlockRenderer(), new ListRenderer(), new TableRenderer(),
             new ThematicBreakRenderer(), new FooterBlockRenderer(), new CustomContainerRenderer(), new DefinitionListRenderer(),
             new DetailsBlockRenderer(), new ThinkingBlockRenderer(), new YamlFrontMatterBlockRenderer(), new FootnoteGroupRenderer(),
-            new HtmlAlignedBlockRenderer(),
+            new HtmlAlignedBlockRenderer(), new FigureCaptionRenderer(),
             new LiteralInlineRenderer(), new EmphasisInlineRenderer(), new LinkInlineRenderer(), new CodeInlineRenderer(),
             new AutolinkInlineRenderer(), new LineBreakInlineRenderer(), new HtmlInlineRenderer(), new HtmlEntityInlineRenderer(),
             new HtmlElementInlineRenderer(), new DelimiterInlineRenderer(), new FootnoteLinkRenderer(), new AbbreviationInlineRenderer(),

@@ -293,16 +293,17 @@ internal sealed partial class SelectionMarkdownWriter
     {
         switch (control)
         {
+            // A code block, though it keeps its code as copy text, is written as its fence.
+            case Border border when border.Classes.Contains("markdown-code-block"):
+                return CodeBlockToolbar.FindCode(border) is { } code && IsSelected(code, out var source)
+                    ? CodeFence(border, source)
+                    : string.Empty;
             // Controls with copy text are written from their stored embedded text and never from
             // their inner controls.
             case { } when MarkdownSelection.GetCopyText(control) is not null:
                 return IsSelected(control, out var raw) ? raw.EmbeddedText?[0] ?? string.Empty : string.Empty;
             case MarkdownSelectableTextBlock heading when IsSelected(heading, out var entry):
                 return HeadingPrefix(heading) + WriteTextBlock(entry);
-            case Border border when border.Classes.Contains("markdown-code-block"):
-                return CodeBlockToolbar.FindCode(border) is { } code && IsSelected(code, out var source)
-                    ? CodeFence(border, source)
-                    : string.Empty;
             case Panel list when list.Classes.Contains("markdown-list"):
                 return WriteList(list);
             case Grid grid when grid.Classes.Contains("markdown-table"):

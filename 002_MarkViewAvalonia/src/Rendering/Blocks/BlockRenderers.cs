@@ -2,11 +2,14 @@ using System.Text;
 using Avalonia.Controls.Documents;
 using Avalonia.Input.Platform;
 using Avalonia.Controls.Primitives;
+using Avalonia.LogicalTree;
 using Markdig.Extensions.Alerts;
+using Markdig.Extensions.Figures;
 using Markdig.Extensions.Footnotes;
 using Markdig.Extensions.Tables;
 using Markdig.Extensions.TaskLists;
 using Markdig.Syntax;
+using Markdig.Syntax.Inlines;
 using MarkView.Avalonia.Parsing;
 
 namespace MarkView.Avalonia.Rendering.Blocks;
@@ -57,15 +60,25 @@ internal static class CodeBlockToolbar
     /// The text block of the code in a rendered code block.
     /// </summary>
     public static Control? FindCode(Border border) =>
-        border.GetSelfAndVisualDescendants().OfType<TextBlock>().FirstOrDefault(text => text.Classes.Contains("markdown-code"));
+        border.GetSelfAndLogicalDescendants().OfType<TextBlock>().FirstOrDefault(text => text.Classes.Contains("markdown-code"));
+
+    /// <summary>
+    /// Two pages, the front one hollow.
+    /// </summary>
+    private static readonly Geometry CopyGlyph = Geometry.Parse("F0 M7,5 H19 V21 H7 Z M9,7 V19 H17 V7 Z M3,1 H14 V3 H5 V15 H3 Z");
 
     /// <summary>
     /// A button that copies <paramref name="code"/> to the clipboard.
     /// </summary>
     public static Button CreateCopyButton(string code)
     {
-        var button = new Button { Content = "Copy", HorizontalAlignment = HorizontalAlignment.Right, Padding = new Thickness(6, 2) };
+        var button = new Button
+        {
+            Content = new CopyIcon { Data = CopyGlyph, Width = 14, Height = 14 }, HorizontalAlignment = HorizontalAlignment.Right, Padding = new Thickness(6, 4)
+        };
         button.Classes.Add("markdown-code-copy");
+        ToolTip.SetTip(button, "Copy");
+        AutomationProperties.SetName(button, "Copy");
         button.Click += async (_, _) =>
         {
             if (TopLevel.GetTopLevel(button)?.Clipboard is { } clipboard) await clipboard.SetValueAsync(global::Avalonia.Input.DataFormat.Text, code);
@@ -98,6 +111,17 @@ public sealed class CodeBlockRenderer : AvaloniaObjectRenderer<CodeBlock>
         if (!string.IsNullOrEmpty(language)) border.Classes.Add("language-" + language);
         MarkdownSelection.SetCopyText(border, code);
         renderer.WriteBlock(border);
+    }
+}
+
+/// <summary>
+/// A figure's caption (the figures extension): its text, as a paragraph.
+/// </summary>
+public sealed class FigureCaptionRenderer : AvaloniaObjectRenderer<FigureCaption>
+{
+    protected override void Write(AvaloniaRenderer renderer, FigureCaption obj)
+    {
+        if (obj.Inline?.FirstChild is { } first) ParagraphRenderer.Write(renderer, first);
     }
 }
 
@@ -165,7 +189,7 @@ public sealed class TableRenderer : AvaloniaObjectRenderer<Table>
                 var content = new StackPanel();
                 var border = new Border
                 {
-                    Child = content, BorderBrush = Brushes.Gray, BorderThickness = new Thickness(0.5), Padding = new Thickness(6, 3),
+                    Child = content, BorderBrush = Brushes.Gray, BorderThickness = new Thickness(1), Padding = new Thickness(6, 3),
                     Background = row.IsHeader ? new SolidColorBrush(Colors.Gray, 0.15) : null
                 };
                 border.Classes.Add("markdown-table-cell");
@@ -215,18 +239,25 @@ public sealed class AlertBlockRenderer : AvaloniaObjectRenderer<AlertBlock>
         header.Classes.Add("markdown-alert-title");
         var content = new StackPanel { Spacing = 8 };
         content.Classes.Add("markdown-alert-content");
-        renderer.Push(content);
-        renderer.WriteChildren(obj);
-        renderer.Pop();
-
         var extended = obj as ExtendedAlertBlock;
-        if (extended?.HasTitle == true && content.Children.FirstOrDefault() is TextBlock { Inlines: { } titleInlines } first)
+        renderer.Push(content);
+        if (extended?.HasTitle == true && obj.FirstOrDefault() is ParagraphBlock { Inline.FirstChild: { } first })
         {
-            // The title is the first line of the alert's content.
-            content.Children.Remove(first);
-            foreach (var inline in titleInlines.ToList()) { titleInlines.Remove(inline); header.Inlines!.Add(inline); }
+            // The title is the first line of the alert's first paragraph; the lines after it stay in the content.
+            var inline = first;
+            renderer.Push(header.Inlines);
+            for (; inline is not null and not LineBreakInline; inline = inline.NextSibling) renderer.Write(inline);
+            renderer.Pop();
+            if (inline?.NextSibling is { } rest) ParagraphRenderer.Write(renderer, rest);
+            foreach (var block in obj.Skip(1)) renderer.Write(block);
         }
-        else header.Inlines!.Add(new Run(title));
+        else
+        {
+            renderer.WriteChildren(obj);
+            header.Inlines!.Add(new Run(title));
+        }
+
+        renderer.Pop();
 
         var section = new StackPanel { Spacing = 6 };
         section.Children.Add(header);
