@@ -135,7 +135,8 @@ public static class MatExtensions
             for (int sy = 0; sy < samples; sy++)
             for (int sx = 0; sx < samples; sx++)
                 if (inside(x + (sx + 0.5) / samples, y + (sy + 0.5) / samples)) covered++;
-            if (covered > 0) data[y * mat.Step + x] = (byte)Math.Round(data[y * mat.Step + x] + (brightness - data[y * mat.Step + x]) * covered / (double)(samples * samples));
+            ref var pixel = ref data[y * mat.Step + x];
+            if (covered > 0) pixel = (byte)Math.Round(pixel + (brightness - pixel) * covered / (double)(samples * samples));
         }
     }
 
