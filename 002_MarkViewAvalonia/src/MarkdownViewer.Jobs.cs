@@ -1,6 +1,7 @@
 using Avalonia.Input;
 using Avalonia.Input.Platform;
 using Avalonia.Interactivity;
+using Avalonia.LogicalTree;
 using Markdig.Extensions.TaskLists;
 using MarkView.Avalonia.Extensions;
 using MarkView.Avalonia.Rendering;
@@ -250,11 +251,12 @@ public partial class MarkdownViewer
         _document is null ? string.Empty : SelectionMarkdownWriter.Write(_document.SelectionLayer, _document.RootPanel, null, Markdown);
 
     /// <summary>
-    /// The selection as plain text, a line a text block.
+    /// The selection as plain text, a line a shown text block; an embedded control gives its copy text, and the text inside it no line of its own.
     /// </summary>
     public string GetSelectedText() => _document?.SelectionLayer.SelectedRange is not { } range ? string.Empty
-        : string.Join("\n", _document.SelectionLayer.Entries.Where(entry => entry.AbsEnd > range.Start && entry.AbsStart < range.End)
-            .Select(entry => entry.PlainText[Math.Max(0, range.Start - entry.AbsStart)..Math.Min(entry.PlainText.Length, range.End - entry.AbsStart)]));
+        : string.Join("\n", _document.SelectionLayer.Entries.Where(entry => entry.AbsEnd > range.Start && entry.AbsStart < range.End
+                && !_document.SelectionLayer.IsHidden(entry) && !entry.Element.GetLogicalAncestors().OfType<TextBlock>().Any())
+            .Select(entry => SelectionMarkdownWriter.RawText(entry, Math.Max(0, range.Start - entry.AbsStart), Math.Min(entry.PlainText.Length, range.End - entry.AbsStart))));
 
     /// <summary>
     /// Copies the selection as plain text, after <see cref="CopyingToClipboard"/>.
@@ -415,7 +417,12 @@ public partial class MarkdownViewer
 
         public IReadOnlyList<FindMatch> Matches { get; private set; } = [];
 
-        public HighlightLayer() => IsHitTestVisible = false;
+        public HighlightLayer()
+        {
+            IsHitTestVisible = false;
+            // The highlights follow the text when the layout moves it (a fold, a resize, an image loaded).
+            LayoutUpdated += (_, _) => InvalidateVisual();
+        }
 
         public void Show(IReadOnlyList<FindMatch> matches)
         {

@@ -53,6 +53,19 @@ public class MarkdownViewerJobsTests
         Assert.Equal("Some bold", Texts(viewer));
         session.Complete();
         Assert.Equal("Some **bold", Texts(viewer));
+
+        // An open code fence already shows as code: no closer is added to its last line.
+        viewer.StartStreaming("```python\nunclosed fence");
+        Assert.Equal("unclosed fence", Controls(viewer).OfType<TextBlock>().Single(text => text.Classes.Contains("markdown-code")).Text);
+    }
+
+    [AvaloniaFact]
+    public void A_text_copy_holds_what_the_reader_sees()
+    {
+        var viewer = Show("# Alpha Heading\n\n> [!NOTE]-\n> Folded.\n\nThe HTML word is here. ![A cat](cat.png)\n\n*[HTML]: Hyper Text");
+        viewer.Pipeline = Markdig.MarkdownExtensions.UseAbbreviations(new Markdig.MarkdownPipelineBuilder().UseExtendedAlertBlocks()).Build();
+        viewer.SelectAll();
+        Assert.Equal("Alpha Heading\nNote\nThe HTML word is here. A cat", viewer.GetSelectedText());
     }
 
     [AvaloniaFact]

@@ -16,9 +16,9 @@ public class MarkdownSelectableTextBlock : StyledInlinesTextBlock
 
     /// <summary>
     /// The plain text of inlines, as selection counts it: a line break is <see cref="Environment.NewLine"/>,
-    /// an embedded control one character.
+    /// an embedded control one character, whose copy text goes into <paramref name="embedded"/> at its index.
     /// </summary>
-    public static string ExtractPlainText(InlineCollection? inlines)
+    public static string ExtractPlainText(InlineCollection? inlines, Dictionary<int, string>? embedded = null)
     {
         var text = new System.Text.StringBuilder();
         void Append(InlineCollection collection)
@@ -29,7 +29,9 @@ public class MarkdownSelectableTextBlock : StyledInlinesTextBlock
                 {
                     case Run run: text.Append(run.Text); break;
                     case LineBreak: text.Append(Environment.NewLine); break;
-                    case InlineUIContainer: text.Append('\uFFFC'); break;
+                    case InlineUIContainer container:
+                        embedded?.Add(text.Length, container.Child is { } child ? MarkdownSelection.GetCopyText(child) ?? string.Empty : string.Empty);
+                        text.Append('\uFFFC'); break;
                     case Span span: Append(span.Inlines); break;
                 }
             }

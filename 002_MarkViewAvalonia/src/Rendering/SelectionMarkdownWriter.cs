@@ -101,7 +101,7 @@ internal sealed partial class SelectionMarkdownWriter
         return EscapeLineStarts(WriteEntryInlines(entry, start, end));
     }
 
-    private static string RawText(IndexEntry entry, int start, int end)
+    internal static string RawText(IndexEntry entry, int start, int end)
     {
         var sb = new StringBuilder();
         for (var i = start; i < end; i++)

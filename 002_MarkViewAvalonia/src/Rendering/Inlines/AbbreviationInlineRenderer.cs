@@ -13,6 +13,7 @@ public sealed class AbbreviationInlineRenderer : AvaloniaObjectRenderer<Abbrevia
         var text = new TextBlock { Text = label };
         text.Classes.Add("markdown-abbr");
         renderer.ApplyTheme(text, "MarkdownAbbreviationTheme");
+        MarkdownSelection.SetCopyText(text, label);
         // No tooltip is set for an empty expansion.
         if (!string.IsNullOrEmpty(expansion))
             ToolTip.SetTip(text, expansion);
