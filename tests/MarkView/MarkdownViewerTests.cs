@@ -122,6 +122,11 @@ public class MarkdownViewerTests
 
             viewer.UseFenceRenderer("DEMO", (code, _) => new TextBlock { Text = "own " + code });
             Assert.Equal("own hello", Text(Single(viewer, "markdown-fence-demo")));
+            // A selection that takes part of the text before it copies the fence as its source.
+            viewer.Markdown = "Intro.\n\n" + markdown;
+            viewer.SelectAll();
+            viewer.Select(2, viewer.Selection!.Value.End);
+            Assert.Equal("tro.\n\n" + markdown, viewer.GetSelectedMarkdown());
             Assert.Equal("default hello", Text(Single(Show(markdown), "markdown-fence-demo")));
 
             // Another language stays code.
