@@ -68,7 +68,7 @@ public partial class MarkdownViewer
         var lightbox = Lightbox = new ImageLightbox(picture, this);
         lightbox.CloseRequested += CloseLightbox;
         lightbox.SaveRequested += () => RaiseEvent(new SavingImageEventArgs(
-            (picture.Parent as Control)?.Tag is string url ? Path.GetFileName(url) : "image", ImageExport.GetFormats(source),
+            ImageExport.GetFileName(picture) ?? ImageExport.DefaultFileName, ImageExport.GetFormats(source),
             (format, stream) => ImageExport.WriteAsync(source, ImageZoom.GetBackground(picture), format, stream)) { RoutedEvent = SavingImageEvent });
         lightbox.KeyDown += (_, e) =>
         {

@@ -316,4 +316,24 @@ public class MarkdownViewerPointerTests
         window.KeyPressQwerty(Avalonia.Input.PhysicalKey.Escape, Avalonia.Input.RawInputModifiers.None);
         Assert.Null(viewer.Lightbox);
     }
+    [AvaloniaFact]
+    public async Task The_lightbox_save_suggests_the_name_of_the_image_file()
+    {
+        var viewer = new MarkdownViewer();
+        viewer.ImageLoaders.Add(new Loader());
+        viewer.Markdown = "![inline](data:image/png;base64,iVBORw0KGgo/AAAA) ![file](pic%20one.png?v=2)";
+        var window = new Window { Content = viewer, Width = 600, Height = 400 };
+        window.Show();
+        await Task.Delay(50);
+        Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+        var names = new List<string>();
+        viewer.SavingImage += (_, e) => names.Add(e.SuggestedFileName);
+
+        foreach (var image in viewer.Document!.GetVisualDescendants().OfType<MarkdownImage>().ToList())
+        {
+            viewer.OpenLightbox((Image)image.Child!);
+            window.KeyPressQwerty(Avalonia.Input.PhysicalKey.S, Avalonia.Input.RawInputModifiers.Control);
+        }
+        Assert.Equal(["image", "pic one"], names);
+    }
 }

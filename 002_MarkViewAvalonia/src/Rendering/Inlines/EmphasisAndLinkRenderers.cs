@@ -61,6 +61,7 @@ public sealed class MarkdownImage : Border
             _ => (Stretch.Uniform, StretchDirection.DownOnly)
         };
         Tag = url;
+        ImageExport.SetFileName(_image, ImageExport.FileNameFromUrl(url));
         Child = _image;
         Cursor = ZoomCursor.Instance;
         Tapped += (_, e) =>
