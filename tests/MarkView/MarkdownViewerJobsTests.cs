@@ -297,27 +297,7 @@ public class MarkdownViewerPointerTests
     }
 
     [AvaloniaFact]
-    public async Task A_tapped_image_opens_in_the_lightbox_and_escape_closes_it()
-    {
-        var viewer = new MarkdownViewer();
-        viewer.ImageLoaders.Add(new Loader());
-        viewer.Markdown = "![picture](any)";
-        var window = new Window { Content = viewer, Width = 600, Height = 400 };
-        window.Show();
-        await Task.Delay(50);
-        Avalonia.Threading.Dispatcher.UIThread.RunJobs();
-
-        var image = viewer.Document!.GetVisualDescendants().OfType<MarkdownImage>().Single();
-        var center = image.TranslatePoint(new Point(image.Bounds.Width / 2, image.Bounds.Height / 2), window)!.Value;
-        window.MouseDown(center, Avalonia.Input.MouseButton.Left);
-        window.MouseUp(center, Avalonia.Input.MouseButton.Left);
-        Assert.NotNull(viewer.Lightbox);
-
-        window.KeyPressQwerty(Avalonia.Input.PhysicalKey.Escape, Avalonia.Input.RawInputModifiers.None);
-        Assert.Null(viewer.Lightbox);
-    }
-    [AvaloniaFact]
-    public async Task The_lightbox_save_suggests_the_name_of_the_image_file()
+    public async Task A_tapped_image_opens_in_the_lightbox_saves_under_its_file_name_and_escape_closes_it()
     {
         var viewer = new MarkdownViewer();
         viewer.ImageLoaders.Add(new Loader());
@@ -329,11 +309,19 @@ public class MarkdownViewerPointerTests
         var names = new List<string>();
         viewer.SavingImage += (_, e) => names.Add(e.SuggestedFileName);
 
-        foreach (var image in viewer.Document!.GetVisualDescendants().OfType<MarkdownImage>().ToList())
-        {
-            viewer.OpenLightbox((Image)image.Child!);
-            window.KeyPressQwerty(Avalonia.Input.PhysicalKey.S, Avalonia.Input.RawInputModifiers.Control);
-        }
+        var images = viewer.Document!.GetVisualDescendants().OfType<MarkdownImage>().ToList();
+        var center = images[0].TranslatePoint(new Point(images[0].Bounds.Width / 2, images[0].Bounds.Height / 2), window)!.Value;
+        window.MouseDown(center, Avalonia.Input.MouseButton.Left);
+        window.MouseUp(center, Avalonia.Input.MouseButton.Left);
+        Assert.NotNull(viewer.Lightbox);
+        window.KeyPressQwerty(Avalonia.Input.PhysicalKey.S, Avalonia.Input.RawInputModifiers.Control);
+
+        window.KeyPressQwerty(Avalonia.Input.PhysicalKey.Escape, Avalonia.Input.RawInputModifiers.None);
+        Assert.Null(viewer.Lightbox);
+
+        // The save suggests the file name without its query and extension, decoded; a data URL gives "image".
+        viewer.OpenLightbox((Image)images[1].Child!);
+        window.KeyPressQwerty(Avalonia.Input.PhysicalKey.S, Avalonia.Input.RawInputModifiers.Control);
         Assert.Equal(["image", "pic one"], names);
     }
 }
