@@ -1,4 +1,5 @@
 using Avalonia.Headless.XUnit;
+using Avalonia.Threading;
 using UVtools.Core.Managers;
 using UVtools.Core.Operations;
 using UVtools.UI;
@@ -110,11 +111,16 @@ public class CalculatorAndCalibratorTests
         TestFiles.RunTool<CalibrateGrayscaleControl>(control =>
         {
             var operation = control.Operation!;
+            operation.BrightnessMaxPercentage = 50; // no divisions: OK is disabled
+            Assert.False(control.ParentWindow!.ButtonOkEnabled);
             (operation.BottomLayers, operation.InterfaceLayers, operation.NormalLayers) = (1, 2, 3);
             (operation.BrightnessMinPercentage, operation.BrightnessMaxPercentage, operation.BrightnessStepPercentage) = (100, 250, 50);
             (operation.OuterMargin, operation.InnerMargin) = (0, 5);
             (operation.EnableText, operation.EnableDivisions, operation.AntiAlias) = (false, false, false);
             Assert.Equal((4, 90.0), (operation.Divisions, operation.DivisionsSteps));
+            Thread.Sleep(100);
+            Dispatcher.UIThread.RunJobs(); // the preview is drawn 20 ms after the last change
+            Assert.True(control.ParentWindow.ButtonOkEnabled && control.PreviewImage is not null);
         });
 
         var result = App.SlicerFile!;
