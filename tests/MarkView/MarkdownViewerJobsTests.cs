@@ -71,7 +71,7 @@ public class MarkdownViewerJobsTests
     [AvaloniaFact]
     public async Task A_code_block_is_found_and_copied_as_its_fence()
     {
-        var viewer = Show("Some ~~old~~ text.\n\n```cs\nhello\n```");
+        var viewer = Show("Some ~~old~~ text.\n\n- [x] done\n  - sub\n\n```cs\nhello\n```");
         Assert.Equal(1, viewer.Find("hello"));
         viewer.SelectAll();
         Assert.EndsWith("hello", viewer.GetSelectedText().TrimEnd());
@@ -79,7 +79,9 @@ public class MarkdownViewerJobsTests
         string? html = null;
         viewer.CopyingToClipboard += (_, e) => (html, e.Cancel) = (e.Html, true);
         await viewer.CopySelectionAsMarkdownAsync();
-        Assert.Equal("~~old~~ text.\n\n```cs\nhello\n```", viewer.GetSelectedMarkdown());
+        var markdown = viewer.GetSelectedMarkdown();
+        Assert.StartsWith("~~old~~ text.\n\n- [x]", markdown);
+        Assert.EndsWith("done\n  - sub\n\n```cs\nhello\n```", markdown); // the nested list stays under the task's text
         Assert.Contains("<del>", html);
     }
 

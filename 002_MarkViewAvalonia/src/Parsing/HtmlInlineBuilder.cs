@@ -11,7 +11,7 @@ internal static partial class HtmlInlineBuilder
     /// Accepts one to five digits with an optional px suffix, so "120px" gives 120 while "50%" or
     /// "1.5" gives no size.
     /// </summary>
-    [System.Text.RegularExpressions.GeneratedRegex("^\\s*(?<value>\\d{1,5})(?:px)?\\s*$", System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.CultureInvariant)]
+    [System.Text.RegularExpressions.GeneratedRegex("^\\s*(?<value>[0-9]{1,5})(?:px)?\\s*$", System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.CultureInvariant)]
     private static partial Regex PixelsRegex();
 
     public static ContainerInline? Build(IReadOnlyList<HtmlToken> tokens)

@@ -375,9 +375,10 @@ internal sealed partial class SelectionMarkdownWriter
             if (item.Children.OfType<Panel>().FirstOrDefault(p => Grid.GetColumn(p) == 1) is not { } content) continue;
             var itemText = WriteBlocks(content.Children, separator);
             if (itemText.Length == 0) continue;
-            // A list item starts with its marker; continuation lines align with the text.
+            // A list item starts with its marker; continuation lines align with the text after the
+            // list marker (a task box is part of that text).
             var marker = ListMarker(item);
-            markers.Add(marker + " " + Indent(itemText, marker.Length + 1));
+            markers.Add(marker + " " + Indent(itemText, marker.Split(' ')[0].Length + 1));
         }
         return string.Join(separator, markers);
     }
