@@ -62,13 +62,16 @@ public sealed class ImageBoxOverlayCollection : Collection<ImageBoxOverlay>, INo
         // Remembers whether the old contents were non-empty, so that replacing an empty collection
         // with nothing raises no event.
         var hadItems = Items.Count > 0;
+        // The replacement is read before the clear, so a lazy filter over this collection still
+        // sees the old overlays.
+        var replacement = new List<ImageBoxOverlay>(overlays);
         DetachAll();
         Items.Clear();
 
         var changed = false;
         try
         {
-            foreach (var overlay in overlays)
+            foreach (var overlay in replacement)
             {
                 Attach(overlay);
                 Items.Add(overlay);

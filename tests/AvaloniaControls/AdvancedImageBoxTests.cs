@@ -170,10 +170,12 @@ public class ImageBoxOverlayCollectionTests
     {
         var (box, events) = CreateBox();
         box.Overlays.AddRange([new ImageBoxLineOverlay(), new ImageBoxLineOverlay()]);
+        box.Overlays.ReplaceAll(box.Overlays.Take(1)); // a lazy subset of its own overlays
+        Assert.Single(box.Overlays);
         box.Overlays.ReplaceAll([new ImageBoxMarkerOverlay()]);
         box.Overlays.ReplaceAll([]);
         box.Overlays.ReplaceAll([]);
-        Assert.Equal([NotifyCollectionChangedAction.Reset, NotifyCollectionChangedAction.Reset, NotifyCollectionChangedAction.Reset], events);
+        Assert.Equal(Enumerable.Repeat(NotifyCollectionChangedAction.Reset, 4), events);
         Assert.Throws<ArgumentException>(() => box.Overlays.AddRange(box.Overlays));
         Assert.Throws<ArgumentException>(() => box.Overlays.ReplaceAll(box.Overlays));
     }
