@@ -118,8 +118,8 @@ public class CalculatorAndCalibratorTests
             (operation.OuterMargin, operation.InnerMargin) = (0, 5);
             (operation.EnableText, operation.EnableDivisions, operation.AntiAlias) = (false, false, false);
             Assert.Equal((4, 90.0), (operation.Divisions, operation.DivisionsSteps));
-            Thread.Sleep(100);
-            Dispatcher.UIThread.RunJobs(); // the preview is drawn 20 ms after the last change
+            // The preview is drawn 20 ms after the last change.
+            for (var wait = 0; wait < 100 && control.PreviewImage is null; wait++, Thread.Sleep(20)) Dispatcher.UIThread.RunJobs();
             Assert.True(control.ParentWindow.ButtonOkEnabled && control.PreviewImage is not null);
         });
 
