@@ -11,14 +11,14 @@ namespace CompiledAvaloniaXaml
     // Property accessors for compiled bindings
     internal partial class XamlIlHelpers
     {
-        public static Avalonia.Data.Core.IPropertyInfo jbs()
+        public static Avalonia.Data.Core.IPropertyInfo MainIssueType_PropertyInfo()
         {
         // The first call builds the accessor and stores it, and every later call returns that same
         // instance, so bindings share one descriptor. No lock is taken, so two first calls racing
         // on different threads could each build one.
-        if(eck!=null)return eck;
-            return eck = new Avalonia.Data.Core.ClrPropertyInfo("Type",
-                jbq, jbr,
+        if(MainIssueType_PropertyInfoCache!=null)return MainIssueType_PropertyInfoCache;
+            return MainIssueType_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("Type",
+                MainIssueType_Get, MainIssueType_Set,
                 typeof(global::UVtools.Core.Layers.MainIssue.IssueType));
         }
         /// <summary>
@@ -31,10 +31,10 @@ namespace CompiledAvaloniaXaml
         /// A null setter makes LayerInfoString read-only to bindings, so a TwoWay binding on it
         /// cannot write back.
         /// </summary>
-        public static Avalonia.Data.Core.IPropertyInfo jbu()
+        public static Avalonia.Data.Core.IPropertyInfo MainIssueLayerInfoString_PropertyInfo()
         {
-        if(ecl!=null)return ecl;
-            return ecl = new Avalonia.Data.Core.ClrPropertyInfo("LayerInfoString",
+        if(MainIssueLayerInfoString_PropertyInfoCache!=null)return MainIssueLayerInfoString_PropertyInfoCache;
+            return MainIssueLayerInfoString_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("LayerInfoString",
                 MainIssueLayerInfoString_Get, null,
                 typeof(string));
         }
@@ -47,13 +47,13 @@ namespace CompiledAvaloniaXaml
         /// </summary>
         static void MainIssueArea_Set(object target, object value)
             =>((global::UVtools.Core.Layers.MainIssue)target).Area=(double)value!;
-        public static Avalonia.Data.Core.IPropertyInfo jbx()
+        public static Avalonia.Data.Core.IPropertyInfo MainIssueArea_PropertyInfo()
         {
-        if(ecm!=null)return ecm;
+        if(MainIssueArea_PropertyInfoCache!=null)return MainIssueArea_PropertyInfoCache;
             // The name string must match the real property name, because the binding system uses
             // it to identify the member. The declared type must match the type the getter returns
             // and the setter unboxes.
-            return ecm = new Avalonia.Data.Core.ClrPropertyInfo("Area",
+            return MainIssueArea_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("Area",
                 MainIssueArea_Get, MainIssueArea_Set,
                 typeof(double));
         }
@@ -64,100 +64,100 @@ namespace CompiledAvaloniaXaml
         /// </summary>
         static void MainWindowSuggestions_Set(object target, object value)
             =>((global::UVtools.UI.MainWindow)target).Suggestions=(global::UVtools.Core.Suggestions.Suggestion[])value!;
-        public static Avalonia.Data.Core.IPropertyInfo jca()
+        public static Avalonia.Data.Core.IPropertyInfo MainWindowSuggestions_PropertyInfo()
         {
-        if(ecn!=null)return ecn;
-            return ecn = new Avalonia.Data.Core.ClrPropertyInfo("Suggestions",
+        if(MainWindowSuggestions_PropertyInfoCache!=null)return MainWindowSuggestions_PropertyInfoCache;
+            return MainWindowSuggestions_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("Suggestions",
                 MainWindowSuggestions_Get, MainWindowSuggestions_Set,
                 typeof(global::UVtools.Core.Suggestions.Suggestion[]));
         }
         static object MainWindowApplySuggestionsClickedCommand_Get(object target)
             =>((global::UVtools.UI.MainWindow)target).ApplySuggestionsClickedCommand;
-        public static Avalonia.Data.Core.IPropertyInfo jcc()
+        public static Avalonia.Data.Core.IPropertyInfo MainWindowApplySuggestionsClickedCommand_PropertyInfo()
         {
-        if(eco!=null)return eco;
-            return eco = new Avalonia.Data.Core.ClrPropertyInfo("ApplySuggestionsClickedCommand",
+        if(MainWindowApplySuggestionsClickedCommand_PropertyInfoCache!=null)return MainWindowApplySuggestionsClickedCommand_PropertyInfoCache;
+            return MainWindowApplySuggestionsClickedCommand_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("ApplySuggestionsClickedCommand",
                 MainWindowApplySuggestionsClickedCommand_Get, null,
                 typeof(CommunityToolkit.Mvvm.Input.IAsyncRelayCommand));
         }
         static object MainWindowConfigureSuggestionsClickedCommand_Get(object target)
             =>((global::UVtools.UI.MainWindow)target).ConfigureSuggestionsClickedCommand;
-        public static Avalonia.Data.Core.IPropertyInfo jce()
+        public static Avalonia.Data.Core.IPropertyInfo MainWindowConfigureSuggestionsClickedCommand_PropertyInfo()
         {
-        if(ecp!=null)return ecp;
-            return ecp = new Avalonia.Data.Core.ClrPropertyInfo("ConfigureSuggestionsClickedCommand",
+        if(MainWindowConfigureSuggestionsClickedCommand_PropertyInfoCache!=null)return MainWindowConfigureSuggestionsClickedCommand_PropertyInfoCache;
+            return MainWindowConfigureSuggestionsClickedCommand_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("ConfigureSuggestionsClickedCommand",
                 MainWindowConfigureSuggestionsClickedCommand_Get, null,
                 typeof(CommunityToolkit.Mvvm.Input.IAsyncRelayCommand));
         }
         static object MainWindowSuggestionsAvailable_Get(object target)
             =>((global::UVtools.UI.MainWindow)target).SuggestionsAvailable;
-        public static Avalonia.Data.Core.IPropertyInfo jcg()
+        public static Avalonia.Data.Core.IPropertyInfo MainWindowSuggestionsAvailable_PropertyInfo()
         {
-        if(ecq!=null)return ecq;
-            return ecq = new Avalonia.Data.Core.ClrPropertyInfo("SuggestionsAvailable",
+        if(MainWindowSuggestionsAvailable_PropertyInfoCache!=null)return MainWindowSuggestionsAvailable_PropertyInfoCache;
+            return MainWindowSuggestionsAvailable_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("SuggestionsAvailable",
                 MainWindowSuggestionsAvailable_Get, null,
                 typeof(System.Collections.ObjectModel.RangeObservableCollection<global::UVtools.Core.Suggestions.Suggestion>));
         }
         static object SuggestionMessage_Get(object target)
             =>((global::UVtools.Core.Suggestions.Suggestion)target).Message;
-        public static Avalonia.Data.Core.IPropertyInfo jci()
+        public static Avalonia.Data.Core.IPropertyInfo SuggestionMessage_PropertyInfo()
         {
-        if(ecr!=null)return ecr;
-            return ecr = new Avalonia.Data.Core.ClrPropertyInfo("Message",
+        if(SuggestionMessage_PropertyInfoCache!=null)return SuggestionMessage_PropertyInfoCache;
+            return SuggestionMessage_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("Message",
                 SuggestionMessage_Get, null,
                 typeof(string));
         }
         static object SuggestionToolTip_Get(object target)
             =>((global::UVtools.Core.Suggestions.Suggestion)target).ToolTip;
-        public static Avalonia.Data.Core.IPropertyInfo jck()
+        public static Avalonia.Data.Core.IPropertyInfo SuggestionToolTip_PropertyInfo()
         {
-        if(ecs!=null)return ecs;
-            return ecs = new Avalonia.Data.Core.ClrPropertyInfo("ToolTip",
+        if(SuggestionToolTip_PropertyInfoCache!=null)return SuggestionToolTip_PropertyInfoCache;
+            return SuggestionToolTip_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("ToolTip",
                 SuggestionToolTip_Get, null,
                 typeof(string));
         }
         static object MainWindowApplySuggestionClickedCommand_Get(object target)
             =>((global::UVtools.UI.MainWindow)target).ApplySuggestionClickedCommand;
-        public static Avalonia.Data.Core.IPropertyInfo jcm()
+        public static Avalonia.Data.Core.IPropertyInfo MainWindowApplySuggestionClickedCommand_PropertyInfo()
         {
-        if(ect!=null)return ect;
-            return ect = new Avalonia.Data.Core.ClrPropertyInfo("ApplySuggestionClickedCommand",
+        if(MainWindowApplySuggestionClickedCommand_PropertyInfoCache!=null)return MainWindowApplySuggestionClickedCommand_PropertyInfoCache;
+            return MainWindowApplySuggestionClickedCommand_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("ApplySuggestionClickedCommand",
                 MainWindowApplySuggestionClickedCommand_Get, null,
                 typeof(CommunityToolkit.Mvvm.Input.IAsyncRelayCommand<object>));
         }
         static object SuggestionIsInformativeOnly_Get(object target)
             =>((global::UVtools.Core.Suggestions.Suggestion)target).IsInformativeOnly;
-        public static Avalonia.Data.Core.IPropertyInfo jco()
+        public static Avalonia.Data.Core.IPropertyInfo SuggestionIsInformativeOnly_PropertyInfo()
         {
-        if(ecu!=null)return ecu;
-            return ecu = new Avalonia.Data.Core.ClrPropertyInfo("IsInformativeOnly",
+        if(SuggestionIsInformativeOnly_PropertyInfoCache!=null)return SuggestionIsInformativeOnly_PropertyInfoCache;
+            return SuggestionIsInformativeOnly_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("IsInformativeOnly",
                 SuggestionIsInformativeOnly_Get, null,
                 typeof(bool));
         }
         static object SuggestionInformationUrl_Get(object target)
             =>((global::UVtools.Core.Suggestions.Suggestion)target).InformationUrl;
-        public static Avalonia.Data.Core.IPropertyInfo jcq()
+        public static Avalonia.Data.Core.IPropertyInfo SuggestionInformationUrl_PropertyInfo()
         {
-        if(ecv!=null)return ecv;
-            return ecv = new Avalonia.Data.Core.ClrPropertyInfo("InformationUrl",
+        if(SuggestionInformationUrl_PropertyInfoCache!=null)return SuggestionInformationUrl_PropertyInfoCache;
+            return SuggestionInformationUrl_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("InformationUrl",
                 SuggestionInformationUrl_Get, null,
                 typeof(string));
         }
         static object MainWindowConfigureSuggestionClickedCommand_Get(object target)
             =>((global::UVtools.UI.MainWindow)target).ConfigureSuggestionClickedCommand;
-        public static Avalonia.Data.Core.IPropertyInfo jcs()
+        public static Avalonia.Data.Core.IPropertyInfo MainWindowConfigureSuggestionClickedCommand_PropertyInfo()
         {
-        if(ecw!=null)return ecw;
-            return ecw = new Avalonia.Data.Core.ClrPropertyInfo("ConfigureSuggestionClickedCommand",
+        if(MainWindowConfigureSuggestionClickedCommand_PropertyInfoCache!=null)return MainWindowConfigureSuggestionClickedCommand_PropertyInfoCache;
+            return MainWindowConfigureSuggestionClickedCommand_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("ConfigureSuggestionClickedCommand",
                 MainWindowConfigureSuggestionClickedCommand_Get, null,
                 typeof(CommunityToolkit.Mvvm.Input.IAsyncRelayCommand<object>));
         }
         static object MainWindowSuggestionsApplied_Get(object target)
             =>((global::UVtools.UI.MainWindow)target).SuggestionsApplied;
-        public static Avalonia.Data.Core.IPropertyInfo jcu()
+        public static Avalonia.Data.Core.IPropertyInfo MainWindowSuggestionsApplied_PropertyInfo()
         {
-        if(ecx!=null)return ecx;
-            return ecx = new Avalonia.Data.Core.ClrPropertyInfo("SuggestionsApplied",
+        if(MainWindowSuggestionsApplied_PropertyInfoCache!=null)return MainWindowSuggestionsApplied_PropertyInfoCache;
+            return MainWindowSuggestionsApplied_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("SuggestionsApplied",
                 MainWindowSuggestionsApplied_Get, null,
                 typeof(System.Collections.ObjectModel.RangeObservableCollection<global::UVtools.Core.Suggestions.Suggestion>));
         }
@@ -168,10 +168,10 @@ namespace CompiledAvaloniaXaml
         /// </summary>
         static void MainWindowIsPixelEditorActive_Set(object target, object value)
             =>((global::UVtools.UI.MainWindow)target).IsPixelEditorActive=(bool)value!;
-        public static Avalonia.Data.Core.IPropertyInfo jcx()
+        public static Avalonia.Data.Core.IPropertyInfo MainWindowIsPixelEditorActive_PropertyInfo()
         {
-        if(ecy!=null)return ecy;
-            return ecy = new Avalonia.Data.Core.ClrPropertyInfo("IsPixelEditorActive",
+        if(MainWindowIsPixelEditorActive_PropertyInfoCache!=null)return MainWindowIsPixelEditorActive_PropertyInfoCache;
+            return MainWindowIsPixelEditorActive_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("IsPixelEditorActive",
                 MainWindowIsPixelEditorActive_Get, MainWindowIsPixelEditorActive_Set,
                 typeof(bool));
         }
@@ -182,28 +182,28 @@ namespace CompiledAvaloniaXaml
         /// </summary>
         static void MainWindowSelectedPixelOperationTabIndex_Set(object target, object value)
             =>((global::UVtools.UI.MainWindow)target).SelectedPixelOperationTabIndex=(int)value!;
-        public static Avalonia.Data.Core.IPropertyInfo jda()
+        public static Avalonia.Data.Core.IPropertyInfo MainWindowSelectedPixelOperationTabIndex_PropertyInfo()
         {
-        if(ecz!=null)return ecz;
-            return ecz = new Avalonia.Data.Core.ClrPropertyInfo("SelectedPixelOperationTabIndex",
+        if(MainWindowSelectedPixelOperationTabIndex_PropertyInfoCache!=null)return MainWindowSelectedPixelOperationTabIndex_PropertyInfoCache;
+            return MainWindowSelectedPixelOperationTabIndex_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("SelectedPixelOperationTabIndex",
                 MainWindowSelectedPixelOperationTabIndex_Get, MainWindowSelectedPixelOperationTabIndex_Set,
                 typeof(int));
         }
         static object MainWindowDrawingPixelDrawingProfiles_Get(object target)
             =>((global::UVtools.UI.MainWindow)target).DrawingPixelDrawingProfiles;
-        public static Avalonia.Data.Core.IPropertyInfo jdc()
+        public static Avalonia.Data.Core.IPropertyInfo MainWindowDrawingPixelDrawingProfiles_PropertyInfo()
         {
-        if(eda!=null)return eda;
-            return eda = new Avalonia.Data.Core.ClrPropertyInfo("DrawingPixelDrawingProfiles",
+        if(MainWindowDrawingPixelDrawingProfiles_PropertyInfoCache!=null)return MainWindowDrawingPixelDrawingProfiles_PropertyInfoCache;
+            return MainWindowDrawingPixelDrawingProfiles_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("DrawingPixelDrawingProfiles",
                 MainWindowDrawingPixelDrawingProfiles_Get, null,
                 typeof(System.Collections.ObjectModel.RangeObservableCollection<global::UVtools.Core.PixelEditor.PixelOperation>));
         }
         static object MainWindowDrawingPixelDrawing_Get(object target)
             =>((global::UVtools.UI.MainWindow)target).DrawingPixelDrawing;
-        public static Avalonia.Data.Core.IPropertyInfo jde()
+        public static Avalonia.Data.Core.IPropertyInfo MainWindowDrawingPixelDrawing_PropertyInfo()
         {
-        if(edb!=null)return edb;
-            return edb = new Avalonia.Data.Core.ClrPropertyInfo("DrawingPixelDrawing",
+        if(MainWindowDrawingPixelDrawing_PropertyInfoCache!=null)return MainWindowDrawingPixelDrawing_PropertyInfoCache;
+            return MainWindowDrawingPixelDrawing_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("DrawingPixelDrawing",
                 MainWindowDrawingPixelDrawing_Get, null,
                 typeof(global::UVtools.Core.PixelEditor.PixelDrawing));
         }
@@ -212,10 +212,10 @@ namespace CompiledAvaloniaXaml
         /// </summary>
         static object PixelOperationLineTypes_Get(object target)
             =>((global::UVtools.Core.PixelEditor.PixelOperation)target).LineTypes;
-        public static Avalonia.Data.Core.IPropertyInfo jdg()
+        public static Avalonia.Data.Core.IPropertyInfo PixelOperationLineTypes_PropertyInfo()
         {
-        if(edc!=null)return edc;
-            return edc = new Avalonia.Data.Core.ClrPropertyInfo("LineTypes",
+        if(PixelOperationLineTypes_PropertyInfoCache!=null)return PixelOperationLineTypes_PropertyInfoCache;
+            return PixelOperationLineTypes_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("LineTypes",
                 PixelOperationLineTypes_Get, null,
                 typeof(Emgu.CV.CvEnum.LineType[]));
         }
@@ -223,10 +223,10 @@ namespace CompiledAvaloniaXaml
             =>((global::UVtools.Core.PixelEditor.PixelOperation)target).LineType;
         static void PixelOperationLineType_Set(object target, object value)
             =>((global::UVtools.Core.PixelEditor.PixelOperation)target).LineType=(Emgu.CV.CvEnum.LineType)value!;
-        public static Avalonia.Data.Core.IPropertyInfo jdj()
+        public static Avalonia.Data.Core.IPropertyInfo PixelOperationLineType_PropertyInfo()
         {
-        if(edd!=null)return edd;
-            return edd = new Avalonia.Data.Core.ClrPropertyInfo("LineType",
+        if(PixelOperationLineType_PropertyInfoCache!=null)return PixelOperationLineType_PropertyInfoCache;
+            return PixelOperationLineType_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("LineType",
                 PixelOperationLineType_Get, PixelOperationLineType_Set,
                 typeof(Emgu.CV.CvEnum.LineType));
         }
@@ -234,10 +234,10 @@ namespace CompiledAvaloniaXaml
             =>((global::UVtools.Core.PixelEditor.PixelDrawing)target).BrushShape;
         static void PixelDrawingBrushShape_Set(object target, object value)
             =>((global::UVtools.Core.PixelEditor.PixelDrawing)target).BrushShape=(global::UVtools.Core.PixelEditor.PixelDrawing.BrushShapeType)value!;
-        public static Avalonia.Data.Core.IPropertyInfo jdm()
+        public static Avalonia.Data.Core.IPropertyInfo PixelDrawingBrushShape_PropertyInfo()
         {
-        if(ede!=null)return ede;
-            return ede = new Avalonia.Data.Core.ClrPropertyInfo("BrushShape",
+        if(PixelDrawingBrushShape_PropertyInfoCache!=null)return PixelDrawingBrushShape_PropertyInfoCache;
+            return PixelDrawingBrushShape_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("BrushShape",
                 PixelDrawingBrushShape_Get, PixelDrawingBrushShape_Set,
                 typeof(global::UVtools.Core.PixelEditor.PixelDrawing.BrushShapeType));
         }
@@ -245,10 +245,10 @@ namespace CompiledAvaloniaXaml
             =>((global::UVtools.Core.PixelEditor.PixelDrawing)target).RotationAngle;
         static void PixelDrawingRotationAngle_Set(object target, object value)
             =>((global::UVtools.Core.PixelEditor.PixelDrawing)target).RotationAngle=(double)value!;
-        public static Avalonia.Data.Core.IPropertyInfo jdp()
+        public static Avalonia.Data.Core.IPropertyInfo PixelDrawingRotationAngle_PropertyInfo()
         {
-        if(edf!=null)return edf;
-            return edf = new Avalonia.Data.Core.ClrPropertyInfo("RotationAngle",
+        if(PixelDrawingRotationAngle_PropertyInfoCache!=null)return PixelDrawingRotationAngle_PropertyInfoCache;
+            return PixelDrawingRotationAngle_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("RotationAngle",
                 PixelDrawingRotationAngle_Get, PixelDrawingRotationAngle_Set,
                 typeof(double));
         }
@@ -260,10 +260,10 @@ namespace CompiledAvaloniaXaml
         /// </summary>
         static void PixelDrawingBrushSize_Set(object target, object value)
             =>((global::UVtools.Core.PixelEditor.PixelDrawing)target).BrushSize=(ushort)value!;
-        public static Avalonia.Data.Core.IPropertyInfo jds()
+        public static Avalonia.Data.Core.IPropertyInfo PixelDrawingBrushSize_PropertyInfo()
         {
-        if(edg!=null)return edg;
-            return edg = new Avalonia.Data.Core.ClrPropertyInfo("BrushSize",
+        if(PixelDrawingBrushSize_PropertyInfoCache!=null)return PixelDrawingBrushSize_PropertyInfoCache;
+            return PixelDrawingBrushSize_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("BrushSize",
                 PixelDrawingBrushSize_Get, PixelDrawingBrushSize_Set,
                 typeof(ushort));
         }
@@ -275,10 +275,10 @@ namespace CompiledAvaloniaXaml
         /// </summary>
         static void PixelDrawingThickness_Set(object target, object value)
             =>((global::UVtools.Core.PixelEditor.PixelDrawing)target).Thickness=(short)value!;
-        public static Avalonia.Data.Core.IPropertyInfo jdv()
+        public static Avalonia.Data.Core.IPropertyInfo PixelDrawingThickness_PropertyInfo()
         {
-        if(edh!=null)return edh;
-            return edh = new Avalonia.Data.Core.ClrPropertyInfo("Thickness",
+        if(PixelDrawingThickness_PropertyInfoCache!=null)return PixelDrawingThickness_PropertyInfoCache;
+            return PixelDrawingThickness_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("Thickness",
                 PixelDrawingThickness_Get, PixelDrawingThickness_Set,
                 typeof(short));
         }
@@ -289,10 +289,10 @@ namespace CompiledAvaloniaXaml
         /// </summary>
         static void PixelDrawingRemovePixelBrightness_Set(object target, object value)
             =>((global::UVtools.Core.PixelEditor.PixelDrawing)target).RemovePixelBrightness=(byte)value!;
-        public static Avalonia.Data.Core.IPropertyInfo jdy()
+        public static Avalonia.Data.Core.IPropertyInfo PixelDrawingRemovePixelBrightness_PropertyInfo()
         {
-        if(edi!=null)return edi;
-            return edi = new Avalonia.Data.Core.ClrPropertyInfo("RemovePixelBrightness",
+        if(PixelDrawingRemovePixelBrightness_PropertyInfoCache!=null)return PixelDrawingRemovePixelBrightness_PropertyInfoCache;
+            return PixelDrawingRemovePixelBrightness_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("RemovePixelBrightness",
                 PixelDrawingRemovePixelBrightness_Get, PixelDrawingRemovePixelBrightness_Set,
                 typeof(byte));
         }
@@ -302,10 +302,10 @@ namespace CompiledAvaloniaXaml
         /// </summary>
         static object PixelDrawingRemovePixelBrightnessPercent_Get(object target)
             =>((global::UVtools.Core.PixelEditor.PixelDrawing)target).RemovePixelBrightnessPercent;
-        public static Avalonia.Data.Core.IPropertyInfo jea()
+        public static Avalonia.Data.Core.IPropertyInfo PixelDrawingRemovePixelBrightnessPercent_PropertyInfo()
         {
-        if(edj!=null)return edj;
-            return edj = new Avalonia.Data.Core.ClrPropertyInfo("RemovePixelBrightnessPercent",
+        if(PixelDrawingRemovePixelBrightnessPercent_PropertyInfoCache!=null)return PixelDrawingRemovePixelBrightnessPercent_PropertyInfoCache;
+            return PixelDrawingRemovePixelBrightnessPercent_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("RemovePixelBrightnessPercent",
                 PixelDrawingRemovePixelBrightnessPercent_Get, null,
                 typeof(decimal));
         }
@@ -313,19 +313,19 @@ namespace CompiledAvaloniaXaml
             =>((global::UVtools.Core.PixelEditor.PixelOperation)target).PixelBrightness;
         static void PixelOperationPixelBrightness_Set(object target, object value)
             =>((global::UVtools.Core.PixelEditor.PixelOperation)target).PixelBrightness=(byte)value!;
-        public static Avalonia.Data.Core.IPropertyInfo jed()
+        public static Avalonia.Data.Core.IPropertyInfo PixelOperationPixelBrightness_PropertyInfo()
         {
-        if(edk!=null)return edk;
-            return edk = new Avalonia.Data.Core.ClrPropertyInfo("PixelBrightness",
+        if(PixelOperationPixelBrightness_PropertyInfoCache!=null)return PixelOperationPixelBrightness_PropertyInfoCache;
+            return PixelOperationPixelBrightness_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("PixelBrightness",
                 PixelOperationPixelBrightness_Get, PixelOperationPixelBrightness_Set,
                 typeof(byte));
         }
         static object PixelOperationPixelBrightnessPercent_Get(object target)
             =>((global::UVtools.Core.PixelEditor.PixelOperation)target).PixelBrightnessPercent;
-        public static Avalonia.Data.Core.IPropertyInfo jef()
+        public static Avalonia.Data.Core.IPropertyInfo PixelOperationPixelBrightnessPercent_PropertyInfo()
         {
-        if(edl!=null)return edl;
-            return edl = new Avalonia.Data.Core.ClrPropertyInfo("PixelBrightnessPercent",
+        if(PixelOperationPixelBrightnessPercent_PropertyInfoCache!=null)return PixelOperationPixelBrightnessPercent_PropertyInfoCache;
+            return PixelOperationPixelBrightnessPercent_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("PixelBrightnessPercent",
                 PixelOperationPixelBrightnessPercent_Get, null,
                 typeof(decimal));
         }
@@ -337,10 +337,10 @@ namespace CompiledAvaloniaXaml
         /// </summary>
         static void PixelOperationLayersBelow_Set(object target, object value)
             =>((global::UVtools.Core.PixelEditor.PixelOperation)target).LayersBelow=(uint)value!;
-        public static Avalonia.Data.Core.IPropertyInfo jei()
+        public static Avalonia.Data.Core.IPropertyInfo PixelOperationLayersBelow_PropertyInfo()
         {
-        if(edm!=null)return edm;
-            return edm = new Avalonia.Data.Core.ClrPropertyInfo("LayersBelow",
+        if(PixelOperationLayersBelow_PropertyInfoCache!=null)return PixelOperationLayersBelow_PropertyInfoCache;
+            return PixelOperationLayersBelow_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("LayersBelow",
                 PixelOperationLayersBelow_Get, PixelOperationLayersBelow_Set,
                 typeof(uint));
         }
@@ -348,28 +348,28 @@ namespace CompiledAvaloniaXaml
             =>((global::UVtools.Core.PixelEditor.PixelOperation)target).LayersAbove;
         static void PixelOperationLayersAbove_Set(object target, object value)
             =>((global::UVtools.Core.PixelEditor.PixelOperation)target).LayersAbove=(uint)value!;
-        public static Avalonia.Data.Core.IPropertyInfo jel()
+        public static Avalonia.Data.Core.IPropertyInfo PixelOperationLayersAbove_PropertyInfo()
         {
-        if(edn!=null)return edn;
-            return edn = new Avalonia.Data.Core.ClrPropertyInfo("LayersAbove",
+        if(PixelOperationLayersAbove_PropertyInfoCache!=null)return PixelOperationLayersAbove_PropertyInfoCache;
+            return PixelOperationLayersAbove_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("LayersAbove",
                 PixelOperationLayersAbove_Get, PixelOperationLayersAbove_Set,
                 typeof(uint));
         }
         static object MainWindowDrawingPixelTextProfiles_Get(object target)
             =>((global::UVtools.UI.MainWindow)target).DrawingPixelTextProfiles;
-        public static Avalonia.Data.Core.IPropertyInfo jen()
+        public static Avalonia.Data.Core.IPropertyInfo MainWindowDrawingPixelTextProfiles_PropertyInfo()
         {
-        if(edo!=null)return edo;
-            return edo = new Avalonia.Data.Core.ClrPropertyInfo("DrawingPixelTextProfiles",
+        if(MainWindowDrawingPixelTextProfiles_PropertyInfoCache!=null)return MainWindowDrawingPixelTextProfiles_PropertyInfoCache;
+            return MainWindowDrawingPixelTextProfiles_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("DrawingPixelTextProfiles",
                 MainWindowDrawingPixelTextProfiles_Get, null,
                 typeof(System.Collections.ObjectModel.RangeObservableCollection<global::UVtools.Core.PixelEditor.PixelOperation>));
         }
         static object MainWindowDrawingPixelText_Get(object target)
             =>((global::UVtools.UI.MainWindow)target).DrawingPixelText;
-        public static Avalonia.Data.Core.IPropertyInfo jep()
+        public static Avalonia.Data.Core.IPropertyInfo MainWindowDrawingPixelText_PropertyInfo()
         {
-        if(edp!=null)return edp;
-            return edp = new Avalonia.Data.Core.ClrPropertyInfo("DrawingPixelText",
+        if(MainWindowDrawingPixelText_PropertyInfoCache!=null)return MainWindowDrawingPixelText_PropertyInfoCache;
+            return MainWindowDrawingPixelText_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("DrawingPixelText",
                 MainWindowDrawingPixelText_Get, null,
                 typeof(global::UVtools.Core.PixelEditor.PixelText));
         }
@@ -379,10 +379,10 @@ namespace CompiledAvaloniaXaml
         /// </summary>
         static object PixelTextFontFaces_Get(object target)
             =>global::UVtools.Core.PixelEditor.PixelText.FontFaces;
-        public static Avalonia.Data.Core.IPropertyInfo jer()
+        public static Avalonia.Data.Core.IPropertyInfo PixelTextFontFaces_PropertyInfo()
         {
-        if(edq!=null)return edq;
-            return edq = new Avalonia.Data.Core.ClrPropertyInfo("FontFaces",
+        if(PixelTextFontFaces_PropertyInfoCache!=null)return PixelTextFontFaces_PropertyInfoCache;
+            return PixelTextFontFaces_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("FontFaces",
                 PixelTextFontFaces_Get, null,
                 typeof(Emgu.CV.CvEnum.HersheyFonts[]));
         }
@@ -390,10 +390,10 @@ namespace CompiledAvaloniaXaml
             =>((global::UVtools.Core.PixelEditor.PixelText)target).Font;
         static void PixelTextFont_Set(object target, object value)
             =>((global::UVtools.Core.PixelEditor.PixelText)target).Font=(Emgu.CV.CvEnum.HersheyFonts)value!;
-        public static Avalonia.Data.Core.IPropertyInfo jeu()
+        public static Avalonia.Data.Core.IPropertyInfo PixelTextFont_PropertyInfo()
         {
-        if(edr!=null)return edr;
-            return edr = new Avalonia.Data.Core.ClrPropertyInfo("Font",
+        if(PixelTextFont_PropertyInfoCache!=null)return PixelTextFont_PropertyInfoCache;
+            return PixelTextFont_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("Font",
                 PixelTextFont_Get, PixelTextFont_Set,
                 typeof(Emgu.CV.CvEnum.HersheyFonts));
         }
@@ -401,10 +401,10 @@ namespace CompiledAvaloniaXaml
             =>((global::UVtools.Core.PixelEditor.PixelText)target).FontScale;
         static void PixelTextFontScale_Set(object target, object value)
             =>((global::UVtools.Core.PixelEditor.PixelText)target).FontScale=(double)value!;
-        public static Avalonia.Data.Core.IPropertyInfo jex()
+        public static Avalonia.Data.Core.IPropertyInfo PixelTextFontScale_PropertyInfo()
         {
-        if(eds!=null)return eds;
-            return eds = new Avalonia.Data.Core.ClrPropertyInfo("FontScale",
+        if(PixelTextFontScale_PropertyInfoCache!=null)return PixelTextFontScale_PropertyInfoCache;
+            return PixelTextFontScale_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("FontScale",
                 PixelTextFontScale_Get, PixelTextFontScale_Set,
                 typeof(double));
         }
@@ -412,10 +412,10 @@ namespace CompiledAvaloniaXaml
             =>((global::UVtools.Core.PixelEditor.PixelText)target).Thickness;
         static void PixelTextThickness_Set(object target, object value)
             =>((global::UVtools.Core.PixelEditor.PixelText)target).Thickness=(ushort)value!;
-        public static Avalonia.Data.Core.IPropertyInfo jfa()
+        public static Avalonia.Data.Core.IPropertyInfo PixelTextThickness_PropertyInfo()
         {
-        if(edt!=null)return edt;
-            return edt = new Avalonia.Data.Core.ClrPropertyInfo("Thickness",
+        if(PixelTextThickness_PropertyInfoCache!=null)return PixelTextThickness_PropertyInfoCache;
+            return PixelTextThickness_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("Thickness",
                 PixelTextThickness_Get, PixelTextThickness_Set,
                 typeof(ushort));
         }
@@ -426,10 +426,10 @@ namespace CompiledAvaloniaXaml
         /// </summary>
         static void PixelTextText_Set(object target, object value)
             =>((global::UVtools.Core.PixelEditor.PixelText)target).Text=(string)value!;
-        public static Avalonia.Data.Core.IPropertyInfo jfd()
+        public static Avalonia.Data.Core.IPropertyInfo PixelTextText_PropertyInfo()
         {
-        if(edu!=null)return edu;
-            return edu = new Avalonia.Data.Core.ClrPropertyInfo("Text",
+        if(PixelTextText_PropertyInfoCache!=null)return PixelTextText_PropertyInfoCache;
+            return PixelTextText_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("Text",
                 PixelTextText_Get, PixelTextText_Set,
                 typeof(string));
         }
@@ -441,10 +441,10 @@ namespace CompiledAvaloniaXaml
         /// </summary>
         static void PixelTextLineAlignment_Set(object target, object value)
             =>((global::UVtools.Core.PixelEditor.PixelText)target).LineAlignment=(global::EmguExtensions.PutTextLineAlignment)value!;
-        public static Avalonia.Data.Core.IPropertyInfo jfg()
+        public static Avalonia.Data.Core.IPropertyInfo PixelTextLineAlignment_PropertyInfo()
         {
-        if(edv!=null)return edv;
-            return edv = new Avalonia.Data.Core.ClrPropertyInfo("LineAlignment",
+        if(PixelTextLineAlignment_PropertyInfoCache!=null)return PixelTextLineAlignment_PropertyInfoCache;
+            return PixelTextLineAlignment_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("LineAlignment",
                 PixelTextLineAlignment_Get, PixelTextLineAlignment_Set,
                 typeof(global::EmguExtensions.PutTextLineAlignment));
         }
@@ -452,10 +452,10 @@ namespace CompiledAvaloniaXaml
             =>((global::UVtools.Core.PixelEditor.PixelText)target).Mirror;
         static void PixelTextMirror_Set(object target, object value)
             =>((global::UVtools.Core.PixelEditor.PixelText)target).Mirror=(bool)value!;
-        public static Avalonia.Data.Core.IPropertyInfo jfj()
+        public static Avalonia.Data.Core.IPropertyInfo PixelTextMirror_PropertyInfo()
         {
-        if(edw!=null)return edw;
-            return edw = new Avalonia.Data.Core.ClrPropertyInfo("Mirror",
+        if(PixelTextMirror_PropertyInfoCache!=null)return PixelTextMirror_PropertyInfoCache;
+            return PixelTextMirror_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("Mirror",
                 PixelTextMirror_Get, PixelTextMirror_Set,
                 typeof(bool));
         }
@@ -463,10 +463,10 @@ namespace CompiledAvaloniaXaml
             =>((global::UVtools.Core.PixelEditor.PixelText)target).Angle;
         static void PixelTextAngle_Set(object target, object value)
             =>((global::UVtools.Core.PixelEditor.PixelText)target).Angle=(double)value!;
-        public static Avalonia.Data.Core.IPropertyInfo jfm()
+        public static Avalonia.Data.Core.IPropertyInfo PixelTextAngle_PropertyInfo()
         {
-        if(edx!=null)return edx;
-            return edx = new Avalonia.Data.Core.ClrPropertyInfo("Angle",
+        if(PixelTextAngle_PropertyInfoCache!=null)return PixelTextAngle_PropertyInfoCache;
+            return PixelTextAngle_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("Angle",
                 PixelTextAngle_Get, PixelTextAngle_Set,
                 typeof(double));
         }
@@ -474,37 +474,37 @@ namespace CompiledAvaloniaXaml
             =>((global::UVtools.Core.PixelEditor.PixelText)target).RemovePixelBrightness;
         static void PixelTextRemovePixelBrightness_Set(object target, object value)
             =>((global::UVtools.Core.PixelEditor.PixelText)target).RemovePixelBrightness=(byte)value!;
-        public static Avalonia.Data.Core.IPropertyInfo jfp()
+        public static Avalonia.Data.Core.IPropertyInfo PixelTextRemovePixelBrightness_PropertyInfo()
         {
-        if(edy!=null)return edy;
-            return edy = new Avalonia.Data.Core.ClrPropertyInfo("RemovePixelBrightness",
+        if(PixelTextRemovePixelBrightness_PropertyInfoCache!=null)return PixelTextRemovePixelBrightness_PropertyInfoCache;
+            return PixelTextRemovePixelBrightness_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("RemovePixelBrightness",
                 PixelTextRemovePixelBrightness_Get, PixelTextRemovePixelBrightness_Set,
                 typeof(byte));
         }
         static object PixelTextRemovePixelBrightnessPercent_Get(object target)
             =>((global::UVtools.Core.PixelEditor.PixelText)target).RemovePixelBrightnessPercent;
-        public static Avalonia.Data.Core.IPropertyInfo jfr()
+        public static Avalonia.Data.Core.IPropertyInfo PixelTextRemovePixelBrightnessPercent_PropertyInfo()
         {
-        if(edz!=null)return edz;
-            return edz = new Avalonia.Data.Core.ClrPropertyInfo("RemovePixelBrightnessPercent",
+        if(PixelTextRemovePixelBrightnessPercent_PropertyInfoCache!=null)return PixelTextRemovePixelBrightnessPercent_PropertyInfoCache;
+            return PixelTextRemovePixelBrightnessPercent_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("RemovePixelBrightnessPercent",
                 PixelTextRemovePixelBrightnessPercent_Get, null,
                 typeof(decimal));
         }
         static object MainWindowDrawingPixelFillProfiles_Get(object target)
             =>((global::UVtools.UI.MainWindow)target).DrawingPixelFillProfiles;
-        public static Avalonia.Data.Core.IPropertyInfo jft()
+        public static Avalonia.Data.Core.IPropertyInfo MainWindowDrawingPixelFillProfiles_PropertyInfo()
         {
-        if(eea!=null)return eea;
-            return eea = new Avalonia.Data.Core.ClrPropertyInfo("DrawingPixelFillProfiles",
+        if(MainWindowDrawingPixelFillProfiles_PropertyInfoCache!=null)return MainWindowDrawingPixelFillProfiles_PropertyInfoCache;
+            return MainWindowDrawingPixelFillProfiles_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("DrawingPixelFillProfiles",
                 MainWindowDrawingPixelFillProfiles_Get, null,
                 typeof(System.Collections.ObjectModel.RangeObservableCollection<global::UVtools.Core.PixelEditor.PixelOperation>));
         }
         static object MainWindowDrawingPixelFill_Get(object target)
             =>((global::UVtools.UI.MainWindow)target).DrawingPixelFill;
-        public static Avalonia.Data.Core.IPropertyInfo jfv()
+        public static Avalonia.Data.Core.IPropertyInfo MainWindowDrawingPixelFill_PropertyInfo()
         {
-        if(eeb!=null)return eeb;
-            return eeb = new Avalonia.Data.Core.ClrPropertyInfo("DrawingPixelFill",
+        if(MainWindowDrawingPixelFill_PropertyInfoCache!=null)return MainWindowDrawingPixelFill_PropertyInfoCache;
+            return MainWindowDrawingPixelFill_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("DrawingPixelFill",
                 MainWindowDrawingPixelFill_Get, null,
                 typeof(global::UVtools.Core.PixelEditor.PixelFill));
         }
@@ -516,37 +516,37 @@ namespace CompiledAvaloniaXaml
             =>((global::UVtools.Core.PixelEditor.PixelFill)target).ErasePixelBrightness;
         static void PixelFillErasePixelBrightness_Set(object target, object value)
             =>((global::UVtools.Core.PixelEditor.PixelFill)target).ErasePixelBrightness=(byte)value!;
-        public static Avalonia.Data.Core.IPropertyInfo jfy()
+        public static Avalonia.Data.Core.IPropertyInfo PixelFillErasePixelBrightness_PropertyInfo()
         {
-        if(eec!=null)return eec;
-            return eec = new Avalonia.Data.Core.ClrPropertyInfo("ErasePixelBrightness",
+        if(PixelFillErasePixelBrightness_PropertyInfoCache!=null)return PixelFillErasePixelBrightness_PropertyInfoCache;
+            return PixelFillErasePixelBrightness_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("ErasePixelBrightness",
                 PixelFillErasePixelBrightness_Get, PixelFillErasePixelBrightness_Set,
                 typeof(byte));
         }
         static object PixelFillErasePixelBrightnessPercent_Get(object target)
             =>((global::UVtools.Core.PixelEditor.PixelFill)target).ErasePixelBrightnessPercent;
-        public static Avalonia.Data.Core.IPropertyInfo jga()
+        public static Avalonia.Data.Core.IPropertyInfo PixelFillErasePixelBrightnessPercent_PropertyInfo()
         {
-        if(eed!=null)return eed;
-            return eed = new Avalonia.Data.Core.ClrPropertyInfo("ErasePixelBrightnessPercent",
+        if(PixelFillErasePixelBrightnessPercent_PropertyInfoCache!=null)return PixelFillErasePixelBrightnessPercent_PropertyInfoCache;
+            return PixelFillErasePixelBrightnessPercent_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("ErasePixelBrightnessPercent",
                 PixelFillErasePixelBrightnessPercent_Get, null,
                 typeof(decimal));
         }
         static object MainWindowDrawingPixelSupportProfiles_Get(object target)
             =>((global::UVtools.UI.MainWindow)target).DrawingPixelSupportProfiles;
-        public static Avalonia.Data.Core.IPropertyInfo jgc()
+        public static Avalonia.Data.Core.IPropertyInfo MainWindowDrawingPixelSupportProfiles_PropertyInfo()
         {
-        if(eee!=null)return eee;
-            return eee = new Avalonia.Data.Core.ClrPropertyInfo("DrawingPixelSupportProfiles",
+        if(MainWindowDrawingPixelSupportProfiles_PropertyInfoCache!=null)return MainWindowDrawingPixelSupportProfiles_PropertyInfoCache;
+            return MainWindowDrawingPixelSupportProfiles_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("DrawingPixelSupportProfiles",
                 MainWindowDrawingPixelSupportProfiles_Get, null,
                 typeof(System.Collections.ObjectModel.RangeObservableCollection<global::UVtools.Core.PixelEditor.PixelOperation>));
         }
         static object MainWindowDrawingPixelSupport_Get(object target)
             =>((global::UVtools.UI.MainWindow)target).DrawingPixelSupport;
-        public static Avalonia.Data.Core.IPropertyInfo jge()
+        public static Avalonia.Data.Core.IPropertyInfo MainWindowDrawingPixelSupport_PropertyInfo()
         {
-        if(eef!=null)return eef;
-            return eef = new Avalonia.Data.Core.ClrPropertyInfo("DrawingPixelSupport",
+        if(MainWindowDrawingPixelSupport_PropertyInfoCache!=null)return MainWindowDrawingPixelSupport_PropertyInfoCache;
+            return MainWindowDrawingPixelSupport_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("DrawingPixelSupport",
                 MainWindowDrawingPixelSupport_Get, null,
                 typeof(global::UVtools.Core.PixelEditor.PixelSupport));
         }
@@ -558,10 +558,10 @@ namespace CompiledAvaloniaXaml
         /// </summary>
         static void PixelSupportTipDiameter_Set(object target, object value)
             =>((global::UVtools.Core.PixelEditor.PixelSupport)target).TipDiameter=(byte)value!;
-        public static Avalonia.Data.Core.IPropertyInfo jgh()
+        public static Avalonia.Data.Core.IPropertyInfo PixelSupportTipDiameter_PropertyInfo()
         {
-        if(eeg!=null)return eeg;
-            return eeg = new Avalonia.Data.Core.ClrPropertyInfo("TipDiameter",
+        if(PixelSupportTipDiameter_PropertyInfoCache!=null)return PixelSupportTipDiameter_PropertyInfoCache;
+            return PixelSupportTipDiameter_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("TipDiameter",
                 PixelSupportTipDiameter_Get, PixelSupportTipDiameter_Set,
                 typeof(byte));
         }
@@ -569,10 +569,10 @@ namespace CompiledAvaloniaXaml
             =>((global::UVtools.Core.PixelEditor.PixelSupport)target).PillarDiameter;
         static void PixelSupportPillarDiameter_Set(object target, object value)
             =>((global::UVtools.Core.PixelEditor.PixelSupport)target).PillarDiameter=(byte)value!;
-        public static Avalonia.Data.Core.IPropertyInfo jgk()
+        public static Avalonia.Data.Core.IPropertyInfo PixelSupportPillarDiameter_PropertyInfo()
         {
-        if(eeh!=null)return eeh;
-            return eeh = new Avalonia.Data.Core.ClrPropertyInfo("PillarDiameter",
+        if(PixelSupportPillarDiameter_PropertyInfoCache!=null)return PixelSupportPillarDiameter_PropertyInfoCache;
+            return PixelSupportPillarDiameter_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("PillarDiameter",
                 PixelSupportPillarDiameter_Get, PixelSupportPillarDiameter_Set,
                 typeof(byte));
         }
@@ -580,28 +580,28 @@ namespace CompiledAvaloniaXaml
             =>((global::UVtools.Core.PixelEditor.PixelSupport)target).BaseDiameter;
         static void PixelSupportBaseDiameter_Set(object target, object value)
             =>((global::UVtools.Core.PixelEditor.PixelSupport)target).BaseDiameter=(byte)value!;
-        public static Avalonia.Data.Core.IPropertyInfo jgn()
+        public static Avalonia.Data.Core.IPropertyInfo PixelSupportBaseDiameter_PropertyInfo()
         {
-        if(eei!=null)return eei;
-            return eei = new Avalonia.Data.Core.ClrPropertyInfo("BaseDiameter",
+        if(PixelSupportBaseDiameter_PropertyInfoCache!=null)return PixelSupportBaseDiameter_PropertyInfoCache;
+            return PixelSupportBaseDiameter_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("BaseDiameter",
                 PixelSupportBaseDiameter_Get, PixelSupportBaseDiameter_Set,
                 typeof(byte));
         }
         static object MainWindowDrawingPixelDrainHoleProfiles_Get(object target)
             =>((global::UVtools.UI.MainWindow)target).DrawingPixelDrainHoleProfiles;
-        public static Avalonia.Data.Core.IPropertyInfo jgp()
+        public static Avalonia.Data.Core.IPropertyInfo MainWindowDrawingPixelDrainHoleProfiles_PropertyInfo()
         {
-        if(eej!=null)return eej;
-            return eej = new Avalonia.Data.Core.ClrPropertyInfo("DrawingPixelDrainHoleProfiles",
+        if(MainWindowDrawingPixelDrainHoleProfiles_PropertyInfoCache!=null)return MainWindowDrawingPixelDrainHoleProfiles_PropertyInfoCache;
+            return MainWindowDrawingPixelDrainHoleProfiles_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("DrawingPixelDrainHoleProfiles",
                 MainWindowDrawingPixelDrainHoleProfiles_Get, null,
                 typeof(System.Collections.ObjectModel.RangeObservableCollection<global::UVtools.Core.PixelEditor.PixelOperation>));
         }
         static object MainWindowDrawingPixelDrainHole_Get(object target)
             =>((global::UVtools.UI.MainWindow)target).DrawingPixelDrainHole;
-        public static Avalonia.Data.Core.IPropertyInfo jgr()
+        public static Avalonia.Data.Core.IPropertyInfo MainWindowDrawingPixelDrainHole_PropertyInfo()
         {
-        if(eek!=null)return eek;
-            return eek = new Avalonia.Data.Core.ClrPropertyInfo("DrawingPixelDrainHole",
+        if(MainWindowDrawingPixelDrainHole_PropertyInfoCache!=null)return MainWindowDrawingPixelDrainHole_PropertyInfoCache;
+            return MainWindowDrawingPixelDrainHole_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("DrawingPixelDrainHole",
                 MainWindowDrawingPixelDrainHole_Get, null,
                 typeof(global::UVtools.Core.PixelEditor.PixelDrainHole));
         }
@@ -612,19 +612,19 @@ namespace CompiledAvaloniaXaml
         /// </summary>
         static void PixelDrainHoleDiameter_Set(object target, object value)
             =>((global::UVtools.Core.PixelEditor.PixelDrainHole)target).Diameter=(ushort)value!;
-        public static Avalonia.Data.Core.IPropertyInfo jgu()
+        public static Avalonia.Data.Core.IPropertyInfo PixelDrainHoleDiameter_PropertyInfo()
         {
-        if(eel!=null)return eel;
-            return eel = new Avalonia.Data.Core.ClrPropertyInfo("Diameter",
+        if(PixelDrainHoleDiameter_PropertyInfoCache!=null)return PixelDrainHoleDiameter_PropertyInfoCache;
+            return PixelDrainHoleDiameter_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("Diameter",
                 PixelDrainHoleDiameter_Get, PixelDrainHoleDiameter_Set,
                 typeof(ushort));
         }
         static object MainWindowClickDrawingRemoveCommand_Get(object target)
             =>((global::UVtools.UI.MainWindow)target).ClickDrawingRemoveCommand;
-        public static Avalonia.Data.Core.IPropertyInfo jgw()
+        public static Avalonia.Data.Core.IPropertyInfo MainWindowClickDrawingRemoveCommand_PropertyInfo()
         {
-        if(eem!=null)return eem;
-            return eem = new Avalonia.Data.Core.ClrPropertyInfo("ClickDrawingRemoveCommand",
+        if(MainWindowClickDrawingRemoveCommand_PropertyInfoCache!=null)return MainWindowClickDrawingRemoveCommand_PropertyInfoCache;
+            return MainWindowClickDrawingRemoveCommand_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("ClickDrawingRemoveCommand",
                 MainWindowClickDrawingRemoveCommand_Get, null,
                 typeof(CommunityToolkit.Mvvm.Input.IRelayCommand));
         }
@@ -634,19 +634,19 @@ namespace CompiledAvaloniaXaml
         /// </summary>
         static object MainWindowClickDrawingClearCommand_Get(object target)
             =>((global::UVtools.UI.MainWindow)target).ClickDrawingClearCommand;
-        public static Avalonia.Data.Core.IPropertyInfo jgy()
+        public static Avalonia.Data.Core.IPropertyInfo MainWindowClickDrawingClearCommand_PropertyInfo()
         {
-        if(een!=null)return een;
-            return een = new Avalonia.Data.Core.ClrPropertyInfo("ClickDrawingClearCommand",
+        if(MainWindowClickDrawingClearCommand_PropertyInfoCache!=null)return MainWindowClickDrawingClearCommand_PropertyInfoCache;
+            return MainWindowClickDrawingClearCommand_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("ClickDrawingClearCommand",
                 MainWindowClickDrawingClearCommand_Get, null,
                 typeof(CommunityToolkit.Mvvm.Input.IAsyncRelayCommand));
         }
         static object MainWindowDrawings_Get(object target)
             =>((global::UVtools.UI.MainWindow)target).Drawings;
-        public static Avalonia.Data.Core.IPropertyInfo jha()
+        public static Avalonia.Data.Core.IPropertyInfo MainWindowDrawings_PropertyInfo()
         {
-        if(eeo!=null)return eeo;
-            return eeo = new Avalonia.Data.Core.ClrPropertyInfo("Drawings",
+        if(MainWindowDrawings_PropertyInfoCache!=null)return MainWindowDrawings_PropertyInfoCache;
+            return MainWindowDrawings_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("Drawings",
                 MainWindowDrawings_Get, null,
                 typeof(System.Collections.ObjectModel.RangeObservableCollection<global::UVtools.Core.PixelEditor.PixelOperation>));
         }
@@ -656,10 +656,10 @@ namespace CompiledAvaloniaXaml
         /// </summary>
         static object PixelOperationCollectionCount_Get(object target)
             =>((global::System.Collections.ObjectModel.Collection<global::UVtools.Core.PixelEditor.PixelOperation>)target).Count;
-        public static Avalonia.Data.Core.IPropertyInfo jhc()
+        public static Avalonia.Data.Core.IPropertyInfo PixelOperationCollectionCount_PropertyInfo()
         {
-        if(eep!=null)return eep;
-            return eep = new Avalonia.Data.Core.ClrPropertyInfo("Count",
+        if(PixelOperationCollectionCount_PropertyInfoCache!=null)return PixelOperationCollectionCount_PropertyInfoCache;
+            return PixelOperationCollectionCount_PropertyInfoCache = new Avalonia.Data.Core.ClrPropertyInfo("Count",
                 PixelOperationCollectionCount_Get, null,
                 typeof(int));
         }
@@ -667,7 +667,7 @@ namespace CompiledAvaloniaXaml
         /// This getter has no cached descriptor here. It only reads ApplyDrawModificationsCommand
         /// from MainWindow.
         /// </summary>
-        static object jhd(object target)
+        static object MainWindowApplyDrawModificationsCommand_Get(object target)
             =>((global::UVtools.UI.MainWindow)target).ApplyDrawModificationsCommand;
     }
 }
