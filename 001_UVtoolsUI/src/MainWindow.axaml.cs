@@ -158,8 +158,8 @@ public partial class MainWindow : GenericWindow
         LayerImageBox.Overlays.AddRange([VolumeBoundsOverlay, LayerBoundsOverlay, IssueOverlay, _roiOverlay]);
         Drawings.CollectionChanged += (_, _) => ShowDrawings();
         EventHandler scriptChangedFile = (_, _) => Dispatcher.UIThread.Post(OnFileChanged);
-        UVtools.Core.Scripting.Orch_Instance.FileChanged += scriptChangedFile;
-        Closed += (_, _) => UVtools.Core.Scripting.Orch_Instance.FileChanged -= scriptChangedFile;
+        UVtools.Core.Scripting.Orchestrator.FileChanged += scriptChangedFile;
+        Closed += (_, _) => UVtools.Core.Scripting.Orchestrator.FileChanged -= scriptChangedFile;
     }
 
     #endregion
@@ -184,7 +184,7 @@ public partial class MainWindow : GenericWindow
         }
 
         App.SlicerFile = file;
-        UVtools.Core.Scripting.Orch_Instance.SlicerFile = file;
+        UVtools.Core.Scripting.Orchestrator.SlicerFile = file;
         ROI = Rectangle.Empty;
         Issues.Clear();
         RaisePropertyChanged(nameof(SlicerFile));

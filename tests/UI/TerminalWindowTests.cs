@@ -65,7 +65,7 @@ public class TerminalWindowTests
         TestFiles.OpenInMainWindow(TestFiles.Create(3, (_, x, y) => x is >= 4 and < 10 && y is >= 3 and < 7 ? (byte)255 : (byte)0));
         var window = new TerminalWindow(TerminalWindow.UIMode.ScriptCommand) { ClearCommandAfterSend = true };
         window.Show();
-        Assert.Same(window, TerminalWindow.CBOrch_Instance);
+        Assert.Same(window, TerminalWindow.CommandBoxInstance);
 
         Send(window, "blur");
         WaitForLog(window, "Blur: done on 3 layers.");
@@ -76,7 +76,7 @@ public class TerminalWindowTests
         Send(window, "fly");
         WaitForLog(window, "ERROR: unknown command 'fly'");
         window.Close();
-        Assert.Null(TerminalWindow.CBOrch_Instance);
+        Assert.Null(TerminalWindow.CommandBoxInstance);
     }
 
     [AvaloniaFact]

@@ -25,7 +25,7 @@ public partial class TerminalWindow : GenericWindow
     /// <summary>
     /// The window open as the script command box, if any.
     /// </summary>
-    public static TerminalWindow? CBOrch_Instance { get; private set; }
+    public static TerminalWindow? CommandBoxInstance { get; private set; }
 
     private static UserSettings Settings => UserSettings.Instance;
 
@@ -74,12 +74,12 @@ public partial class TerminalWindow : GenericWindow
 
         Title = "Script commands";
         prefix = "script";
-        CBOrch_Instance = this;
-        Core.Scripting.Orch_Instance.Output += append;
+        CommandBoxInstance = this;
+        Core.Scripting.Orchestrator.Output += append;
         Closed += (_, _) =>
         {
-            Core.Scripting.Orch_Instance.Output -= append;
-            if (CBOrch_Instance == this) CBOrch_Instance = null;
+            Core.Scripting.Orchestrator.Output -= append;
+            if (CommandBoxInstance == this) CommandBoxInstance = null;
         };
     }
 
@@ -94,7 +94,7 @@ public partial class TerminalWindow : GenericWindow
         // Enter is ignored for this instance while the automation setting disables the command
         // box.
         if(e.Key != Avalonia.Input.Key.Enter
-           || (this == CBOrch_Instance && !Settings.Automations.EnableCommandBox)) return;
+           || (this == CommandBoxInstance && !Settings.Automations.EnableCommandBox)) return;
         ButtonSend_OnClick(sender, e);
     }
 
@@ -115,7 +115,7 @@ public partial class TerminalWindow : GenericWindow
             TerminalText += text;
             if(uiMode == UIMode.ScriptCommand) Global.Terminal.Write(text);
             // The unprefixed CommandText is passed on, not the echoed text.
-            await Core.Scripting.Orch_Instance.InvokeScriptCommand(CommandText);
+            await Core.Scripting.Orchestrator.InvokeScriptCommand(CommandText);
         }
         // Clearing runs only after the send has completed, so the text is not lost mid-send.
         if (ClearCommandAfterSend) await ClearCommand();

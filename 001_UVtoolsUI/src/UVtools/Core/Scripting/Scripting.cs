@@ -8,7 +8,7 @@ public static class Scripting
     /// <summary>
     /// The program's script command runner.
     /// </summary>
-    public static Scripting.ScriptOrchestrator Orch_Instance { get; } = new();
+    public static ScriptOrchestrator Orchestrator { get; } = new();
 
     /// <summary>
     /// Runs typed commands: each tool's operation by name, with its default settings, on the open file.
