@@ -65,6 +65,6 @@ public partial class SuggestionSettingsWindow : GenericWindow
         if(sender is not ListBox listBox) return;
         if(listBox.SelectedItems is null) return;
         // When the change only removes items, the previous selection is kept rather than cleared.
-        SelectedSuggestion = ((Suggestion?)e.AddedItems.OfType<Suggestion>().FirstOrDefault()) ?? SelectedSuggestion;
+        SelectedSuggestion = e.AddedItems.OfType<Suggestion>().FirstOrDefault() ?? SelectedSuggestion;
     }
 }

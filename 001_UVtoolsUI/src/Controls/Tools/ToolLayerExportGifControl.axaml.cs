@@ -28,7 +28,7 @@ public partial class ToolLayerExportGifControl : ToolControl
     public async Task ChooseFilePath()
     {
         // The storage item is disposed on return; only its local path is kept.
-        using var file = await ((GenericWindow)App.MainWindow).SaveFilePickerAsync(SlicerFile, AvaloniaStatic.GifFileFilter);
+        using var file = await App.MainWindow.SaveFilePickerAsync(SlicerFile, AvaloniaStatic.GifFileFilter);
         var result = file?.TryGetLocalPath();
         // A cancelled picker, or a file without a local path, returns here and leaves FilePath
         // unchanged.

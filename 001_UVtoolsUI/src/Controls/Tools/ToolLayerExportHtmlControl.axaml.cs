@@ -24,7 +24,7 @@ public partial class ToolLayerExportHtmlControl : ToolControl
 
     public async Task ChooseFilePath()
     {
-        using var filepath = await ((GenericWindow)App.MainWindow).SaveFilePickerAsync(SlicerFile, AvaloniaStatic.HtmlFileFilter, null, true);
+        using var filepath = await App.MainWindow.SaveFilePickerAsync(SlicerFile, AvaloniaStatic.HtmlFileFilter, null, true);
         var path = filepath?.TryGetLocalPath();
         // A cancelled picker or a file with no local path gives null, so the previous FilePath is
         // kept.

@@ -24,7 +24,7 @@ public partial class ToolLayerExportImageControl : ToolControl
 
     public async Task ChooseFolder()
     {
-        var result = await ((GenericWindow)App.MainWindow).OpenFolderPickerAsync(SlicerFile, null, false);
+        var result = await App.MainWindow.OpenFolderPickerAsync(SlicerFile, null, false);
 
         // Nothing picked leaves the previous output folder unchanged.
         if (result.Count == 0) return;

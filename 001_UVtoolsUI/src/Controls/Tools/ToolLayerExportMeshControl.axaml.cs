@@ -19,7 +19,7 @@ public partial class ToolLayerExportMeshControl : ToolControl
 
     public async Task ChooseFilePath()
     {
-        using var file = await ((UVtools.UI.Windows.GenericWindow)App.MainWindow).SaveFilePickerAsync(SlicerFile, GetFilters());
+        using var file = await App.MainWindow.SaveFilePickerAsync(SlicerFile, GetFilters());
         var path = file?.TryGetLocalPath();
         // A cancelled dialog, or a picked file with no local path, leaves the previous FilePath
         // untouched.

@@ -46,11 +46,11 @@ namespace UVtools.UI.Controls.Tools
             var fileFormats = AvaloniaStatic.ToAvaloniaFileFilter(FileFormat.AllFileFiltersAvalonia);
             // The default open extension goes first so the picker shows it as the initial filter;
             // the loop below skips that index to avoid listing it twice.
-            var allFileFormats = new List<FilePickerFileType>{fileFormats[(int)UserSettings.Instance.General.DefaultOpenFileExtensionIndex]};
+            var allFileFormats = new List<FilePickerFileType>{fileFormats[UserSettings.Instance.General.DefaultOpenFileExtensionIndex]};
 
             for (int i = 0; i < fileFormats.Count; i++)
             {
-                if(i == (int) UserSettings.Instance.General.DefaultOpenFileExtensionIndex) continue;
+                if(i == UserSettings.Instance.General.DefaultOpenFileExtensionIndex) continue;
                 allFileFormats.Add(fileFormats[i]);
             }
 
