@@ -1,16 +1,18 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Avalonia.Platform.Storage;
+using UVtools.Core.MeshFormats;
+using UVtools.Core.Operations;
 
 namespace UVtools.UI.Controls.Tools;
 
 public partial class ToolLayerExportMeshControl : ToolControl
 {
-    public UVtools.Core.Operations.OperationLayerExportMesh Operation => BaseOperation as UVtools.Core.Operations.OperationLayerExportMesh;
+    public OperationLayerExportMesh Operation => BaseOperation as OperationLayerExportMesh;
 
     public ToolLayerExportMeshControl()
     {
-        BaseOperation = new UVtools.Core.Operations.OperationLayerExportMesh(SlicerFile);
+        BaseOperation = new OperationLayerExportMesh(SlicerFile);
         // When spawn validation fails, the XAML tree is never loaded.
         if (!ValidateSpawn()) return;
 
@@ -28,11 +30,11 @@ public partial class ToolLayerExportMeshControl : ToolControl
         Operation.FilePath = path;
     }
 
-    public List<Avalonia.Platform.Storage.FilePickerFileType> GetFilters()
+    public List<FilePickerFileType> GetFilters()
     {
-        var list = new List<Avalonia.Platform.Storage.FilePickerFileType>();
+        var list = new List<FilePickerFileType>();
         // One picker filter per available mesh format, in the same order.
-        foreach (var extension in UVtools.Core.MeshFormats.MeshFile.AvailableMeshFiles)
+        foreach (var extension in MeshFile.AvailableMeshFiles)
         {
             list.Add(AvaloniaStatic.CreateFilePickerFileType(extension.Description, extension.Extension));
         }

@@ -2,12 +2,14 @@ using System.CodeDom.Compiler;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Markup.Xaml;
+using UVtools.Core.Operations;
+using UVtools.UI.Windows;
 
 namespace UVtools.UI.Controls.Tools;
 
 public partial class ToolMoveControl : ToolControl
 {
-    public UVtools.Core.Operations.OperationMove Operation => BaseOperation as UVtools.Core.Operations.OperationMove;
+    public OperationMove Operation => BaseOperation as OperationMove;
 
     private bool _isMiddleCenterChecked = true;
     public bool IsMiddleCenterChecked
@@ -18,18 +20,18 @@ public partial class ToolMoveControl : ToolControl
 
     public ToolMoveControl()
     {
-        BaseOperation = new UVtools.Core.Operations.OperationMove(SlicerFile);
+        BaseOperation = new OperationMove(SlicerFile);
         if (!ValidateSpawn()) return;
 
         InitializeComponent();
     }
     
-    public override void Callback(UVtools.UI.Windows.ToolWindow.Callbacks callback)
+    public override void Callback(ToolWindow.Callbacks callback)
     {
         switch (callback)
         {
-            case UVtools.UI.Windows.ToolWindow.Callbacks.Init:
-            case UVtools.UI.Windows.ToolWindow.Callbacks.AfterLoadProfile:
+            case ToolWindow.Callbacks.Init:
+            case ToolWindow.Callbacks.AfterLoadProfile:
                 // OK is gated by the operation the panel has now.
                 Operation.PropertyChanged += (sender, e) =>
                 {
@@ -37,7 +39,7 @@ public partial class ToolMoveControl : ToolControl
                 };
                 Operation.ROI = App.MainWindow.ROI.IsEmpty ? SlicerFile.BoundingRectangle : App.MainWindow.ROI;
                 break;
-            case UVtools.UI.Windows.ToolWindow.Callbacks.ClearROI:
+            case ToolWindow.Callbacks.ClearROI:
                 Operation.ROI = SlicerFile.BoundingRectangle;
                 Operation.Reset();
                 break;
