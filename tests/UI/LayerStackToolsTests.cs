@@ -6,7 +6,7 @@ using UVtools.UI.Controls.Tools;
 
 namespace UVtools.Tests.UI;
 
-public class LayerToolsPart2Tests
+public class LayerStackToolsTests
 {
     /// <summary>
     /// Layers 0 to 2 light the square at (2, 2), layers 3 to 5 the one at (10, 2), 4 x 4 px each.
