@@ -15,7 +15,7 @@ using MarkView.Avalonia.Rendering.Inlines;
 
 namespace UVtools.Tests.MarkView;
 
-public class MarkdownViewerJobsTests
+public class MarkdownViewerInteractionTests
 {
     private static MarkdownViewer Show(string markdown)
     {
