@@ -82,10 +82,9 @@ internal sealed class LiveDocument
             cutEntry = tailSurviving.Children;
             surviving += growingTail.Shell + tailSurviving;
         }
-        var discarded = (IInputElement?)focusedElement;
         // Focus is checked before anything is removed, since once the controls leave the tree
         // their ancestors can no longer be walked.
-        var focusMoved = IsInDiscarded(discarded,
+        var focusMoved = IsInDiscarded(focusedElement,
             RootPanel.Children.Skip(cutChild).Concat(
                 growingTail?.Panel.Children.Skip(cutEntry) ?? Array.Empty<Control>()));
         // Taken before truncation so a render that discards and re-adds the same number of
